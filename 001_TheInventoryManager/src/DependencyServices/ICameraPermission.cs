@@ -1,0 +1,7 @@
+namespace TheInventoryManager.DependencyServices
+{
+    public interface ICameraPermission
+    {
+        string GetCamaraAccessPermission();
+    }
+}

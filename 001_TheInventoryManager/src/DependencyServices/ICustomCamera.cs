@@ -1,0 +1,7 @@
+namespace TheInventoryManager.DependencyServices
+{
+    public interface ICustomCamera
+    {
+        ICustomCameraView CustomCameraView { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace TheInventoryManager.DependencyServices
+{
+    public interface IDeviceInfo
+    {
+        string GetIdentifier();
+    }
+}

@@ -1,0 +1,7 @@
+namespace TheInventoryManager.DependencyServices
+{
+    public interface IEmailSend
+    {
+        void SendMail(byte[] image);
+    }
+}

@@ -1,0 +1,8 @@
+namespace TheInventoryManager.DependencyServices
+{
+    public interface IKeyboardHelper
+    {
+        void ShowKeyboard();
+        void HideKeyboard();
+    }
+}

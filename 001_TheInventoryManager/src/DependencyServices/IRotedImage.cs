@@ -1,0 +1,7 @@
+namespace TheInventoryManager.DependencyServices
+{
+    public interface IRotedImage
+    {
+        byte[] RotedImage(byte[] image);
+    }
+}

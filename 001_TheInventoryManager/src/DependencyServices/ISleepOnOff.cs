@@ -1,0 +1,8 @@
+namespace TheInventoryManager.DependencyServices
+{
+    public interface ISleepOnOff
+    {
+        void Enable();
+        void Disable();
+    }
+}

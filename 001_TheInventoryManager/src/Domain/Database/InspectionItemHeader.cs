@@ -1,0 +1,62 @@
+using SQLite;
+
+namespace TheInventoryManager.Domain.Database
+{
+    public class InspectionItemHeader
+    {
+        /// <summary>
+        /// Inspection Item Header
+        /// </summary>
+
+        [PrimaryKey, NotNull, AutoIncrement]
+        public int InspectionItemHeaderID { get; set; }
+
+
+        [NotNull]
+        public int ReportID { get; set; }
+
+
+        /// <summary>
+        /// Declared nullable but marked NotNull, so inserting with a null ItemID fails the NOT NULL
+        /// constraint.
+        /// </summary>
+        [NotNull]
+        public int? ItemID { get; set; }
+
+
+        [NotNull]
+        public int InspectionCategoryID { get; set; }
+
+
+        public string ItemName { get; set; }
+
+
+        [NotNull]
+        public int ItemPosition { get; set; }
+
+
+        /// <summary>
+        /// Same nullable-with-NotNull pairing as ItemID; a null value is rejected on insert.
+        /// </summary>
+        [NotNull]
+        public int? FieldCount { get; set; }
+
+
+        [NotNull]
+        public int TemplateTypeNumber { get; set; }
+
+
+        public string InspectionCategoryName { get; set; }
+
+
+        /// <summary>
+        /// Nullable type but NOT NULL column, so a section position must always be set before
+        /// saving.
+        /// </summary>
+        [NotNull]
+        public int? InspectionSectionPosition { get; set; }
+
+
+        public string SubText { get; set; }
+    }
+}

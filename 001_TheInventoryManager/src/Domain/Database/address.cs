@@ -1,0 +1,58 @@
+using SQLite;
+namespace TheInventoryManager.Domain.Database
+{
+    public class address
+    {
+        /// <summary>
+        /// InventoryID is the key and must be supplied, so there is one address per inventory; id
+        /// is a separate, unkeyed field.
+        /// </summary>
+        [NotNull,PrimaryKey]
+        public int InventoryID { get; set; }
+
+        public int id { get; set; }
+        [MaxLength(100)]
+        public string Addr1 { get; set; }
+        [MaxLength(100)]
+        public string Addr2 { get; set; }
+        [MaxLength(100)]
+        public string TownCity { get; set; }
+        [MaxLength(100)]
+        public string County { get; set; }
+        [MaxLength(100)]
+        public string Postcode { get; set; }
+        [MaxLength(100)]
+        public string TenantName { get; set; }
+        [MaxLength(100)]
+        public string PreparedBy { get; set; }
+        [MaxLength(50)]
+        public string JobType { get; set; }
+        /// <summary>
+        /// Date-times are stored as strings, so parsing and format are left to the callers.
+        /// </summary>
+        public string LocalCreatedDateTime { get; set; }
+        public bool Exported { get; set; }
+        public string ExportedDateTime { get; set; }
+        public bool Completed { get; set; }
+        public string CompletedDateTime { get; set; }
+        /// <summary>
+        /// Lock, Exported, Completed and Invoiced are independent flags that this class does not
+        /// tie together.
+        /// </summary>
+        public bool Lock { get; set; }
+        public bool Invoiced { get; set; }
+        /// <summary>
+        /// Nullable, so jobs with no linked check-in leave it null.
+        /// </summary>
+        public int? origCheckinID { get; set; }
+        public string AuditTrail { get; set; }
+        public int LocalRecord { get; set; }
+        [MaxLength(200)]
+        public string Client { get; set; }
+        public string ReportTitle { get; set; }
+
+
+
+    }
+
+}

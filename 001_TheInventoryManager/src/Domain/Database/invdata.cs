@@ -1,0 +1,59 @@
+using SQLite;
+
+namespace TheInventoryManager.Domain.Database
+{
+    public class invdata
+    {
+        /// <summary>
+        /// Inventory Information
+        /// </summary>
+
+        [PrimaryKey, NotNull, AutoIncrement]
+        public int d_id { get; set; }
+
+        /// <summary>
+        /// InventoryID is required by its type, while item_id, Qty and OrigCheckinID may be null.
+        /// </summary>
+        public int InventoryID { get; set; }
+
+        public int? item_id { get; set; }
+
+        public string AdditionalComments { get; set; }
+
+        public string Brand { get; set; }
+
+        public string Colour { get; set; }
+
+        public string Condition { get; set; }
+
+        /// <summary>
+        /// Kept as a string, so ordering by this column is text ordering, not date ordering.
+        /// </summary>
+        public string DateTimeAdded { get; set; }
+
+        [MaxLength(100)]
+        public string TypeName { get; set; }
+
+        public string ItemName { get; set; }
+
+        public string Notes { get; set; }
+
+        /// <summary>
+        /// SectionName and RoomName are limited to 20, shorter than RoomLabel at 50.
+        /// </summary>
+        [MaxLength(20)]
+        public string SectionName { get; set; }
+
+        [MaxLength(20)]
+        public string RoomName { get; set; }
+
+        [MaxLength(50)]
+        public string RoomLabel { get; set; }
+
+        public int? Qty { get; set; }
+
+        public int? OrigCheckinID {get;set;}
+
+        public bool IsPortableAppliance { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace TheInventoryManager.Helpers
+{
+    public enum CameraSelection
+    {
+        None,
+        Front,
+        Back
+    };
+}
