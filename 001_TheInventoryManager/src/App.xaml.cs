@@ -5,14 +5,8 @@ using TheInventoryManager.Utility;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
-using TheInventoryManager.Models.RestAPIResponse;
 using HtmlAgilityPack;
-using TheInventoryManager.Controls;
-using TheInventoryManager.Models.StyleData;
-using TheInventoryManager.Styles;
 using TheInventoryManager.Views;
-using TheInventoryManager.Models;
-using TheInventoryManager.Models.RestRequest;
 
 using Xamarin.Forms.Xaml.Diagnostics;
 using TheInventoryManager.SQLiteConnectivity;

@@ -1,6 +1,6 @@
 using SQLite;
 
-namespace TheInventoryManager.Domain.Database
+namespace TheInventoryManager.Domain.Local
 {
     /// <summary>
     /// Name and subtext for an inspection item, grouped by InspectionCategoryID; the category id is

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using SQLite;
 
-namespace TheInventoryManager.Domain.Database
+namespace TheInventoryManager.Domain.Local
 {
     public class InspectionNotesDictionary
     {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using SQLite;
 
-namespace TheInventoryManager.Domain.Database
+namespace TheInventoryManager.Domain.Local
 {
     /// <summary>
     /// Template field definitions; FieldPosition orders the fields inside one TemplateTypeNumber.

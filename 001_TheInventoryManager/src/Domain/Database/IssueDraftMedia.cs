@@ -1,6 +1,6 @@
 using SQLite;
 
-namespace TheInventoryManager.Domain.Database
+namespace TheInventoryManager.Domain.Local
 {
     public class IssueDraftMedia
     {

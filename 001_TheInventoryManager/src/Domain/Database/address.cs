@@ -1,5 +1,5 @@
 using SQLite;
-namespace TheInventoryManager.Domain.Database
+namespace TheInventoryManager.Domain.Local
 {
     public class address
     {

@@ -1,6 +1,6 @@
 using SQLite;
 
-namespace TheInventoryManager.Domain.Database
+namespace TheInventoryManager.Domain.Local
 {
     public class invdata
     {
@@ -16,7 +16,7 @@ namespace TheInventoryManager.Domain.Database
         /// </summary>
         public int InventoryID { get; set; }
 
-        public int? item_id { get; set; }
+        public int item_id { get; set; }
 
         public string AdditionalComments { get; set; }
 
@@ -52,7 +52,7 @@ namespace TheInventoryManager.Domain.Database
 
         public int? Qty { get; set; }
 
-        public int? OrigCheckinID {get;set;}
+        public int OrigCheckinID {get;set;}
 
         public bool IsPortableAppliance { get; set; }
     }

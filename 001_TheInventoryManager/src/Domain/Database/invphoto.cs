@@ -1,6 +1,6 @@
 using SQLite;
 
-namespace TheInventoryManager.Domain.Database
+namespace TheInventoryManager.Domain.Local
 {
     /// <summary>
     /// The key is not auto-incremented, so the caller must supply a unique id before inserting.

@@ -1,6 +1,6 @@
 using SQLite;
 
-namespace TheInventoryManager.Domain.Database
+namespace TheInventoryManager.Domain.Local
 {
     /// <summary>
     /// Dictionary of room names, separate from the per-inventory invrooms table.

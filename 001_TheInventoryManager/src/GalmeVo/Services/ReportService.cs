@@ -6,15 +6,14 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Text.RegularExpressions;
-using GalmeVo.Domain.Database;
-using GalmeVo.Domain.Local;
-using GalmeVo.Domain.Server;
-using GalmeVo.Domain.ViewModel;
-using GalmeVo.Utility;
+using TheInventoryManager.Domain.Database;
+using TheInventoryManager.Domain.Local;
+using TheInventoryManager.Domain.Server;
+using TheInventoryManager.Utility;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
-namespace GalmeVo.Services
+namespace TheInventoryManager.Services
 {
     /// <summary>
     /// Data access for one report's local records, over the two connections the App holds. The main

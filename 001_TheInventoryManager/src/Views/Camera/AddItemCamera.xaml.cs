@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using TheInventoryManager.ViewModels;
 using Rg.Plugins.Popup.Extensions;
 using Plugin.Media;
 using System.IO;

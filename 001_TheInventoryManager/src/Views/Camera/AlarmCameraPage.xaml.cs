@@ -5,21 +5,16 @@ using System.IO;
 using System.Linq;
 using System.Numerics;
 using System.Threading.Tasks;
-using TheInventoryManager.CustomControl;
 using TheInventoryManager.Domain.Local;
-using TheInventoryManager.Domain.SQLite;
 using TheInventoryManager.Extention;
 using TheInventoryManager.Services;
-using TheInventoryManager.ViewModels;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using TheInventoryManager.Translate.Resources;
 using TheInventoryManager.Utility;
 using TheInventoryManager.DependencyServices;
 using SkiaSharp.Views.Forms;
 using SkiaSharp;
-using TheInventoryManager.UserControls;
 
 namespace TheInventoryManager.Views.Camera
 {

@@ -10,7 +10,6 @@ using System.Linq;
 using System.IO;
 using SkiaSharp.Views.Forms;
 using SkiaSharp;
-using TheInventoryManager.Localization;
 using Plugin.Connectivity;
 using Xamarin.Essentials;
 using System.Globalization;

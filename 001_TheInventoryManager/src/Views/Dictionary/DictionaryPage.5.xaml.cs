@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Net.Http;
 using TheInventoryManager.Domain.Local;
 using TheInventoryManager.Resource;
-using TheInventoryManager.Tasks;
 using TheInventoryManager.Utility;
 using TheInventoryManager.Views.Popup.Confirmation;
 using TheInventoryManager.Views.Popup.Dictionary;

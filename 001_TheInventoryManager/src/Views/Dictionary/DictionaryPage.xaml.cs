@@ -9,7 +9,6 @@ using TheInventoryManager.Utility;
 using TheInventoryManager.Views.Popup;
 using TheInventoryManager.Views.Popup.ActionSheetMenu;
 using TheInventoryManager.Views.Popup.Dictionary;
-using TheInventoryManager.XMLReportLibrary;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using static Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page;

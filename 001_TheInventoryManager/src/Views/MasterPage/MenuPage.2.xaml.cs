@@ -1,6 +1,4 @@
 using System;
-using TheInventoryManager.CommenCls;
-using TheInventoryManager.Interfaces;
 using TheInventoryManager.Utility;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -8,7 +8,6 @@ using SQLite;
 using Rg.Plugins.Popup.Services;
 using TheInventoryManager.DependencyServices;
 using TheInventoryManager.Domain.Local;
-using TheInventoryManager.Extensions;
 using TheInventoryManager.Services;
 using TheInventoryManager.SQLiteConnectivity;
 using TheInventoryManager.Utility;

@@ -16,7 +16,6 @@ namespace TheInventoryManager.Views.NewReport
     using System.Threading.Tasks;
     using TheInventoryManager.DependencyServices;
     using TheInventoryManager.Domain.Local;
-    using TheInventoryManager.Domain.Service;
     using TheInventoryManager.Extention;
     using TheInventoryManager.Resource;
     using TheInventoryManager.Services;

@@ -15,7 +15,6 @@ using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
 using Plugin.Media.Abstractions;
 using Rg.Plugins.Popup.Services;
-using TheInventoryManager.Popup;
 using TheInventoryManager.Domain.Local;
 using TheInventoryManager.Extention;
 using Acr.UserDialogs;
@@ -23,16 +22,12 @@ using System.Threading.Tasks;
 using System.Net.Http;
 using Newtonsoft.Json;
 using static TheInventoryManager.Services.ReportService;
-using TheInventoryManager.Domain.ResponseModel;
 using TheInventoryManager.Views.Popup;
 using TheInventoryManager.Views.Popup.MovePhotos;
-using TheInventoryManager.Views.Report;
 using TheInventoryManager.Domain;
 using Dropbox.Api;
 using TheInventoryManager.Views.DropBox;
-using TheInventoryManager.Domain.Local.Checkbox;
 using TheInventoryManager.Views.Popup.NewReport;
-using TheInventoryManager.Domain.ViewModel;
 using TheInventoryManager.Views.Camera;
 
 namespace TheInventoryManager.Views.NewReport

@@ -6,7 +6,6 @@ using System.Linq;
 using Xamarin.Essentials;
 using Plugin.LatestVersion;
 using Xamarin.Forms.Internals;
-using TheInventoryManager.Excel.EPPlus.LibEPPlus.AccesAssembler;
 using TheInventoryManager.Domain.Local;
 using TheInventoryManager.Extention;
 using TheInventoryManager.Services;
@@ -18,8 +17,6 @@ using Dropbox.Api.Files;
 using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using TheInventoryManager.Controls;
-using TheInventoryManager.PopupPages;
 
 namespace TheInventoryManager.Views.NewReport
 {

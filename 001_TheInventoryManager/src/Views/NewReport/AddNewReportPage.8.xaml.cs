@@ -5,11 +5,9 @@ namespace TheInventoryManager.Views.NewReport
 #if __ANDROID__ || __IOS__
 #endif
     using System.Linq;
-    using TheInventoryManager.Database;
     using TheInventoryManager.Domain.Local;
     using TheInventoryManager.Extention;
     using TheInventoryManager.Helpers;
-    using TheInventoryManager.Services.Report;
     using TheInventoryManager.Utility;
     using Xamarin.Essentials;
     using Xamarin.Forms;

@@ -5,18 +5,14 @@ using System.Threading.Tasks;
 using TheInventoryManager.Domain.Database;
 using TheInventoryManager.Domain.Local;
 using TheInventoryManager.Resource;
-using TheInventoryManager.Services.Local;
 using TheInventoryManager.Utility;
-using TheInventoryManager.ViewModels.Templates;
 using TheInventoryManager.Views.MasterPage;
 using TheInventoryManager.Views.Popup.ActionSheetMenu;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using Acr.UserDialogs;
-using TheInventoryManager.Domain.NavParams;
 using System.Data;
-using TheInventoryManager.Services.SystemServices;
 
 namespace TheInventoryManager.Views.NewReport
 {

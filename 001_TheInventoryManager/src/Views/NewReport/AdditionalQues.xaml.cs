@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using TheInventoryManager.Domain.Database;
-using TheInventoryManager.Domain.Enums;
 using TheInventoryManager.Resource;
 using TheInventoryManager.Services;
 using TheInventoryManager.Utility;

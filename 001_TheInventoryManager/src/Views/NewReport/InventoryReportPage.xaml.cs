@@ -11,7 +11,6 @@ using Rg.Plugins.Popup.Services;
 using SignaturePad.Forms;
 using Plugin.LatestVersion;
 
-using TheInventoryManager.Models;
 using TheInventoryManager.Services;
 using TheInventoryManager.Utility;
 using TheInventoryManager.Resource;

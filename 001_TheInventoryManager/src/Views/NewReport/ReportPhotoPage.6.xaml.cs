@@ -6,7 +6,6 @@ using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using System;
 using System.Linq;
-using TheInventoryManager.Constants;
 using TheInventoryManager.Domain.Local;
 using TheInventoryManager.Extention;
 using TheInventoryManager.Services;

@@ -3,7 +3,6 @@ using Newtonsoft.Json;
 using Rg.Plugins.Popup.Services;
 using System;
 using TheInventoryManager.Extention;
-using TheInventoryManager.Model.SearchReportModel;
 using TheInventoryManager.Resource;
 using TheInventoryManager.Utility;
 using TheInventoryManager.Views.Popup.ActionSheetMenu;

@@ -5,18 +5,18 @@ using System;
 using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
-using GalmeVo.DependencyServices;
-using GalmeVo.Domain.Local;
-using GalmeVo.Resource;
-using GalmeVo.Services;
-using GalmeVo.Utility;
+using TheInventoryManager.DependencyServices;
+using TheInventoryManager.Domain.Local;
+using TheInventoryManager.Resource;
+using TheInventoryManager.Services;
+using TheInventoryManager.Utility;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 
-namespace GalmeVo.Views.Dashboard
+namespace TheInventoryManager.Views.Dashboard
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DashboardPage : ContentPage, IDisposable
@@ -43,7 +43,7 @@ namespace GalmeVo.Views.Dashboard
                     grdNavigationBar.IsVisible = true;
                 }
 
-                this.accountNo = GalmeVo.Utility.Common.AccountNumber;
+                this.accountNo = TheInventoryManager.Utility.Common.AccountNumber;
                 
 
                 settingsService = new SettingsService();
@@ -401,7 +401,7 @@ namespace GalmeVo.Views.Dashboard
             try
             {
                 grdAddNew.IsEnabled = false;
-                Navigation.PushAsync(new GalmeVo.Views.NewReport.TemplateTabbedPage(accountNo));
+                Navigation.PushAsync(new TheInventoryManager.Views.NewReport.TemplateTabbedPage(accountNo));
             }
             catch (Exception ex)
             {

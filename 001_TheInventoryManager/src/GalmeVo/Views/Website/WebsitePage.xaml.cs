@@ -1,15 +1,13 @@
 using System;
-using GalmeVo.Views.Dashboard;
+using TheInventoryManager.Views.Dashboard;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using PCLStorage;
-using GalmeVo.Utility;
-using GalmeVo.Views.ChangeDatabases;
+using TheInventoryManager.Utility;
 using Xamarin.Forms.Xaml;
-using GalmeVo.CustomControl;
 
-namespace GalmeVo.Views.Website
+namespace TheInventoryManager.Views.Website
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class WebsitePage : ContentPage, IDisposable

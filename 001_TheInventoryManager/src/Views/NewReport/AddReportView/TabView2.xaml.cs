@@ -6,12 +6,9 @@ using Plugin.LatestVersion;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 using TheInventoryManager.Extention;
-using TheInventoryManager.Globle;
-using TheInventoryManager.Model;
 using TheInventoryManager.Resource;
 using TheInventoryManager.Utility;
 using TheInventoryManager.Views.Dashboard;
-using TheInventoryManager.Views.NewReport.Photos;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -13,7 +13,6 @@ using TheInventoryManager.Views.LoginDetails;
 using TheInventoryManager.Views.NewReport.Export.ContentViews;
 using TheInventoryManager.Views.Popup.ConfirmAddress;
 using TheInventoryManager.Views.Popup.Export;
-using TheInventoryManager.Views.Popup.HoldingPages;
 using TheInventoryManager.Views.Popup.ProgressPopup;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -5,7 +5,6 @@ using System.Linq;
 
 using Xamarin.Forms;
 
-using The_Inventory_Manager.Controls.Popup;
 using System.Threading.Tasks;
 
 using System.Globalization;
@@ -16,7 +15,6 @@ using TheInventoryManager.DependencyServices;
 using Acr.UserDialogs;
 
 using Rg.Plugins.Popup.Pages;
-using TheInventoryManager.Helper;
 using TheInventoryManager.Views.Popup.Speak;
 using System.IO;
 using System.Net.Http;

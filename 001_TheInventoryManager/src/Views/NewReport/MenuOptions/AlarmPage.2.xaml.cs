@@ -12,13 +12,8 @@ using TheInventoryManager.Domain.Local;
 using TheInventoryManager.Resource;
 using TheInventoryManager.Services;
 using TheInventoryManager.Utility;
-using TheInventoryManager.ViewModels.ITEM;
 using TheInventoryManager.Views.Camera;
-using TheInventoryManager.Views.NewReport.Section;
 using TheInventoryManager.Views.Popup.Confirmation;
-using TheInventoryManager.Views.SyncData.DropboxAPI;
-using TheInventoryManager.Views.VerticalReport.Section;
-using TheInventoryManager.Views.VerticalReport.Section.CommonSection;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

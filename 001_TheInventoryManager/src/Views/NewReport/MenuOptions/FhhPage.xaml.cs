@@ -5,8 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using TheInventoryManager.Controls;
-using TheInventoryManager.Custom_Renderer;
 using TheInventoryManager.Domain.Local;
 using TheInventoryManager.Extention;
 using TheInventoryManager.Resource;

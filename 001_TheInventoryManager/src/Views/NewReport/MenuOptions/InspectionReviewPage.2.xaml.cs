@@ -3,7 +3,6 @@ using System.Linq;
 using TheInventoryManager.Domain.Local;
 using TheInventoryManager.Services;
 using TheInventoryManager.Utility;
-using TheInventoryManager.Views.NewReport.Inspections;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Grid = Xamarin.Forms.Grid;

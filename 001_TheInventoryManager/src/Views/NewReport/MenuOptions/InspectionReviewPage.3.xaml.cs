@@ -6,14 +6,9 @@ using Plugin.Settings;
 using Plugin.Settings.Abstractions;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
-using TheInventoryManager.Domain.Model;
 using TheInventoryManager.Domain.Local;
-using TheInventoryManager.Domain.RequestParams;
-using TheInventoryManager.Layout;
 using TheInventoryManager.Services;
 using TheInventoryManager.Utility;
-using TheInventoryManager.ViewModels;
-using TheInventoryManager.Views.Workflow;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

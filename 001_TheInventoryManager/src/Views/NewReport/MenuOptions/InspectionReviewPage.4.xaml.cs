@@ -8,7 +8,6 @@ using TheInventoryManager.Services;
 using TheInventoryManager.Domain.Local;
 using TheInventoryManager.Domain;
 using TheInventoryManager.Utility;
-using TheInventoryManager.Views.NewReport.ActionWindow;
 
 namespace TheInventoryManager.Views.NewReport.MenuOptions
 {

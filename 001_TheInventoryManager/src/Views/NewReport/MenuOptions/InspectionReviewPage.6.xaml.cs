@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Input;
 using TheInventoryManager.Services;
 using TheInventoryManager.Utility;
-using TheInventoryManager.ViewModels;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,5 +1,4 @@
 using TheInventoryManager.Domain.Local;
-using TheInventoryManager.Domain.Local.Results;
 using TheInventoryManager.Utility;
 using System;
 using System.Collections.Generic;

@@ -4,8 +4,6 @@ using Xamarin.Forms;
 using System.Net.Http;
 using PCLStorage;
 using HtmlAgilityPack;
-using TheInventoryManager.Classes;
-using TheInventoryManager.WebService;
 using Xamarin.Essentials;
 using Acr.UserDialogs;
 

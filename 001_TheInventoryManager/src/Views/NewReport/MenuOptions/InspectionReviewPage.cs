@@ -7,7 +7,6 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions {
 	using System.Linq;
 	using System.Linq.Expressions;
 	using System.Runtime.CompilerServices;
-	using System.Runtime.InteropServices.WindowsRuntime;
 	using System.Windows.Input;
 	using System.Xml.Serialization;
 	using Dropbox.Api.Common;
@@ -38,49 +37,14 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions {
 	using Xamarin.Forms.PlatformConfiguration;
 	using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 	using TheInventoryManager;
-	using TheInventoryManager.Admob;
 	using TheInventoryManager.DependencyServices;
 	using TheInventoryManager.Domain;
 	using TheInventoryManager.Domain.Local;
-	using TheInventoryManager.Domain.Category;
-	using TheInventoryManager.Domain.Customer;
-	using TheInventoryManager.Domain.Hierarchy;
-	using TheInventoryManager.Domain.ImageInventory;
-	using TheInventoryManager.Domain.Picture;
-	using TheInventoryManager.Domain.Profile;
-	using TheInventoryManager.Domain.ProjectReport;
-	using TheInventoryManager.Domain.Reports;
-	using TheInventoryManager.Domain.SectionField;
-	using TheInventoryManager.Domain.SectionItem;
-	using TheInventoryManager.Domain.Tables.SLK;
-	using TheInventoryManager.Domain.User;
 	using TheInventoryManager.Services;
-	using TheInventoryManager.Services.Reports;
 	using TheInventoryManager.Utility;
-	using TheInventoryManager.ViewModel;
 	using TheInventoryManager.Views;
-	using TheInventoryManager.Views.A1CallSheet;
-	using TheInventoryManager.Views.A2PreSale;
-	using TheInventoryManager.Views.A3PreConstruction;
-	using TheInventoryManager.Views.A4Construction;
-	using TheInventoryManager.Views.A5Inspection;
-	using TheInventoryManager.Views.A6MultiLanguageRental;
-	using TheInventoryManager.Views.A7Settlement;
-	using TheInventoryManager.Views.A8Valuation;
-	using TheInventoryManager.Views.DefaultReports;
-	using TheInventoryManager.Views.EINVene;
-	using TheInventoryManager.Views.Login;
-	using TheInventoryManager.Views.Reports;
 	using TheInventoryManager.Views.NewReport;
-	using TheInventoryManager.Views.NewReport.TemplateOptions;
-	using TheInventoryManager.Views.NewReport.Custom;
 	using TheInventoryManager.Views.NewReport.MenuOptions;
-	using TheInventoryManager.Views.A9AuctionStatic;
-	using TheInventoryManager.Views.A9AuctionStatic.Tabs;
-	using TheInventoryManager.Views.A9AuctionStatic.Pages;
-	using TheInventoryManager.Views.A9AuctionStatic.Popups;
-	using TheInventoryManager.Views.PMReports;
-	using TheInventoryManager.Views.InspectionInventoryReports.InspectionOption;
 	
 	
 	[global::Xamarin.Forms.Xaml.XamlFilePathAttribute("Views\\NewReport\\MenuOptions\\InspectionReviewPage.xaml")]

@@ -4,7 +4,6 @@ using TheInventoryManager.Domain.Local;
 using TheInventoryManager.Extention;
 using TheInventoryManager.Services;
 using TheInventoryManager.Utility;
-using TheInventoryManager.ViewModels;
 using TheInventoryManager.Views.Popup;
 using TheInventoryManager.Views.Popup.Confirmation;
 using Xamarin.Essentials;

@@ -2,10 +2,6 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using TheInventoryManager.Extention;
-using TheInventoryManager.ViewModels.Items;
-using TheInventoryManager.Views.HomeInspection.MenuOptions;
-using TheInventoryManager.ViewModels.Rooms;
-using TheInventoryManager.ViewModels.General;
 
 namespace TheInventoryManager.Views.NewReport.MenuOptions
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using TheInventoryManager.Extention;
-using TheInventoryManager.Models;
 using TheInventoryManager.Services;
 using BaseEntity = TheInventoryManager.Services.BaseEntity;
 using Plugin.Media;
@@ -14,8 +13,6 @@ using SQLite;
 using Acr.UserDialogs;
 using DLToolkit.Forms.Controls;
 using Xamarin.Forms;
-using TheInventoryManager.Interface;
-using TheInventoryManager.Service;
 using Xamarin.Essentials;
 
 namespace TheInventoryManager.Views.NewReport.MenuOptions

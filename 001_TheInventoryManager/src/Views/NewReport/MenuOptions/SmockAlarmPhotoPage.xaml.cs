@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using TheInventoryManager.DependencyServices;
 using TheInventoryManager.Domain.Local;
 using TheInventoryManager.Extention;
-using TheInventoryManager.Model;
 using TheInventoryManager.Services;
 using TheInventoryManager.Utility;
 using TheInventoryManager.Views.DropBox;

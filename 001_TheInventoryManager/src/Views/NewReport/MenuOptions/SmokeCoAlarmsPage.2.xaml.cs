@@ -7,8 +7,6 @@ using System.IO;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using TheInventoryManager.Domain.Local;
-using TheInventoryManager.Interface;
-using TheInventoryManager.Service;
 using TheInventoryManager.Utility;
 
 namespace TheInventoryManager.Views.NewReport.MenuOptions

@@ -8,8 +8,6 @@ using TheInventoryManager.Services;
 using TheInventoryManager.Utility;
 using Acr.UserDialogs;
 using Plugin.Permissions;
-using TheInventoryManager.PortableProject;
-using TheInventoryManager.Base;
 using TheInventoryManager.DependencyServices;
 using Plugin.Permissions.Abstractions;
 using System.Threading.Tasks;
@@ -23,7 +21,6 @@ using TheInventoryManager.Domain.Local;
 using Dropbox.Api.Files;
 using Rg.Plugins.Popup.Events;
 using TheInventoryManager.Views.Popup.DropBox;
-using TheInventoryManager.Views.Popup.Camera;
 using TheInventoryManager.Views.Popup.MovePhotos;
 using Rg.Plugins.Popup.Extensions;
 

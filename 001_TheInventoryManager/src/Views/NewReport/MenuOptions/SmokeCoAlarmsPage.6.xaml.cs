@@ -12,8 +12,6 @@ using System.Threading.Tasks;
 using TheInventoryManager.Domain.Local;
 using TheInventoryManager.Extention;
 using TheInventoryManager.Resource;
-using TheInventoryManager.Service;
-using TheInventoryManager.Service.Repository;
 using TheInventoryManager.Utility;
 using TheInventoryManager.Views.DropBox;
 using TheInventoryManager.Views.Popup;

@@ -11,7 +11,6 @@ using Plugin.Permissions.Abstractions;
 using TheInventoryManager.DependencyServices;
 using TheInventoryManager.Domain.Local;
 using TheInventoryManager.Extention;
-using TheInventoryManager.Models;
 using TheInventoryManager.Resource;
 using TheInventoryManager.Services;
 using TheInventoryManager.Utility;

@@ -10,7 +10,6 @@ using TheInventoryManager.Domain.Local;
 using TheInventoryManager.Extention;
 using TheInventoryManager.Resource;
 using TheInventoryManager.Utility;
-using TheInventoryManager.ViewModels;
 using TheInventoryManager.Views.DropBox;
 using TheInventoryManager.Views.Popup.Confirmation;
 using TheInventoryManager.Views.Popup.DropBox;

@@ -7,10 +7,8 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
-    using TheInventoryManager.Data.TableModel;
     using TheInventoryManager.Domain.Local;
     using TheInventoryManager.Utility;
-    using TheInventoryManager.Views.BasePages;
     using Xamarin.Essentials;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;

@@ -10,13 +10,11 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using ios = Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
-using TheInventoryManager.ConstantEnum;
 using TheInventoryManager.Utility;
 using TheInventoryManager.Domain;
 using TheInventoryManager.Domain.Local;
 using TheInventoryManager.Services;
 using static TheInventoryManager.App;
-using TheInventoryManager.CustomControls;
 
 namespace TheInventoryManager.Views.NewReport.Room
 {

@@ -6,10 +6,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Extensions;
-using TheInventoryManager.DataManager.Database;
-using TheInventoryServices.Models.Response;
 using static TheInventoryServices.Utility;
-using TheInventoryManager.DataManager.AddedDataModel;
 
 namespace TheInventoryManager.Views.Popup.ActionSheetMenu
 {

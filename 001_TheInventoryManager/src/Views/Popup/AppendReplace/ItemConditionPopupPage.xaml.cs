@@ -2,8 +2,6 @@ using Rg.Plugins.Popup.Pages;
 using System;
 using System.Linq;
 using TheInventoryManager.Domain.Local;
-using TheInventoryManager.Domain.Request;
-using TheInventoryManager.Domain.ResponseModel;
 using TheInventoryManager.Resource;
 using TheInventoryManager.Services;
 using TheInventoryManager.Utility;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using TheInventoryManager.Domain.Local;
-using TheInventoryManager.Services.DropBox;
 using TheInventoryManager.Utility;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -4,7 +4,6 @@ using Rg.Plugins.Popup.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TheInventoryManager.Constants;
 using TheInventoryManager.DependencyServices;
 using TheInventoryManager.Domain.Local;
 

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using TheInventoryManager.Domain.Database;
 using TheInventoryManager.Domain.Local;
-using TheInventoryManager.Resources;
 using TheInventoryManager.Services;
 using TheInventoryManager.Utility;
 using Xamarin.Essentials;

@@ -13,7 +13,6 @@ using TheInventoryManager.Utility;
 using TheInventoryManager.Services;
 using TheInventoryManager.DependencyServices;
 using TheInventoryManager.Resource;
-using TheInventoryManager.ViewModels.NewTemplate;
 using Rg.Plugins.Popup.Services;
 using System.Net.Http;
 using HtmlAgilityPack;

@@ -2,7 +2,6 @@ using System;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using TheInventoryManager.DependencyServices;
-using TheInventoryManager.Models;
 using TheInventoryManager.Resource;
 using TheInventoryManager.Services;
 using TheInventoryManager.Utility;

@@ -4,18 +4,18 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using GalmeVo.Domain.Local;
-using GalmeVo.Resource;
-using GalmeVo.Services;
-using GalmeVo.Utility;
-using GalmeVo.Views.Popup.Confirmation;
-using GalmeVo.Views.Popup.Fitness;
+using TheInventoryManager.Domain.Local;
+using TheInventoryManager.Resource;
+using TheInventoryManager.Services;
+using TheInventoryManager.Utility;
+using TheInventoryManager.Views.Popup.Confirmation;
+using TheInventoryManager.Views.Popup.Fitness;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.Xaml;
 using static Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page;
 
-namespace GalmeVo.Views.NewReport.MenuOptions
+namespace TheInventoryManager.Views.NewReport.MenuOptions
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HHSRSChecklistPage : ContentPage, IDisposable

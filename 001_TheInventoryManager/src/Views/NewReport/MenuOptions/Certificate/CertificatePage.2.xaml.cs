@@ -1,12 +1,8 @@
 using System;
-using TheInventoryManager.Database;
 using TheInventoryManager.Domain.Database;
 using TheInventoryManager.Extention;
 using TheInventoryManager.Helpers;
-using TheInventoryManager.ServiceRepo.API;
 using TheInventoryManager.Utility;
-using TheInventoryManager.ViewModels.Cloud;
-using TheInventoryManager.ViewModels.ReportsListing;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

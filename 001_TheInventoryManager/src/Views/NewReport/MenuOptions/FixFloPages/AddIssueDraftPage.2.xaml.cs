@@ -1,8 +1,5 @@
 using System;
 using System.Linq;
-using TheInventoryManager.Model;
-using TheInventoryManager.Repository.Implementation;
-using TheInventoryManager.Repository.Interface;
 using TheInventoryManager.Resource;
 using TheInventoryManager.Utility;
 using Xamarin.Forms;
@@ -10,9 +7,7 @@ using Xamarin.Forms.Xaml;
 using Rg.Plugins.Popup.Services;
 using TheInventoryManager.Views.Popup;
 using TheInventoryManager.Views.NewReport.MenuOptions.FixFloPages;
-using TheInventoryManager.Views.Popup.FloModulePopup;
 using TheInventoryManager.Views.Popup.ActionSheetMenu;
-using TheInventoryManager.Modal.Dropbox;
 
 namespace TheInventoryManager.Views.NewReport.MenuOptions.FixFloPages
 {

@@ -3,11 +3,6 @@ using System.Collections.Generic;
 using DLToolkit.Forms.Controls;
 using TheInventoryManager.Extention;
 using TheInventoryManager.Helpers;
-using TheInventoryManager.Managers;
-using TheInventoryManager.Models;
-using TheInventoryManager.Models.View_Models;
-using TheInventoryManager.ViewModels;
-using TheInventoryManager.Views.ViewPopups;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
