@@ -7,6 +7,7 @@ namespace TheInventoryManager.Views.NewReport
     using Plugin.Media.Abstractions;
     using Plugin.Permissions;
     using Plugin.Permissions.Abstractions;
+    using PermissionStatus = Plugin.Permissions.Abstractions.PermissionStatus;
     using Rg.Plugins.Popup.Services;
     using System;
     using System.Collections.Generic;
@@ -438,7 +439,7 @@ namespace TheInventoryManager.Views.NewReport
                 grdROPPhotos.IsVisible = false;
             }
 
-            DataTemplate ropselectedTemplate = Application.Current.Resources["ROPPhotoCell"] as DataTemplate;
+            DataTemplate ropselectedTemplate = CreateROPItemPhotoTemplate();
             int i = 0, j = -1;
             for (i = 0; i < invROPPhotos.Count; i++)
             {

@@ -13,6 +13,7 @@ using System.ComponentModel;
 using Plugin.Media;
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
+using PermissionStatus = Plugin.Permissions.Abstractions.PermissionStatus;
 using Plugin.Media.Abstractions;
 using Rg.Plugins.Popup.Services;
 using TheInventoryManager.Domain.Local;

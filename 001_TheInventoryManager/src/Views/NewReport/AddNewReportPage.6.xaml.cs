@@ -26,7 +26,6 @@ using TheInventoryManager.Views.Popup.NewReport;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static TheInventoryManager.Views.Popup.ImageCrop.CropImageView;
 using EventArgs = System.EventArgs;
 
 namespace TheInventoryManager.Views.NewReport
@@ -110,7 +109,7 @@ namespace TheInventoryManager.Views.NewReport
                       sourcePhoto.id,
                       sourcePhoto.indexNo,
                       PhotoEnum.Front_of_Property.ToString().Replace("_", " "),
-                      showRotateIcon: true);
+                      isFCPhoto: true);
                         // The popup's sender carries the action taken ("Dropbox" or "Remove") as
                         // text, and for "Dropbox" the event args carry the image bytes as
                         // EventPara.

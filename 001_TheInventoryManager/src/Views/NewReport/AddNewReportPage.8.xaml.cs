@@ -12,7 +12,6 @@ namespace TheInventoryManager.Views.NewReport
     using Xamarin.Essentials;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
-    using static TheInventoryManager.Enum.InventoryEnum;
     using Plugin.Settings;
 
     public partial class AddNewReportPage : ContentPage

@@ -691,7 +691,7 @@ namespace TheInventoryManager.Views.NewReport
 
                                     if (!isEditMode)
                                     {
-                                        NavigateTo(new InventoryReportPage(inventroyId, type, accountNo, reportLayout));
+                                        NavigateTo(new InventoryReportPage(inventroyId, type, accountNo, reportLayout, isExported));
                                     }
                                     else
                                     {
@@ -700,7 +700,7 @@ namespace TheInventoryManager.Views.NewReport
                                         // the previous page.
                                         if (Device.OS == TargetPlatform.Windows || Device.OS == TargetPlatform.WinPhone)
                                         {
-                                            NavigateTo(new InventoryReportPage(inventroyId, type, accountNo, reportLayout));
+                                            NavigateTo(new InventoryReportPage(inventroyId, type, accountNo, reportLayout, isExported));
                                         }
                                         else
                                         {
@@ -720,13 +720,13 @@ namespace TheInventoryManager.Views.NewReport
                                 {
                                     if (!isEditMode)
                                     {
-                                        NavigateTo(new InventoryReportPage(inventroyId, type, accountNo, reportLayout));
+                                        NavigateTo(new InventoryReportPage(inventroyId, type, accountNo, reportLayout, isExported));
                                     }
                                     else
                                     {
                                         if (Device.OS == TargetPlatform.Windows || Device.OS == TargetPlatform.WinPhone)
                                         {
-                                            NavigateTo(new InventoryReportPage(inventroyId, type, accountNo, reportLayout));
+                                            NavigateTo(new InventoryReportPage(inventroyId, type, accountNo, reportLayout, isExported));
                                         }
                                         else
                                         {

@@ -175,7 +175,7 @@ namespace TheInventoryManager.Views.NewReport
             {
                 // The ClassId of the button carries the id passed to the initial photo page, so it
                 // must hold an integer or Convert.ToInt32 throws into the catch.
-                Navigation.PushAsync(new InitialReportPhotoPage(Convert.ToInt32(btnInitialReportPhoto.ClassId), 0, InnitialPhotoPage.PropertyDetails.ToString(), inventroyId, photoType: photoType, isFC: isFCPhoto));
+                Navigation.PushAsync(new InitialReportPhotoPage(Convert.ToInt32(btnInitialReportPhoto.ClassId), 0, InnitialPhotoPage.PropertyDetails.ToString(), inventroyId, photoType: photoType, isFCPhoto: isFCPhoto));
             }
             catch (Exception ex)
             {
