@@ -7,6 +7,12 @@ using TheInventoryManager.Domain.Local;
 using TheInventoryManager.Domain.Server;
 using TheInventoryManager.Utility;
 
+using Actions = TheInventoryManager.Domain.Local.Actions;
+using InspectionItem = TheInventoryManager.Domain.Local.InspectionItem;
+using InspectionItemHeader = TheInventoryManager.Domain.Local.InspectionItemHeader;
+using TenantApprovalTenantComments = TheInventoryManager.Domain.Database.TenantApprovalTenantComments;
+using TenantApprovalTenantCommentsPhotos = TheInventoryManager.Domain.Database.TenantApprovalTenantCommentsPhotos;
+
 namespace TheInventoryManager.Services
 {
     /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Plugin.Settings;
 using TheInventoryManager.Domain.Local;
 using Xamarin.Essentials;
 using Xamarin.Forms;

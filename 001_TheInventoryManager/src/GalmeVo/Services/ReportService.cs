@@ -13,6 +13,11 @@ using TheInventoryManager.Utility;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
+using InspectionItem = TheInventoryManager.Domain.Local.InspectionItem;
+using InspectionItemHeader = TheInventoryManager.Domain.Local.InspectionItemHeader;
+using TenantApprovalTenantComments = TheInventoryManager.Domain.Server.TenantApprovalTenantComments;
+using TenantApprovalTenantCommentsPhotos = TheInventoryManager.Domain.Server.TenantApprovalTenantCommentsPhotos;
+
 namespace TheInventoryManager.Services
 {
     /// <summary>

@@ -135,8 +135,8 @@ namespace TheInventoryManager.Views.LoginDetails
         {
             try
             {
-                Domain.Local.settings username = settingsService.GetLoginDetailsByName(Settings.Username.ToString());
-                Domain.Local.settings password = settingsService.GetLoginDetailsByName(Settings.Password.ToString());
+                Domain.Local.settings username = settingsService.GetLoginDetailsByName(Utility.Settings.Username.ToString());
+                Domain.Local.settings password = settingsService.GetLoginDetailsByName(Utility.Settings.Password.ToString());
 
                 txtUserName.Text = username != null ? username.sValue : String.Empty;
                 txtPassword.Text = password != null ? password.sValue : String.Empty;
@@ -199,17 +199,17 @@ namespace TheInventoryManager.Views.LoginDetails
                             settingsService.deleteLoginDetailsByName("Token");
                             settingsService.deleteLoginDetailsByName("FullName");
                             settingsService.deleteLoginDetailsByName("AccountNumber");
-                            settingsService.deleteLoginDetailsByName(Settings.Username.ToString());
-                            settingsService.deleteLoginDetailsByName(Settings.Password.ToString());
-                            settingsService.deleteLoginDetailsByName(Settings.FixFloEnabled.ToString());
+                            settingsService.deleteLoginDetailsByName(Utility.Settings.Username.ToString());
+                            settingsService.deleteLoginDetailsByName(Utility.Settings.Password.ToString());
+                            settingsService.deleteLoginDetailsByName(Utility.Settings.FixFloEnabled.ToString());
 
                             Domain.Local.settings username = new Domain.Local.settings();
-                            username.sName = Settings.Username.ToString();
+                            username.sName = Utility.Settings.Username.ToString();
                             username.sValue = txtUserName.Text;
                             settingsService.InsertSettings(username);
 
                             Domain.Local.settings password = new Domain.Local.settings();
-                            password.sName = Settings.Password.ToString();
+                            password.sName = Utility.Settings.Password.ToString();
                             password.sValue = txtPassword.Text;
                             settingsService.InsertSettings(password);
 
@@ -229,7 +229,7 @@ namespace TheInventoryManager.Views.LoginDetails
                             settingsService.InsertSettings(FirstName);
 
                             Domain.Local.settings fixFloEnabled = new Domain.Local.settings();
-                            fixFloEnabled.sName = Settings.FixFloEnabled.ToString();
+                            fixFloEnabled.sName = Utility.Settings.FixFloEnabled.ToString();
                             fixFloEnabled.sValue = mUser.IsFixFloAccountEnabled ? "1" : "0";
                             settingsService.InsertSettings(fixFloEnabled);
 
@@ -308,9 +308,9 @@ namespace TheInventoryManager.Views.LoginDetails
                 Common.UserName = string.Empty;
                 Common.Password = string.Empty;
 
-                settingsService.deleteLoginDetailsByName(Settings.Username.ToString());
-                settingsService.deleteLoginDetailsByName(Settings.Password.ToString());
-                settingsService.deleteLoginDetailsByName(Settings.FixFloEnabled.ToString());
+                settingsService.deleteLoginDetailsByName(Utility.Settings.Username.ToString());
+                settingsService.deleteLoginDetailsByName(Utility.Settings.Password.ToString());
+                settingsService.deleteLoginDetailsByName(Utility.Settings.FixFloEnabled.ToString());
             }
             catch (Exception ex)
             {
@@ -339,16 +339,16 @@ namespace TheInventoryManager.Views.LoginDetails
                     return;
                 }
 
-                settingsService.deleteLoginDetailsByName(Settings.Username.ToString());
-                settingsService.deleteLoginDetailsByName(Settings.Password.ToString());
+                settingsService.deleteLoginDetailsByName(Utility.Settings.Username.ToString());
+                settingsService.deleteLoginDetailsByName(Utility.Settings.Password.ToString());
 
                 Domain.Local.settings username = new Domain.Local.settings();
-                username.sName = Settings.Username.ToString();
+                username.sName = Utility.Settings.Username.ToString();
                 username.sValue = txtUserName.Text;
                 settingsService.InsertSettings(username);
 
                 Domain.Local.settings password = new Domain.Local.settings();
-                password.sName = Settings.Password.ToString();
+                password.sName = Utility.Settings.Password.ToString();
                 password.sValue = txtPassword.Text;
                 if (settingsService.InsertSettings(password))
                 {

@@ -121,13 +121,13 @@ namespace TheInventoryManager.Views.MasterPage
                 if (backgroundWorker.CancellationPending) { e.Cancel = true; return; }
 
 
-                Domain.Local.settings AppVersion = settingsService.GetSettingByName(Settings.Version.ToString());
+                Domain.Local.settings AppVersion = settingsService.GetSettingByName(Utility.Settings.Version.ToString());
 
                 if (AppVersion == null || string.IsNullOrEmpty(AppVersion.sValue))
                 {
                     Domain.Local.settings AppV = new Domain.Local.settings()
                     {
-                        sName = Settings.Version.ToString(),
+                        sName = Utility.Settings.Version.ToString(),
                         sValue = App.AppVersionName,
                     };
                     settingsService.InsertSettings(AppV);
@@ -233,14 +233,14 @@ namespace TheInventoryManager.Views.MasterPage
                     imgCheck.Source = "icon_UnChecked.png";
                 }
 
-                Domain.Local.settings objUserName = this.settingsService.GetLoginDetailsByName(Settings.Username.ToString());
+                Domain.Local.settings objUserName = this.settingsService.GetLoginDetailsByName(Utility.Settings.Username.ToString());
                 if (objUserName != null)
                 {
                     txtUsername.Text = objUserName.sValue;
                     TheInventoryManager.Utility.Common.UserName = objUserName.sValue;
                 }
 
-                Domain.Local.settings objPassword = this.settingsService.GetLoginDetailsByName(Settings.Password.ToString());
+                Domain.Local.settings objPassword = this.settingsService.GetLoginDetailsByName(Utility.Settings.Password.ToString());
                 if (objPassword != null)
                 {
                     txtPassword.Text = objPassword.sValue;
@@ -365,10 +365,10 @@ namespace TheInventoryManager.Views.MasterPage
                 {
                     if (txtUsername.Text != Utility.Common.UserName)
                     {
-                        this.settingsService.deleteSettingByName(Settings.Username.ToString());
+                        this.settingsService.deleteSettingByName(Utility.Settings.Username.ToString());
                         Domain.Local.settings objUserName = new Domain.Local.settings()
                         {
-                            sName = Settings.Username.ToString(),
+                            sName = Utility.Settings.Username.ToString(),
                             sValue = txtUsername.Text
                         };
                         this.settingsService.InsertSettings(objUserName);
@@ -376,10 +376,10 @@ namespace TheInventoryManager.Views.MasterPage
 
                     if (txtPassword.Text != Utility.Common.Password)
                     {
-                        this.settingsService.deleteSettingByName(Settings.Password.ToString());
+                        this.settingsService.deleteSettingByName(Utility.Settings.Password.ToString());
                         Domain.Local.settings objPassword = new Domain.Local.settings()
                         {
-                            sName = Settings.Password.ToString(),
+                            sName = Utility.Settings.Password.ToString(),
                             sValue = txtPassword.Text
                         };
                         this.settingsService.InsertSettings(objPassword);
@@ -526,21 +526,21 @@ namespace TheInventoryManager.Views.MasterPage
 
                 if (!Utility.Common.isInternetConnected(this))
                 {
-                    this.settingsService.deleteSettingByName(Settings.Username.ToString());
-                    this.settingsService.deleteSettingByName(Settings.Password.ToString());
+                    this.settingsService.deleteSettingByName(Utility.Settings.Username.ToString());
+                    this.settingsService.deleteSettingByName(Utility.Settings.Password.ToString());
                     this.settingsService.deleteLoginDetailsByName("Token");
                     this.settingsService.deleteLoginDetailsByName("FullName");
                     this.settingsService.deleteLoginDetailsByName("AccountNumber");
                     Domain.Local.settings objUserName = new Domain.Local.settings()
                     {
-                        sName = Settings.Username.ToString(),
+                        sName = Utility.Settings.Username.ToString(),
                         sValue = userName
                     };
                     this.settingsService.InsertSettings(objUserName);
 
                     Domain.Local.settings objPassword = new Domain.Local.settings()
                     {
-                        sName = Settings.Password.ToString(),
+                        sName = Utility.Settings.Password.ToString(),
                         sValue = password
                     };
                     this.settingsService.InsertSettings(objPassword);
@@ -594,7 +594,7 @@ namespace TheInventoryManager.Views.MasterPage
                             {
                                 if (App.dbConniOS != null)
                                 {
-                                    Domain.Local.settings objEncSetting = this.settingsService.GetSettingByName(Settings.SynchBackupDB.ToString());
+                                    Domain.Local.settings objEncSetting = this.settingsService.GetSettingByName(Utility.Settings.SynchBackupDB.ToString());
 
                                     if (objEncSetting != null)
                                     {
@@ -693,7 +693,7 @@ namespace TheInventoryManager.Views.MasterPage
                 this.settingsService.deleteLoginDetailsByName("Token");
                 this.settingsService.deleteLoginDetailsByName("FullName");
                 this.settingsService.deleteLoginDetailsByName("AccountNumber");
-                this.settingsService.deleteLoginDetailsByName(Settings.FixFloEnabled.ToString());
+                this.settingsService.deleteLoginDetailsByName(Utility.Settings.FixFloEnabled.ToString());
 
 
                 var IsChecked = imgCheck.Source.ToString().Replace("File: ", "");
@@ -702,19 +702,19 @@ namespace TheInventoryManager.Views.MasterPage
                 Settings.LastPassword = password;
                 Settings.IsChecked = true;
 
-                this.settingsService.deleteSettingByName(Settings.Username.ToString());
-                this.settingsService.deleteSettingByName(Settings.Password.ToString());
+                this.settingsService.deleteSettingByName(Utility.Settings.Username.ToString());
+                this.settingsService.deleteSettingByName(Utility.Settings.Password.ToString());
 
                 Domain.Local.settings objUserName = new Domain.Local.settings()
                 {
-                    sName = Settings.Username.ToString(),
+                    sName = Utility.Settings.Username.ToString(),
                     sValue = mLoginUser.UserName
                 };
                 this.settingsService.InsertSettings(objUserName);
 
                 Domain.Local.settings objPassword = new Domain.Local.settings()
                 {
-                    sName = Settings.Password.ToString(),
+                    sName = Utility.Settings.Password.ToString(),
                     sValue = password
                 };
                 this.settingsService.InsertSettings(objPassword);
@@ -742,7 +742,7 @@ namespace TheInventoryManager.Views.MasterPage
 
                 Domain.Local.settings objFixFloAccountOn = new Domain.Local.settings()
                 {
-                    sName = Settings.FixFloEnabled.ToString(),
+                    sName = Utility.Settings.FixFloEnabled.ToString(),
                     sValue = mLoginUser.IsFixFloAccountEnabled ? "1" : "0"
                 };
                 this.settingsService.InsertSettings(objFixFloAccountOn);

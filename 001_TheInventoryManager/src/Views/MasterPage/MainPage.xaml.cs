@@ -19,13 +19,13 @@ namespace TheInventoryManager.Views.MasterPage
         {
             InitializeComponent();
             settingsService = new SettingsService();
-            var settings = settingsService.GetLoginDetailsByName(Settings.Username.ToString());
+            var settings = settingsService.GetLoginDetailsByName(Utility.Settings.Username.ToString());
             // When no row is stored, Common.UserName keeps whatever value it already held.
             if (settings != null)
             {
                 Common.UserName = settings.sValue;
             }
-            var pwdsettings = settingsService.GetLoginDetailsByName(Settings.Password.ToString());
+            var pwdsettings = settingsService.GetLoginDetailsByName(Utility.Settings.Password.ToString());
             if (pwdsettings != null)
             {
                 Common.Password = pwdsettings.sValue;

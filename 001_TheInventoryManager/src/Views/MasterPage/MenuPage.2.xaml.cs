@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace TheInventoryManager.Views.MasterPage
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MenuPage : ContentPage, IDisposable
     {
         /// <summary>

@@ -298,7 +298,7 @@ namespace TheInventoryManager.Views.MasterPage
                 slBackUp.IsEnabled = false;
                 ChangeBackGroundColor(slBackUp);
                 Common.MasterPage.Detail.Navigation.PushAsync(new TheInventoryManager.Views.BackUpRestore.BackUpRestorePage(Common.AccountNumber));
-                var masterDetailPage = Common.MasterPage as TheInventoryManager.Views.MasterPage.MasterDetailPage;
+                var masterDetailPage = Common.MasterPage as Xamarin.Forms.MasterDetailPage;
                 masterDetailPage.IsPresented = false; ;
                 // After this page opens, the flyout overlays the detail page. Dictionary, Search
                 // Report and Login Details leave MasterBehavior as it is.
@@ -318,7 +318,7 @@ namespace TheInventoryManager.Views.MasterPage
                 slPrefrences.IsEnabled = false;
                 ChangeBackGroundColor(slPrefrences);
                 Common.MasterPage.Detail.Navigation.PushAsync(new TheInventoryManager.Views.Preferences.PreferencesPage(Common.AccountNumber));
-                var masterDetailPage = Common.MasterPage as TheInventoryManager.Views.MasterPage.MasterDetailPage;
+                var masterDetailPage = Common.MasterPage as Xamarin.Forms.MasterDetailPage;
                 masterDetailPage.IsPresented = false; ;
                 Common.MasterPage.MasterBehavior = MasterBehavior.Popover;
                 slPrefrences.IsEnabled = true;
@@ -360,9 +360,9 @@ namespace TheInventoryManager.Views.MasterPage
                     Common.FullName = String.Empty;
                     Common.EmailAddress = String.Empty;
                     // Also empties the saved last user name and password and resets IsChecked.
-                    TheInventoryManager.Settings.LastUserName = String.Empty;
-                    TheInventoryManager.Settings.LastPassword = String.Empty;
-                    TheInventoryManager.Settings.IsChecked = false;
+                    Settings.LastUserName = String.Empty;
+                    Settings.LastPassword = String.Empty;
+                    Settings.IsChecked = false;
                     NavigateTo(new LoginPage(), true);
                 }
                 else

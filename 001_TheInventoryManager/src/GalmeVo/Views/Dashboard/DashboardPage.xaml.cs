@@ -13,7 +13,6 @@ using TheInventoryManager.Utility;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 
 namespace TheInventoryManager.Views.Dashboard
@@ -34,7 +33,7 @@ namespace TheInventoryManager.Views.Dashboard
             try
             {
                 InitializeComponent();
-                On<iOS>().SetUseSafeArea(false);
+                Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.SetUseSafeArea(On<iOS>(), false);
                 Common.Orientation(Utility.Orientation.Unspecified);
                 if (Device.OS == TargetPlatform.Windows || Device.OS == TargetPlatform.WinPhone)
                 {
@@ -73,7 +72,7 @@ namespace TheInventoryManager.Views.Dashboard
             try
             {
                 InitializeComponent();
-                On<iOS>().SetUseSafeArea(false);
+                Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.SetUseSafeArea(On<iOS>(), false);
                 Common.Orientation(Utility.Orientation.Unspecified);
                 if (Device.OS == TargetPlatform.Windows
                     || Device.OS == TargetPlatform.WinPhone
