@@ -351,7 +351,7 @@ namespace TheInventoryManager.Views.NewReport
 
         public async void GetImageByItemId(int InventoryId, string photoType, bool isFCPhoto)
         {
-            invPhotos = await reportService.GetItemImagesByInventory(InventoryId, 0, photoType);
+            invPhotos = reportService.GetAllPhotoByItemId(InventoryId, photoType, isFCPhoto ? 0 : -1);
             if (invPhotos.Count > 0)
             {
                 int rowCont = invPhotos.Count / 5;

@@ -410,7 +410,7 @@ namespace TheInventoryManager.Views.NewReport
 
             // The cast expects the service to return a List<invphoto>; any other collection type
             // throws here.
-            invROPPhotos = (List<invphoto>)reportService.GetInvPhotosByInvFCPhotoID(0, InventoryId, photoType);
+            invROPPhotos = (List<invphoto>)reportService.GetAllPhotoByItemId(InventoryId, photoType, isFCPhoto ? 0 : -1);
 
             // When there are no photos, the expand/collapse handler is called to flip the section
             // state. Loading is hidden here because the HideLoading call at the end of the method

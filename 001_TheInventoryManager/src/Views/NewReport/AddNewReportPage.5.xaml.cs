@@ -432,7 +432,7 @@ namespace TheInventoryManager.Views.NewReport
                 await Task.Delay(200);
 
                 List<invphoto> invPhotos = new List<invphoto>();
-                invPhotos = await reportService.GetInvPhotoByinventoryId(InventoryId, photoType);
+                invPhotos = reportService.GetAllPhotoByItemId(InventoryId, photoType, isFCPhoto ? 0 : -1);
                 if (invPhotos.Count > 0)
                 {
                     // The grid is rebuilt from scratch each time, so stale cells and definitions

@@ -168,7 +168,7 @@ namespace TheInventoryManager.Views.NewReport
             // refreshed values.
             Common.UpdateInvPhotoIndexNo();
             invPhotos = new List<invphoto>();
-            invPhotos = reportService.GetItemImages(InventoryId, photoType);
+            invPhotos = reportService.GetAllPhotoByItemId(InventoryId, photoType, isFCPhoto ? 0 : -1);
             invPhotos = invPhotos.OrderBy(x => x.indexNo).ToList();
             flvItemPhotos.FlowItemsSource = invPhotos;
             lblPhotoCount.Text = invPhotos.Count().ToString();

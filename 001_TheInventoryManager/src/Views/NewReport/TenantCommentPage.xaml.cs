@@ -2,6 +2,7 @@ using Acr.UserDialogs;
 using Rg.Plugins.Popup.Pages;
 using TheInventoryManager.Domain.Database;
 using TheInventoryManager.Domain.Server;
+using TenantApprovalTenantComments = TheInventoryManager.Domain.Server.TenantApprovalTenantComments;
 using TheInventoryManager.Resource;
 using System;
 using System.Collections.Generic;
