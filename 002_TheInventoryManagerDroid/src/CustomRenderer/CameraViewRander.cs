@@ -21,6 +21,7 @@ using Xamarin.Forms.Platform.Android;
 
 using Camera = Android.Hardware.Camera;
 
+[assembly: ExportRenderer(typeof(ExtCameraView), typeof(CameraViewRander))]
 namespace TheInventoryManager.Droid.CustomRenderer
 {
     /// <summary>

@@ -12,7 +12,7 @@ using TheInventoryManager.Utility;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
-[assembly: ExportRenderer(typeof(Button), typeof(ExtRoundButtonRenderer))]
+[assembly: ExportRenderer(typeof(TheInventoryManager.Extention.ExtRoundButton), typeof(ExtRoundButtonRenderer))]
 namespace TheInventoryManager.Droid.CustomRenderer
 {
     /// <summary>

@@ -4,6 +4,7 @@ using TheInventoryManager.DependencyServices;
 using TheInventoryManager.Utility;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(TheInventoryManager.Droid.Dependencies.CloseAppOnBackButton))]
 namespace TheInventoryManager.Droid.Dependencies
 {
     public class CloseAppOnBackButton : ICloseAppOnBackButton, IDisposable

@@ -3,6 +3,7 @@ using System;
 using TheInventoryManager.DependencyServices;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(TheInventoryManager.Droid.Dependencies.DeviceInfoService))]
 namespace TheInventoryManager.Droid.Dependencies
 {
     public class DeviceInfoService : IDeviceInfo, IDisposable

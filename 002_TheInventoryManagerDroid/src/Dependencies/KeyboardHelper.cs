@@ -8,6 +8,7 @@ using Application = Android.App.Application;
 using Context = Android.Content.Context;
 using IBinder = Android.OS.IBinder;
 
+[assembly: Dependency(typeof(TheInventoryManager.Droid.Dependencies.KeyboardHelper))]
 namespace TheInventoryManager.Droid.Dependencies
 {
     public class KeyboardHelper : IKeyboardHelper, IDisposable

@@ -10,7 +10,6 @@ using Java.IO;
 using Plugin.Permissions;
 using TheInventoryManager.Droid.Dependencies;
 using TheInventoryManager.DependencyServices;
-using TheInventoryManager.Droid.Activity;
 using AndroidX.Core.App;
 using Android.Widget;
 using Android.Provider;
@@ -22,6 +21,7 @@ using TheInventoryManager.Droid.Helper;
 using Xamarin.Forms;
 using Plugin.Permissions.Abstractions;
 
+[assembly: Dependency(typeof(MediaService))]
 namespace TheInventoryManager.Droid.Dependencies
 {
     /// <summary>

@@ -6,7 +6,6 @@ using SQLite;
 using SQLite.Net.Platform.XamarinAndroid;
 using TheInventoryManager.DependencyServices;
 using TheInventoryManager.Droid.Dependencies;
-using TheInventoryManager.Models.History;
 using TheInventoryManager.SQLiteConnectivity;
 using TheInventoryManager.Utility;
 using Xamarin.Forms;

@@ -6,7 +6,6 @@ using TheInventoryManager.DependencyServices;
 using TheInventoryManager.Utility;
 using System.IO;
 using Xamarin.Forms;
-using TheInventoryManager.ViewModels;
 using Android.OS;
 using System.Web;
 using Java.IO;

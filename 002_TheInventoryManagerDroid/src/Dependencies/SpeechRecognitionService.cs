@@ -4,15 +4,14 @@ using Android.Content;
 using Android.Runtime;
 using Android.Speech;
 using Java.Util;
-using TheInventoryManager.Droid.Activity;
 using TheInventoryManager.Droid.Dependencies;
 using TheInventoryManager.DependencyServices;
 using TheInventoryManager.Utility;
 using System.Threading;
-using TheInventoryManager.Models.Setups;
 using TheInventoryManager.Resource;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(SpeechRecognitionService))]
 namespace TheInventoryManager.Droid.Dependencies
 {
     /// <summary>
