@@ -12,6 +12,11 @@ namespace TheInventoryManager.Extention
     {
     }
 
+    /// <summary>The item editor of the Android head's renderer.</summary>
+    public class ExtItemEditor : Editor
+    {
+    }
+
     public class ExtPicker : Picker
     {
     }

@@ -17,7 +17,9 @@ namespace TheInventoryManager.Utility
         IsSyncData,
         UseCustomCamera,
         FixFloEnabled,
-        Version
+        Version,
+        Save_Image,
+        Save_path_of_Image
     }
 
     public enum PhotoEnum
@@ -52,7 +54,9 @@ namespace TheInventoryManager.Utility
     {
         Low,
         Normal,
-        High
+        High,
+        Medium,
+        Custom
     }
 
     public enum TextAppendReplace
