@@ -21,7 +21,7 @@ namespace TheInventoryManager.Host
         /// <summary>Every alert, toast and message text the app has shown.</summary>
         public static List<string> Messages { get; } = new List<string>();
         /// <summary>Image files that the camera and the gallery hand over next (the device is a stand-in).</summary>
-        public static ConcurrentQueue<string> Photos { get; } = new ConcurrentQueue<string>();
+        public static ConcurrentQueue<string> Photos => Plugin.Media.CrossMedia.Captures;
         public static List<Uri> OpenedUris { get; } = new List<Uri>();
         public static bool Quit { get; set; }
         public static string DataDir { get; private set; }
@@ -39,6 +39,10 @@ namespace TheInventoryManager.Host
             lock (Messages) Messages.Clear();
             while (Answers.TryDequeue(out _)) { }
             while (Photos.TryDequeue(out _)) { }
+            Plugin.Media.CrossMedia.Folder = Path.Combine(DataDir, "files", "Pictures");
+            Plugin.Settings.CrossSettings.Folder = Path.Combine(DataDir, "files", "Settings");
+            PCLStorage.FileSystem.LocalStoragePath = Path.Combine(DataDir, "files");
+            Dropbox.Api.DropboxClient.Root = Path.Combine(DataDir, "dropbox");
             if (!initialised)
             {
                 Init();
@@ -62,10 +66,6 @@ namespace TheInventoryManager.Host
             DependencyService.Register<ISystemResourcesProvider, SystemResources>();
             DeviceServices.Register();
             HttpClientFactory.BaseAddress = Environment.GetEnvironmentVariable("TIM_SERVER") ?? "http://127.0.0.1:5080/";
-            Plugin.Media.CrossMedia.Current.PhotoProvider = () => Photos.TryDequeue(out var path) ? path : null;
-            Plugin.Settings.CrossSettings.Folder = () => Path.Combine(DataDir, "files");
-            PCLStorage.FileSystem.Folder = () => Path.Combine(DataDir, "files");
-            Dropbox.Api.DropboxClient.Root = () => Path.Combine(DataDir, "dropbox");
 
             MessagingCenter.Subscribe<Page, AlertArguments>(typeof(HostApp), Page.AlertSignalName, (page, args) =>
             {

@@ -61,6 +61,8 @@ namespace TheInventoryManager.Utility
 
     public enum TextAppendReplace
     {
+      Default = 0,
+      No_Option = 0,
       Append_All = 1,
       Replace_All = 2
     }
