@@ -1,0 +1,64 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Builder;
+using TheInventoryManager.Host;
+using TheInventoryManager.Resource;
+using TheInventoryManager.Services;
+using Xamarin.Forms;
+using Xunit;
+
+namespace TheInventoryManager.Tests
+{
+    /// <summary>Log in through LoginPage against stubs/Server, started in-process with a users file.</summary>
+    public class ServerTests : IAsyncLifetime
+    {
+        readonly string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+        WebApplication server;
+
+        public async Task InitializeAsync()
+        {
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "users.json"),
+                "[{\"UserName\":\"clerk@example.com\",\"Password\":\"s3cret\",\"FirstName\":\"Ann\",\"SurName\":\"Clerk\",\"AccountNumber\":1001}]");
+            server = TheInventoryManager.Server.Program.Build(new[] { "--urls", "http://127.0.0.1:0", "--Store", dir, "--Logging:LogLevel:Default=Warning" });
+            await server.StartAsync();
+            Environment.SetEnvironmentVariable("TIM_SERVER", server.Urls.First() + "/");
+        }
+
+        public async Task DisposeAsync() => await server.DisposeAsync();
+
+        async Task<Page> LogIn(string user, string password, Func<bool> done)
+        {
+            HostApp.Start(Path.Combine(dir, "app"));
+            Page login = HostApp.CurrentPage;
+            login.FindByName<Entry>("txtUsername").Text = user;
+            login.FindByName<Entry>("txtPassword").Text = password;
+            await HostApp.Tap(login, "btnLogin");
+            for (int i = 0; i < 100 && !done(); i++) await Task.Delay(100); // the login handler is async void
+            return login;
+        }
+
+        [Fact]
+        public async Task LogInShowsDashboardAndStoresToken()
+        {
+            await LogIn("clerk@example.com", "s3cret", () => HostApp.CurrentPage.GetType().Name == "DashboardPage");
+            Assert.Equal("DashboardPage", HostApp.CurrentPage.GetType().Name);
+            Assert.False(string.IsNullOrEmpty(Utility.Common.Token));
+            Assert.Equal(Utility.Common.Token, new SettingsService().GetSettingByName("Token").sValue);
+            Assert.Equal(1001, Utility.Common.AccountNumber);
+        }
+
+        [Theory]
+        [InlineData("clerk@example.com", "wrong", nameof(ResourceMessage.CredeNotFound))]
+        [InlineData("", "s3cret", nameof(ResourceMessage.requiredUsername))]
+        public async Task RefusedLogInStaysOnLoginPage(string user, string password, string message)
+        {
+            string text = (string)typeof(ResourceMessage).GetField(message).GetValue(null);
+            Page login = await LogIn(user, password, () => HostApp.Messages.Contains(text));
+            Assert.Contains(text, HostApp.Messages);
+            Assert.Same(login, HostApp.CurrentPage);
+        }
+    }
+}
