@@ -25,6 +25,7 @@ namespace TheInventoryManager.Tests
             server = TheInventoryManager.Server.Program.Build(new[] { "--urls", "http://127.0.0.1:0", "--Store", dir, "--Logging:LogLevel:Default=Warning" });
             await server.StartAsync();
             Environment.SetEnvironmentVariable("TIM_SERVER", server.Urls.First() + "/");
+            Utility.HttpClientFactory.BaseAddress = server.Urls.First() + "/";
         }
 
         public async Task DisposeAsync() => await server.DisposeAsync();
