@@ -141,14 +141,15 @@ namespace TheInventoryManager.Host
         }
 
         /// <summary>Taps the element named x:Name on the page, as a finger would: its Clicked, its tap gesture, its press.</summary>
-        public static void Tap(Element page, string name) => Tap(page.FindByName<View>(name) ?? throw new ArgumentException("no element " + name));
+        public static Task Tap(Element page, string name) => Tap(page.FindByName<View>(name) ?? throw new ArgumentException("no element " + name));
 
-        public static void Tap(View view)
+        public static Task Tap(View view)
         {
             if (view is Button button) button.SendClicked();
             else if (view is ImageButton imageButton) imageButton.SendClicked();
             else if (view is Extention.ExtGrid grid && !view.GestureRecognizers.OfType<TapGestureRecognizer>().Any()) grid.SignlepressEvent(grid, EventArgs.Empty);
             else foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList()) tap.SendTapped(view);
+            return Task.CompletedTask;
         }
 
         /// <summary>Waits until the condition holds (the app's handlers run on their own), at most ten seconds.</summary>
