@@ -1,0 +1,112 @@
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using SkiaSharp;
+using TheInventoryManager.Domain.Local;
+using TheInventoryManager.Host;
+using TheInventoryManager.Resource;
+using TheInventoryManager.Services;
+using TheInventoryManager.Views.NewReport;
+using Xamarin.Forms;
+using Xunit;
+
+namespace TheInventoryManager.Tests
+{
+    /// <summary>New report by type and by template, property photos, the address checks, through the Host's start.</summary>
+    public class NewReportTests
+    {
+        /// <summary>Dashboard "add new" tile → New Report page (report type and template tabs).</summary>
+        static async Task<TemplateTabbedPage> OpenNewReport()
+        {
+            await HostApp.Tap(ShellTests.StartLoggedIn(), "grdAddNew");
+            Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage is TemplateTabbedPage));
+            return (TemplateTabbedPage)HostApp.CurrentPage;
+        }
+
+        static async Task<AddNewReportPage> OpenReportType(string reportType)
+        {
+            var tabs = await OpenNewReport();
+            var list = tabs.reportTypePage.FindByName<ListView>("flvReportType");
+            list.NotifyRowTapped(((System.Collections.IList)list.ItemsSource).IndexOf(reportType), null);
+            Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage is AddNewReportPage));
+            return (AddNewReportPage)HostApp.CurrentPage;
+        }
+
+        static void FillAddress(Page page, string postcode = "AB1 2CD")
+        {
+            page.FindByName<Entry>("txtAddress1").Text = "1 High Street";
+            page.FindByName<Entry>("txtPostcode").Text = postcode;
+            page.FindByName<Entry>("txtPreparedBy").Text = "Clerk";
+        }
+
+        static address Address(int id) => App.dbConn.Query<address>("select * from address where InventoryID = ?", id).FirstOrDefault();
+
+        [Fact]
+        public async Task NewReportByTypeSavesAddressDetailsAndQuestionsThenOpensTheReport()
+        {
+            var page = await OpenReportType("Check In");
+            FillAddress(page);
+            await HostApp.Tap((View)page.FindByName<Image>("imgEvdPetsYes").Parent);
+            await HostApp.Tap(page, "btnSave");
+            Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage is InventoryReportPage));
+
+            int id = new IdTableService().GetLastIdTable().CounterNumber;
+            Assert.Equal("1 High Street", Address(id).Addr1);
+            Assert.Equal("Check In", Address(id).JobType);
+            Assert.True(new ReportService().GetIdByPropInfo(id));
+            Assert.Equal("Yes", new ReportService().GetAdditionalQuesByInventoryId(id).EvidenceofPets);
+        }
+
+        [Fact]
+        public async Task EmptyPostcodeIsRefusedAndNothingIsSaved()
+        {
+            var page = await OpenReportType("Inventory");
+            FillAddress(page, postcode: " ");
+            await HostApp.Tap(page, "btnSave");
+            Assert.True(HostApp.WaitUntil(() => HostApp.Messages.Contains(ResourceMessage.requiredPostcode)));
+            Assert.Equal(0, App.dbConn.ExecuteScalar<int>("select count(*) from address"));
+        }
+
+        [Fact]
+        public async Task ReportFromTemplateCopiesTheTemplatesRoomsItemsAndSoc()
+        {
+            var tabs = await OpenNewReport();
+            await HostApp.Tap(tabs, "BtnTemplateType");
+            var templates = tabs.templatePage.FindByName<ListView>("flvinventroyReport");
+            templates.NotifyRowTapped(0, null);
+            Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage.GetType().Name == "RoomOptionMenuPopupPage"));
+            HostApp.CurrentPage.FindByName<ListView>("flvMenu").NotifyRowTapped(1, null); // Check In
+            Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage is AddNewReportPage));
+            var page = HostApp.CurrentPage;
+            FillAddress(page);
+            await HostApp.Tap(page, "btnSave");
+            Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage is InventoryReportPage));
+
+            int id = new IdTableService().GetLastIdTable().CounterNumber;
+            var rooms = new ReportService().GetAllInvRoomsByInvId(id).Select(r => r.RoomLabel).ToList();
+            Assert.Contains("Kitchen", rooms);
+            Assert.Contains("Key Exchange", rooms);
+            Assert.Equal(5, App.dbConn.ExecuteScalar<int>("select count(*) from invdata where InventoryID = ?", id));
+            Assert.Equal(2, App.dbConn.ExecuteScalar<int>("select count(*) from socdata where InventoryID = ?", id));
+        }
+
+        [Fact]
+        public async Task FrontOfPropertyPhotoFromTheCameraIsStored()
+        {
+            var page = await OpenReportType("Inventory");
+            new SettingsService().UpdateSettings(new settings { sName = "UseCustomCamera", sValue = "1" });
+            FillAddress(page);
+            await HostApp.Tap(page, "btnNext");
+            await HostApp.Tap(page, "btnNext");
+            string photo = Path.Combine(HostApp.DataDir, "front.jpg");
+            using (var bitmap = new SKBitmap(40, 30))
+                File.WriteAllBytes(photo, SKImage.FromBitmap(bitmap).Encode(SKEncodedImageFormat.Jpeg, 90).ToArray());
+            HostApp.Photos.Enqueue(photo);
+            await HostApp.Tap(page, "btnFOPCamera");
+
+            int id = new IdTableService().GetLastIdTable().CounterNumber;
+            Assert.True(HostApp.WaitUntil(() => new ReportService().GetAllPhotoByItemId(id, "Front of Property").Count == 1));
+            Assert.Equal(1, new ReportService().GetInvRoomsCount(id, "Front of Property"));
+        }
+    }
+}
