@@ -23,9 +23,8 @@ namespace TheInventoryManager.Tests
             return (TemplateTabbedPage)HostApp.CurrentPage;
         }
 
-        static async Task<AddNewReportPage> OpenReportType(string reportType)
+        static AddNewReportPage OpenReportType(TemplateTabbedPage tabs, string reportType)
         {
-            var tabs = await OpenNewReport();
             var list = tabs.reportTypePage.FindByName<ListView>("flvReportType");
             list.NotifyRowTapped(((System.Collections.IList)list.ItemsSource).IndexOf(reportType), null);
             Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage is AddNewReportPage));
@@ -44,7 +43,7 @@ namespace TheInventoryManager.Tests
         [Fact]
         public async Task NewReportByTypeSavesAddressDetailsAndQuestionsThenOpensTheReport()
         {
-            var page = await OpenReportType("Check In");
+            var page = OpenReportType(await OpenNewReport(), "Check In");
             FillAddress(page);
             await HostApp.Tap((View)page.FindByName<Image>("imgEvdPetsYes").Parent);
             await HostApp.Tap(page, "btnSave");
@@ -60,7 +59,7 @@ namespace TheInventoryManager.Tests
         [Fact]
         public async Task EmptyPostcodeIsRefusedAndNothingIsSaved()
         {
-            var page = await OpenReportType("Inventory");
+            var page = OpenReportType(await OpenNewReport(), "Inventory");
             FillAddress(page, postcode: " ");
             await HostApp.Tap(page, "btnSave");
             Assert.True(HostApp.WaitUntil(() => HostApp.Messages.Contains(ResourceMessage.requiredPostcode)));
@@ -75,7 +74,7 @@ namespace TheInventoryManager.Tests
             var templates = tabs.templatePage.FindByName<ListView>("flvinventroyReport");
             templates.NotifyRowTapped(0, null);
             Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage.GetType().Name == "RoomOptionMenuPopupPage"));
-            HostApp.CurrentPage.FindByName<ListView>("flvMenu").NotifyRowTapped(1, null); // Check In
+            await HostApp.Tap(((ViewCell)HostApp.CurrentPage.FindByName<ListView>("flvMenu").TemplatedItems[1]).View); // Check In
             Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage is AddNewReportPage));
             var page = HostApp.CurrentPage;
             FillAddress(page);
@@ -93,8 +92,9 @@ namespace TheInventoryManager.Tests
         [Fact]
         public async Task FrontOfPropertyPhotoFromTheCameraIsStored()
         {
-            var page = await OpenReportType("Inventory");
+            var tabs = await OpenNewReport();
             new SettingsService().UpdateSettings(new settings { sName = "UseCustomCamera", sValue = "1" });
+            var page = OpenReportType(tabs, "Inventory");
             FillAddress(page);
             await HostApp.Tap(page, "btnNext");
             await HostApp.Tap(page, "btnNext");
