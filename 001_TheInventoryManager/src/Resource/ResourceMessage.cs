@@ -128,6 +128,9 @@ namespace TheInventoryManager.Resource
         public static string keyType = "Key Type";
         public static string addPhoto = "Add Photo";
         public static string option = "Option";
+        public static string Edit = "Edit";
+        public static string Delete = "Delete";
+        public static string confirmationMessage = "Are you sure you want to delete this item?";
         public static string supplier = "Supplier";
         public static string IMAcc = "Is meter accessible?";
         public static string interiorComments = "Interior Comments";

@@ -299,7 +299,7 @@ namespace TheInventoryManager.Views.Dictionary
                     }
                     else if (s as string == ResourceMessage.Delete)
                     {
-                        RoomDeleteAlert popup = new RoomDeleteAlert(ResourceMessage.confirmationMessage);
+                        Confirmation.DeleteConfirmationPopupPage popup = new Confirmation.DeleteConfirmationPopupPage(ResourceMessage.DeleteTitle, ResourceMessage.confirmationMessage);
                         PopupNavigation.PushAsync(popup);
                         // The alert passes its answer as the sender, cast to bool. A sender that
                         // is not a bool would throw inside this handler. That throw happens
@@ -311,7 +311,7 @@ namespace TheInventoryManager.Views.Dictionary
                                 // The delete is keyed on the entry's Id and the category name.
                                 // Reloading afterwards rebuilds the list, so the deleted row
                                 // disappears and the header count updates.
-                                disctionaryService.DeleteDictionary(dictionary.Id, drpSelectCategory.SelectedItem.ToString());
+                                OnDeleteConfirmed(dictionary, s1);
                                 if (drpSelectCategory.SelectedItem.ToString() == "Colours")
                                 {
                                     GetDictionaryColour();

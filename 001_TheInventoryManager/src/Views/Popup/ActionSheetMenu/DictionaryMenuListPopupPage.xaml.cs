@@ -6,7 +6,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Extensions;
-using static TheInventoryServices.Utility;
 
 namespace TheInventoryManager.Views.Popup.ActionSheetMenu
 {
