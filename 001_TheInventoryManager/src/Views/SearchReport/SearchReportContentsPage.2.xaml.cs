@@ -245,7 +245,7 @@ namespace TheInventoryManager.Views.SearchReport
                 SearchReportMenuPopupPage popUp = new SearchReportMenuPopupPage(searchOptions.ToArray(), ResourceMessage.reportId + displayReportId);
                 // Subscribing lets the popup ask the page to reload after an action. A new handler
                 // is added each time the menu is built.
-                popUp.isRefresh += PopUp_isRefresh;
+                popUp.isRefresh += (s, e) => dropDownList_SelectedIndexChanged(s as string, jobType, layout, InventoryId, address, displayReportId, databaseType, addressData);
                 PopupNavigation.PushAsync(popUp);
             }
             catch (Exception ex)

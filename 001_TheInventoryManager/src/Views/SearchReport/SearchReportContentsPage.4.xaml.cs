@@ -8,6 +8,7 @@ namespace TheInventoryManager.Views.SearchReport
     {
         private sealed partial class ReportCellTemplate
         {
+            internal SearchReportContentsPage root;
             /// <summary>
             /// Builds one list cell per report; the hosting page's handlers receive both tap
             /// actions, so this template needs that page's instance.

@@ -45,6 +45,7 @@ namespace TheInventoryManager.Views.SearchReport
         public SearchReportContentsPage(int accountNo, string databaseType)
         {
             InitializeComponent();
+            flvSearchReports.ItemTemplate = new DataTemplate(new ReportCellTemplate { root = this }.LoadDataTemplate);
             // The page turns off the iOS safe area.
             On<iOS>().SetUseSafeArea(false);
             Common.Orientation(Orientation.Unspecified);
@@ -69,6 +70,7 @@ namespace TheInventoryManager.Views.SearchReport
         public SearchReportContentsPage(int accountNo, string databaseType, string searchOption, string searchText)
         {
             InitializeComponent();
+            flvSearchReports.ItemTemplate = new DataTemplate(new ReportCellTemplate { root = this }.LoadDataTemplate);
             On<iOS>().SetUseSafeArea(false);
             Common.Orientation(Orientation.Unspecified);
             this.accountNo = accountNo;

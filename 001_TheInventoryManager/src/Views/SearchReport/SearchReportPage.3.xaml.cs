@@ -12,7 +12,6 @@ using Xamarin.Forms.Xaml;
 
 namespace TheInventoryManager.Views.SearchReport
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SearchReportPage : ContentPage, IDisposable
     {
         /// <summary>

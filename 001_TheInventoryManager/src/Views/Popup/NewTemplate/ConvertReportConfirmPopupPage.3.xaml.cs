@@ -74,7 +74,7 @@ namespace TheInventoryManager.Views.Popup.NewTemplate
                                 isSucess = ConvertActions(downloadResult.ActionsList, e).Result;
                             }
                         }
-                        isSucess = ConvertInspItemHeader(downloadResult.InspectionItemHeaders, e).Result;
+                        isSucess = CopyInspectionItemHeaders(e, downloadResult.InspectionItemHeaders).Result;
                         isSucess = ConvertInspItem(downloadResult.InspectionItems, e).Result;
                         // Photos are copied only when the user ticked the photo option. The item
                         // list is passed too, so each photo can be matched to its item.

@@ -3,7 +3,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 namespace TheInventoryManager.Views.Popup.NewTemplate
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ConvertReportConfirmPopupPage : Rg.Plugins.Popup.Pages.PopupPage, IDisposable
     {
         /// <summary>
