@@ -1,7 +1,9 @@
 using SQLite;
+using System;
+using System.ComponentModel;
 namespace TheInventoryManager.Domain.Local
 {
-    public class address
+    public class address : INotifyPropertyChanged
     {
         /// <summary>
         /// InventoryID is the key and must be supplied, so there is one address per inventory; id
@@ -50,6 +52,34 @@ namespace TheInventoryManager.Domain.Local
         [MaxLength(200)]
         public string Client { get; set; }
         public string ReportTitle { get; set; }
+
+        // The list members of the search pages, as on Domain.Server.AddressData; not stored.
+        [Ignore]
+        public DateTime Latest { get; set; }
+        public string displayReportId => Convert.ToString(InventoryID);
+        public string displayTitle => Addr1 + " " + TownCity + " " + Postcode;
+        public string DisplayReportTitle => string.IsNullOrEmpty(ReportTitle) ? JobType : ReportTitle;
+        [Ignore]
+        public string _CheckImage { get; set; }
+        [Ignore]
+        public string CheckImage
+        {
+            get { return _CheckImage; }
+            set { _CheckImage = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("CheckImage")); }
+        }
+        [Ignore]
+        public bool _IsSelect { get; set; }
+        [Ignore]
+        public bool IsSelect
+        {
+            get { return _IsSelect; }
+            set { _IsSelect = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("IsSelect")); }
+        }
+        public string CheckChangeImage()
+        {
+            return IsSelect ? "icon_CheckAns.png" : "icon_UnCheckAns.png";
+        }
+        public event PropertyChangedEventHandler PropertyChanged;
 
 
 

@@ -299,7 +299,7 @@ namespace TheInventoryManager.Views.Dictionary
                     }
                     else if (s as string == ResourceMessage.Delete)
                     {
-                        Confirmation.DeleteConfirmationPopupPage popup = new Confirmation.DeleteConfirmationPopupPage(ResourceMessage.DeleteTitle, ResourceMessage.confirmationMessage);
+                        Popup.Confirmation.DeleteConfirmationPopupPage popup = new Popup.Confirmation.DeleteConfirmationPopupPage(ResourceMessage.DeleteTitle, ResourceMessage.confirmationMessage);
                         PopupNavigation.PushAsync(popup);
                         // The alert passes its answer as the sender, cast to bool. A sender that
                         // is not a bool would throw inside this handler. That throw happens

@@ -4,7 +4,6 @@ using HtmlAgilityPack;
 using Newtonsoft.Json;
 using Plugin.Media;
 using Rg.Plugins.Popup.Services;
-using Rg.Plugins.Popup.Events;
 using System;
 using System.Collections.Generic;
 using System.IO;

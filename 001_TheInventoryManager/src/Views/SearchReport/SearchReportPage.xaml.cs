@@ -40,8 +40,8 @@ namespace TheInventoryManager.Views.SearchReport
                 // shown in its place.
                 if (Device.OS == TargetPlatform.Windows || Device.OS == TargetPlatform.WinPhone)
                 {
-                    NavigationPage.SetHasNavigationBar(this, false);
-                    NavigationPage.SetHasBackButton(this, false);
+                    Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);
+                    Xamarin.Forms.NavigationPage.SetHasBackButton(this, false);
                     this.grdNavigationBar.IsVisible = true;
                 }
 
@@ -478,7 +478,7 @@ namespace TheInventoryManager.Views.SearchReport
 
                         if (result == true)
                         {
-                            ((FlyoutPage)Utility.Common.MasterPage).Detail.Navigation.PushAsync(new LoginDetails.LoginDetails(Utility.Common.AccountNumber, true));
+                            ((Xamarin.Forms.FlyoutPage)Utility.Common.MasterPage).Detail.Navigation.PushAsync(new LoginDetails.LoginDetails(Utility.Common.AccountNumber, true));
                         }
                         return;
                     }
@@ -525,7 +525,7 @@ namespace TheInventoryManager.Views.SearchReport
 
                         if (result == true)
                         {
-                            ((FlyoutPage)Utility.Common.MasterPage).Detail.Navigation.PushAsync(new LoginDetails.LoginDetails(Utility.Common.AccountNumber, true));
+                            ((Xamarin.Forms.FlyoutPage)Utility.Common.MasterPage).Detail.Navigation.PushAsync(new LoginDetails.LoginDetails(Utility.Common.AccountNumber, true));
                         }
                         return;
                     }

@@ -515,7 +515,7 @@ namespace TheInventoryManager.Views.Popup.NewTemplate
                 {
                     resource = "file:///android_asset/";
                 }
-                else if (Device.OS == TargetPlatform.WindowsPhone || Device.OS == TargetPlatform.Windows)
+                else if (Device.OS == TargetPlatform.WinPhone || Device.OS == TargetPlatform.Windows)
                 {
                     resource = "ms-appx-web:///";
                 }

@@ -20,7 +20,7 @@ namespace TheInventoryManager.Views.Popup.ProgressPopup
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ExportProgressPopupPage : Rg.Plugins.Popup.Pages.PopupPage, IDisposable
     {
-        Export mExport;
+        Domain.Server.Export mExport;
         int completeReport;
         List<ExportPhoto> mExportPhotos;
         int inventoryId;
@@ -42,7 +42,7 @@ namespace TheInventoryManager.Views.Popup.ProgressPopup
         SettingsService settingsService;
         int retryDataAttempt = 0;
         int retryPhotoAttempt = 0;
-        public ExportProgressPopupPage(Export mExport, int completeReport, List<ExportPhoto> mExportPhotos, int inventoryId, int accountNo, UploadVideo uploadVideo = null)
+        public ExportProgressPopupPage(Domain.Server.Export mExport, int completeReport, List<ExportPhoto> mExportPhotos, int inventoryId, int accountNo, UploadVideo uploadVideo = null)
         {
             InitializeComponent();
             this.mExport = mExport;
@@ -314,7 +314,7 @@ namespace TheInventoryManager.Views.Popup.ProgressPopup
             }
         }
 
-        public async void CompleteTemplate(Export export, int completeReport, List<ExportPhoto> exportPhotos, DoWorkEventArgs e)
+        public async void CompleteTemplate(Domain.Server.Export export, int completeReport, List<ExportPhoto> exportPhotos, DoWorkEventArgs e)
         {
             try
             {
