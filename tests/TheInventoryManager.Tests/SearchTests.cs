@@ -1,0 +1,130 @@
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using TheInventoryManager.Domain.Local;
+using TheInventoryManager.Host;
+using TheInventoryManager.Resource;
+using TheInventoryManager.Services;
+using TheInventoryManager.Views.Popup.Confirmation;
+using TheInventoryManager.Views.Popup.NewTemplate;
+using TheInventoryManager.Views.SearchReport;
+using Xamarin.Forms;
+using Xunit;
+
+namespace TheInventoryManager.Tests
+{
+    public class SearchTests
+    {
+        const int LocalId = 501, ServerId = 100001;
+
+        /// <summary>A check-in on this device: its address, one room, one item and one photo.</summary>
+        static void MakeLocalReport()
+        {
+            var service = new ConvertReportService();
+            service.SaveAddress(new address { InventoryID = LocalId, Addr1 = "12 Elm Street", TownCity = "Leeds", Postcode = "LS1 4AB", JobType = "Check In", LocalCreatedDateTime = "2024-05-01 10:00:00" });
+            service.SaveInvRooms(new invrooms { InventoryID = LocalId, RoomName = "Lounge", RoomOrder = 1 });
+            service.SaveInvData(new invdata { InventoryID = LocalId, RoomName = "Lounge", SectionName = "Fixtures", TypeName = "room", ItemName = "Door", Condition = "Good" });
+            service.SaveInvPhoto(new invphoto { InventoryID = LocalId, itemPhoto = new byte[] { 1, 2, 3 } });
+        }
+
+        /// <summary>A report the server holds for the clerk's account, with one photo.</summary>
+        static void ServerReport(string store)
+        {
+            Directory.CreateDirectory(Path.Combine(store, "reports"));
+            Directory.CreateDirectory(Path.Combine(store, "photos", ServerId.ToString()));
+            File.WriteAllText(Path.Combine(store, "reports", ServerId + ".json"), "{\"AddressData\":{\"InventoryId\":" + ServerId + ",\"AccountNo\":1001,\"Addr1\":\"7 Oak Road\",\"TownCity\":\"York\",\"Postcode\":\"YO1 7HH\",\"JobType\":\"Inventory\",\"Exported\":true,"
+                + "\"LocalCreatedDateTime\":\"2024-04-01T09:00:00\",\"Latest\":\"2024-04-01T09:00:00\"},\"InvRooms\":[{\"InventoryId\":" + ServerId + ",\"RoomName\":\"Kitchen\",\"RoomOrder\":1}],"
+                + "\"InvDatas\":[{\"InventoryId\":" + ServerId + ",\"ItemId\":1,\"RoomName\":\"Kitchen\",\"SectionName\":\"Fixtures\",\"TypeName\":\"room\",\"ItemName\":\"Sink\"}]}");
+            File.WriteAllText(Path.Combine(store, "photos", ServerId.ToString(), "1.json"), "{\"Id\":1,\"InventoryId\":" + ServerId + ",\"ItemId\":1,\"Photo\":\"AQID\"}");
+        }
+
+        /// <summary>Searches from the menu's search page and returns the results page once it lists something.</summary>
+        static SearchReportContentsPage Search(string database, string text)
+        {
+            var page = Clerk.Open<SearchReportPage>("slSearchReport");
+            Clerk.Find<Picker>(page, "drpDatabase").SelectedItem = database;
+            Clerk.Find<Entry>(page, "txtSearch").Text = text;
+            HostApp.Tap(Clerk.Find<Button>(page, "btnSearch"));
+            Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage is SearchReportContentsPage results
+                && results.FindByName<ListView>("flvSearchReports").ItemsSource?.Cast<object>().Any() == true));
+            return (SearchReportContentsPage)HostApp.CurrentPage;
+        }
+
+        /// <summary>Taps the text of the first result row and picks an action from its menu.</summary>
+        static void Act(SearchReportContentsPage results, string action)
+        {
+            var list = results.FindByName<ListView>("flvSearchReports");
+            var cell = (ViewCell)list.ItemTemplate.CreateContent();
+            cell.BindingContext = list.ItemsSource.Cast<object>().First();
+            var details = ((Grid)((Frame)((Grid)cell.View).Children[0]).Content).Children.OfType<StackLayout>().First();
+            HostApp.Tap(details);
+            Clerk.Choose(action);
+        }
+
+        [Fact]
+        public async Task LocalReportIsFoundByAddressAndOpened()
+        {
+            await using var clerk = await Clerk.LogIn();
+            MakeLocalReport();
+            var results = Search("Local", "elm");
+            Assert.Equal(LocalId, ((address)results.FindByName<ListView>("flvSearchReports").ItemsSource.Cast<object>().Single()).InventoryID);
+            Act(results, "Open");
+            Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage.GetType().Name == "InventoryReportPage"));
+        }
+
+        [Fact]
+        public async Task DeletedReportLeavesNoRows()
+        {
+            await using var clerk = await Clerk.LogIn();
+            MakeLocalReport();
+            Act(Search("Local", "LS1"), "Delete");
+            Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage is DeleteConfirmationPopupPage));
+            HostApp.Answers.Enqueue("Yes"); // the report was never exported: the page asks again
+            HostApp.Tap(HostApp.CurrentPage, "btnYes");
+            var service = new ConvertReportService();
+            Assert.True(HostApp.WaitUntil(() => !new SearchReportService().isExistReport(LocalId)));
+            Assert.Empty(service.GetAllInvDataByInventoryId(LocalId));
+            Assert.Empty(service.GetAllInvRoomsbyByInvId(LocalId));
+            Assert.Empty(service.GetAllInvPhotoByInvId(LocalId));
+        }
+
+        [Fact]
+        public async Task ServerReportIsFoundOnlineAndDownloadedWithPhotos()
+        {
+            await using var clerk = await Clerk.LogIn(ServerReport);
+            Act(Search("Online", "Oak"), "Download");
+            var service = new ConvertReportService();
+            Assert.True(HostApp.WaitUntil(() => service.GetAllInvPhotoByInvId(ServerId).Count == 1, 20000));
+            Assert.Equal("7 Oak Road", service.GetAddresByInvId(ServerId).Addr1);
+            Assert.Equal("Sink", service.GetAllInvDataByInventoryId(ServerId).Single().ItemName);
+            Assert.Equal(new byte[] { 1, 2, 3 }, service.GetAllInvPhotoByInvId(ServerId).Single().itemPhoto);
+        }
+
+        [Fact]
+        public async Task CheckInIsConvertedToCheckOutWithItsRoomsAndItems()
+        {
+            await using var clerk = await Clerk.LogIn();
+            MakeLocalReport();
+            Act(Search("Local", "Leeds"), "Convert to Check Out");
+            Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage is ConvertReportConfirmPopupPage));
+            HostApp.Tap(Clerk.Find<View>(HostApp.CurrentPage, "btnContinue"));
+            Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage.GetType().Name == "InventoryReportPage", 20000));
+            var copy = new SearchReportService().GetAllSearchReports().Single(a => a.InventoryID != LocalId);
+            Assert.Equal("Check Out", copy.JobType);
+            Assert.Equal(LocalId, copy.origCheckinID);
+            var service = new ConvertReportService();
+            Assert.Equal("Lounge", service.GetAllInvRoomsbyByInvId(copy.InventoryID).Single().RoomName);
+            Assert.Equal("Door", service.GetAllInvDataByInventoryId(copy.InventoryID).Single().ItemName);
+        }
+
+        [Fact]
+        public async Task EmptySearchIsRefused()
+        {
+            await using var clerk = await Clerk.LogIn();
+            var page = Clerk.Open<SearchReportPage>("slSearchReport");
+            HostApp.Tap(Clerk.Find<Button>(page, "btnSearch"));
+            Assert.True(HostApp.WaitUntil(() => HostApp.Messages.Contains(ResourceMessage.requiredSearch)));
+            Assert.Same(page, HostApp.CurrentPage);
+        }
+    }
+}
