@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading.Tasks;
-using Microsoft.AspNetCore.Builder;
 using TheInventoryManager.Host;
 using TheInventoryManager.Resource;
 using TheInventoryManager.Services;
@@ -16,31 +13,9 @@ using Xunit;
 
 namespace TheInventoryManager.Tests
 {
-    /// <summary>A clerk logged in through LoginPage against stubs/Server (started here, store in Dir).</summary>
-    sealed class Clerk : IAsyncDisposable
+    /// <summary>What a clerk's finger does on the pages of the dictionary and search parts.</summary>
+    static class Ui
     {
-        public readonly string Dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-        WebApplication server;
-
-        public static async Task<Clerk> LogIn(Action<string> fillStore = null)
-        {
-            var clerk = new Clerk();
-            Directory.CreateDirectory(clerk.Dir);
-            File.WriteAllText(Path.Combine(clerk.Dir, "users.json"), "[{\"UserName\":\"clerk@example.com\",\"Password\":\"s3cret\",\"AccountNumber\":1001}]");
-            fillStore?.Invoke(clerk.Dir);
-            clerk.server = Server.Program.Build(new[] { "--urls", "http://127.0.0.1:0", "--Store", clerk.Dir, "--Logging:LogLevel:Default=Warning" });
-            await clerk.server.StartAsync();
-            Environment.SetEnvironmentVariable("TIM_SERVER", clerk.server.Urls.First() + "/");
-            HostApp.Start(Path.Combine(clerk.Dir, "app"));
-            HttpClientFactory.BaseAddress = clerk.server.Urls.First() + "/";
-            Page login = HostApp.CurrentPage;
-            login.FindByName<Entry>("txtUsername").Text = "clerk@example.com";
-            login.FindByName<Entry>("txtPassword").Text = "s3cret";
-            HostApp.Tap(login, "btnLogin");
-            Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage.GetType().Name == "DashboardPage"));
-            return clerk;
-        }
-
         /// <summary>Opens a side-menu entry and waits for its page.</summary>
         public static T Open<T>(string entry) where T : Page
         {
@@ -62,8 +37,6 @@ namespace TheInventoryManager.Tests
         /// <summary>An element by its x:Name, or by its field where the page builds its UI in code.</summary>
         public static T Find<T>(Element page, string name) where T : class =>
             page.FindByName<T>(name) ?? page.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(page) as T;
-
-        public ValueTask DisposeAsync() => server.DisposeAsync();
     }
 
     public class DictionaryTests
@@ -85,7 +58,7 @@ namespace TheInventoryManager.Tests
             Assert.True(HostApp.WaitUntil(() => !(HostApp.CurrentPage is AddDictionaryPopupPage)));
         }
 
-        static void TapRow(ListView list, string name) => list.NotifyRowTapped(Names(list).IndexOf(name));
+        static void TapRow(ListView list, string name) => list.NotifyRowTapped(Names(list).IndexOf(name), null);
 
         /// <summary>Adds "Teal", renames it "Sea Green" and deletes it; each step reaches the table and the list.</summary>
         static void Keep(Page page, ListView list, Func<IEnumerable<string>> table)
@@ -96,14 +69,14 @@ namespace TheInventoryManager.Tests
             Assert.Contains("Teal", Names(list));
 
             TapRow(list, "Teal");
-            Clerk.Choose("Edit");
+            Ui.Choose("Edit");
             Save("Sea Green");
             Assert.Contains("Sea Green", table());
             Assert.DoesNotContain("Teal", table());
             Assert.Contains("Sea Green", Names(list));
 
             TapRow(list, "Sea Green");
-            Clerk.Choose("Delete");
+            Ui.Choose("Delete");
             Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage is DeleteConfirmationPopupPage));
             HostApp.Tap(HostApp.CurrentPage, "btnYes");
             Assert.True(HostApp.WaitUntil(() => !Names(list).Contains("Sea Green")));
@@ -111,10 +84,10 @@ namespace TheInventoryManager.Tests
         }
 
         [Fact]
-        public async Task ClerkKeepsColoursAndRoomItems()
+        public void ClerkKeepsColoursAndRoomItems()
         {
-            await using var clerk = await Clerk.LogIn();
-            var page = Clerk.Open<Views.Dictionary.DictionaryPage>("slDictionary");
+            ShellTests.StartLoggedIn();
+            var page = Ui.Open<Views.Dictionary.DictionaryPage>("slDictionary");
             var list = page.FindByName<ListView>("flvDictionarys");
 
             page.FindByName<Picker>("drpSelectCategory").SelectedItem = "Colours";
@@ -130,10 +103,10 @@ namespace TheInventoryManager.Tests
         }
 
         [Fact]
-        public async Task EmptyNameIsRefused()
+        public void EmptyNameIsRefused()
         {
-            await using var clerk = await Clerk.LogIn();
-            var page = Clerk.Open<Views.Dictionary.DictionaryPage>("slDictionary");
+            ShellTests.StartLoggedIn();
+            var page = Ui.Open<Views.Dictionary.DictionaryPage>("slDictionary");
             page.FindByName<Picker>("drpSelectCategory").SelectedItem = "Conditions";
             HostApp.Tap(page, "btnAddDictionary");
             Enter("   ");

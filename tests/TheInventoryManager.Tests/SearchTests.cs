@@ -41,10 +41,10 @@ namespace TheInventoryManager.Tests
         /// <summary>Searches from the menu's search page and returns the results page once it lists something.</summary>
         static SearchReportContentsPage Search(string database, string text)
         {
-            var page = Clerk.Open<SearchReportPage>("slSearchReport");
-            Clerk.Find<Picker>(page, "drpDatabase").SelectedItem = database;
-            Clerk.Find<Entry>(page, "txtSearch").Text = text;
-            HostApp.Tap(Clerk.Find<Button>(page, "btnSearch"));
+            var page = Ui.Open<SearchReportPage>("slSearchReport");
+            Ui.Find<Picker>(page, "drpDatabase").SelectedItem = database;
+            Ui.Find<Entry>(page, "txtSearch").Text = text;
+            HostApp.Tap(Ui.Find<Button>(page, "btnSearch"));
             Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage is SearchReportContentsPage results
                 && results.FindByName<ListView>("flvSearchReports").ItemsSource?.Cast<object>().Any() == true));
             return (SearchReportContentsPage)HostApp.CurrentPage;
@@ -58,13 +58,13 @@ namespace TheInventoryManager.Tests
             cell.BindingContext = list.ItemsSource.Cast<object>().First();
             var details = ((Grid)((Frame)((Grid)cell.View).Children[0]).Content).Children.OfType<StackLayout>().First();
             HostApp.Tap(details);
-            Clerk.Choose(action);
+            Ui.Choose(action);
         }
 
         [Fact]
-        public async Task LocalReportIsFoundByAddressAndOpened()
+        public void LocalReportIsFoundByAddressAndOpened()
         {
-            await using var clerk = await Clerk.LogIn();
+            ShellTests.StartLoggedIn();
             MakeLocalReport();
             var results = Search("Local", "elm");
             Assert.Equal(LocalId, ((address)results.FindByName<ListView>("flvSearchReports").ItemsSource.Cast<object>().Single()).InventoryID);
@@ -73,9 +73,9 @@ namespace TheInventoryManager.Tests
         }
 
         [Fact]
-        public async Task DeletedReportLeavesNoRows()
+        public void DeletedReportLeavesNoRows()
         {
-            await using var clerk = await Clerk.LogIn();
+            ShellTests.StartLoggedIn();
             MakeLocalReport();
             Act(Search("Local", "LS1"), "Delete");
             Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage is DeleteConfirmationPopupPage));
@@ -91,7 +91,13 @@ namespace TheInventoryManager.Tests
         [Fact]
         public async Task ServerReportIsFoundOnlineAndDownloadedWithPhotos()
         {
-            await using var clerk = await Clerk.LogIn(ServerReport);
+            string store = ShellTests.NewDataDir();
+            ServerReport(store);
+            File.WriteAllText(Path.Combine(store, "users.json"), "[{\"UserName\":\"clerk@example.com\",\"Password\":\"s3cret\",\"AccountNumber\":1001}]");
+            await using var server = Server.Program.Build(new[] { "--urls", "http://127.0.0.1:0", "--Store", store, "--Logging:LogLevel:Default=Warning" });
+            await server.StartAsync();
+            ShellTests.StartLoggedIn();
+            Utility.HttpClientFactory.BaseAddress = server.Urls.First() + "/";
             Act(Search("Online", "Oak"), "Download");
             var service = new ConvertReportService();
             Assert.True(HostApp.WaitUntil(() => service.GetAllInvPhotoByInvId(ServerId).Count == 1, 20000));
@@ -101,13 +107,13 @@ namespace TheInventoryManager.Tests
         }
 
         [Fact]
-        public async Task CheckInIsConvertedToCheckOutWithItsRoomsAndItems()
+        public void CheckInIsConvertedToCheckOutWithItsRoomsAndItems()
         {
-            await using var clerk = await Clerk.LogIn();
+            ShellTests.StartLoggedIn();
             MakeLocalReport();
             Act(Search("Local", "Leeds"), "Convert to Check Out");
             Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage is ConvertReportConfirmPopupPage));
-            HostApp.Tap(Clerk.Find<View>(HostApp.CurrentPage, "btnContinue"));
+            HostApp.Tap(Ui.Find<View>(HostApp.CurrentPage, "btnContinue"));
             Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage.GetType().Name == "InventoryReportPage", 20000));
             var copy = new SearchReportService().GetAllSearchReports().Single(a => a.InventoryID != LocalId);
             Assert.Equal("Check Out", copy.JobType);
@@ -118,11 +124,11 @@ namespace TheInventoryManager.Tests
         }
 
         [Fact]
-        public async Task EmptySearchIsRefused()
+        public void EmptySearchIsRefused()
         {
-            await using var clerk = await Clerk.LogIn();
-            var page = Clerk.Open<SearchReportPage>("slSearchReport");
-            HostApp.Tap(Clerk.Find<Button>(page, "btnSearch"));
+            ShellTests.StartLoggedIn();
+            var page = Ui.Open<SearchReportPage>("slSearchReport");
+            HostApp.Tap(Ui.Find<Button>(page, "btnSearch"));
             Assert.True(HostApp.WaitUntil(() => HostApp.Messages.Contains(ResourceMessage.requiredSearch)));
             Assert.Same(page, HostApp.CurrentPage);
         }
