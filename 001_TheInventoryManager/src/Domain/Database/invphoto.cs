@@ -18,6 +18,17 @@ namespace TheInventoryManager.Domain.Local
 
         public int? OriginCheckinId { get; set; }
 
+        // Front cover photo grid of the report details (AddNewReportPage); not stored.
+        [Ignore]
+        public bool IsRearImage { get; set; }
+
+        public System.Threading.Tasks.Task<Xamarin.Forms.View> GetInvPhotoView(Xamarin.Forms.Page page)
+        {
+            byte[] photo = itemPhoto;
+            Xamarin.Forms.View view = new Xamarin.Forms.Image { Source = Xamarin.Forms.ImageSource.FromStream(() => new System.IO.MemoryStream(photo)), Aspect = Xamarin.Forms.Aspect.AspectFill, HeightRequest = 85, WidthRequest = 85 };
+            return System.Threading.Tasks.Task.FromResult(view);
+        }
+
 
         public int? item_id { get; set; }
 
