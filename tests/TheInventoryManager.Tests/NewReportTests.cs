@@ -90,6 +90,25 @@ namespace TheInventoryManager.Tests
         }
 
         [Fact]
+        public async Task ReportFromInspectionTemplateWritesTheFieldsOfTheChosenLayout()
+        {
+            var tabs = await OpenNewReport();
+            await HostApp.Tap(tabs, "BtnTemplateType");
+            tabs.templatePage.FindByName<ListView>("flvInspectionReport").NotifyRowTapped(0, null);
+            Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage is LayoutPage));
+            ((ListView)((LayoutPage)HostApp.CurrentPage).Content).NotifyRowTapped(2, null); // Layout3: condition, comments, recommendations
+            Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage is AddNewReportPage));
+            var page = HostApp.CurrentPage;
+            FillAddress(page);
+            await HostApp.Tap(page, "btnSave");
+            Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage is InventoryReportPage));
+
+            int id = new IdTableService().GetLastIdTable().CounterNumber;
+            Assert.Equal(3, App.dbConn.ExecuteScalar<int>("select count(*) from InspectionItemHeader where ReportID = ? and TemplateTypeNumber = 4 and FieldCount = 3", id));
+            Assert.Equal(9, App.dbConn.ExecuteScalar<int>("select count(*) from InspectionItem where ReportID = ?", id));
+        }
+
+        [Fact]
         public async Task FrontOfPropertyPhotoFromTheCameraIsStored()
         {
             var tabs = await OpenNewReport();
