@@ -1,8 +1,10 @@
 // Stand-in for the Rg.Plugins.Popup package: PopupPage and a real popup stack shown over Application.Current.MainPage.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Rg.Plugins.Popup.Contracts;
+using Rg.Plugins.Popup.Events;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
 
@@ -30,6 +32,18 @@ namespace Rg.Plugins.Popup.Contracts
         Task PopAsync(bool animate = true);
         Task PopAllAsync(bool animate = true);
         Task RemovePageAsync(PopupPage page, bool animate = true);
+        event EventHandler<PopupNavigationEventArgs> Pushed;
+        event EventHandler<PopupNavigationEventArgs> Popped;
+    }
+}
+
+namespace Rg.Plugins.Popup.Events
+{
+    public class PopupNavigationEventArgs : EventArgs
+    {
+        public PopupNavigationEventArgs(PopupPage page, bool isAnimated) { Page = page; IsAnimated = isAnimated; }
+        public PopupPage Page { get; }
+        public bool IsAnimated { get; }
     }
 }
 
@@ -48,15 +62,18 @@ namespace Rg.Plugins.Popup.Services
     class PopupNavigationImpl : IPopupNavigation
     {
         readonly List<PopupPage> stack = new List<PopupPage>();
+        public event EventHandler<PopupNavigationEventArgs> Pushed;
+        public event EventHandler<PopupNavigationEventArgs> Popped;
         public IReadOnlyList<PopupPage> PopupStack => stack.ToList();
 
         public Task PushAsync(PopupPage page, bool animate = true)
         {
             if (stack.Contains(page))
-                throw new System.InvalidOperationException("The page has been pushed already. Pop or remove the page before to push it again");
+                throw new InvalidOperationException("The page has been pushed already. Pop or remove the page before to push it again");
             stack.Add(page);
             page.Parent = Application.Current?.MainPage;
             page.SendAppearing();
+            Pushed?.Invoke(this, new PopupNavigationEventArgs(page, animate));
             return Task.CompletedTask;
         }
 
@@ -74,6 +91,7 @@ namespace Rg.Plugins.Popup.Services
             {
                 page.SendDisappearing();
                 page.Parent = null;
+                Popped?.Invoke(this, new PopupNavigationEventArgs(page, animate));
             }
             return Task.CompletedTask;
         }
