@@ -51,6 +51,9 @@ namespace TheInventoryManager.Host
             PopupNavigation.PopAllAsync(false);
             App = new App();
             Application.Current = App;
+            App.DescendantAdded += (s, e) => { if (e.Element is Page page) Enable(page); };
+            App.ModalPushing += (s, e) => Enable(e.Modal);
+            Enable(App.MainPage);
             Watch(App.MainPage);
             App.MainPage.SendAppearing();
             typeof(Application).GetMethod("SendStart", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.Invoke(App, null);
@@ -67,6 +70,7 @@ namespace TheInventoryManager.Host
             DeviceServices.Register();
             HttpClientFactory.BaseAddress = Environment.GetEnvironmentVariable("TIM_SERVER") ?? "http://127.0.0.1:5080/";
 
+            PopupNavigation.Instance.Pushed += (s, e) => Enable(e.Page);
             MessagingCenter.Subscribe<Page, AlertArguments>(typeof(HostApp), Page.AlertSignalName, (page, args) =>
             {
                 Record(args.Message);
@@ -89,6 +93,18 @@ namespace TheInventoryManager.Host
         internal static void Record(string text)
         {
             lock (Messages) Messages.Add(text);
+        }
+
+        static readonly System.Reflection.PropertyInfo platformEnabled = typeof(VisualElement).GetProperty("IsPlatformEnabled", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+
+        /// <summary>A page on screen has a renderer: only then does Forms send its dialogs. Its child pages come with it.</summary>
+        static void Enable(Page page)
+        {
+            if (page == null) return;
+            platformEnabled.SetValue(page, true);
+            foreach (var child in ((IElementController)page).LogicalChildren.OfType<Page>())
+                Enable(child);
+            if (page is FlyoutPage flyout) { Enable(flyout.Flyout); Enable(flyout.Detail); }
         }
 
         /// <summary>What the renderers do: a page that comes on screen gets Appearing, the one it covers Disappearing.</summary>
