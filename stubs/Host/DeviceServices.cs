@@ -18,16 +18,16 @@ namespace TheInventoryManager.Host
         public static void Register()
         {
             DependencyService.Register<ISQLite, SQLiteService>();
-            DependencyService.Register<IOrientationService, Device>();
-            DependencyService.Register<ISleepOnOff, Device>();
-            DependencyService.Register<IToastMessage, Device>();
-            DependencyService.Register<IDeviceInfo, Device>();
-            DependencyService.Register<ICloseAppOnBackButton, Device>();
-            DependencyService.Register<IKeyboardHelper, Device>();
-            DependencyService.Register<IRotedImage, Device>();
-            DependencyService.Register<IEmailSend, Device>();
-            DependencyService.Register<ISpeechRecognition, Device>();
-            DependencyService.Register<IMediaService, Device>();
+            DependencyService.Register<IOrientationService, PhoneDevice>();
+            DependencyService.Register<ISleepOnOff, PhoneDevice>();
+            DependencyService.Register<IToastMessage, PhoneDevice>();
+            DependencyService.Register<IDeviceInfo, PhoneDevice>();
+            DependencyService.Register<ICloseAppOnBackButton, PhoneDevice>();
+            DependencyService.Register<IKeyboardHelper, PhoneDevice>();
+            DependencyService.Register<IRotedImage, PhoneDevice>();
+            DependencyService.Register<IEmailSend, PhoneDevice>();
+            DependencyService.Register<ISpeechRecognition, PhoneDevice>();
+            DependencyService.Register<IMediaService, PhoneDevice>();
         }
     }
 
@@ -57,7 +57,7 @@ namespace TheInventoryManager.Host
                 file.Seek(dataStartPosition, SeekOrigin.Begin);
                 await file.WriteAsync(buffer, 0, Math.Min(bufferSize, buffer.Length));
             }
-            return path;
+            return dataStartPosition + bufferSize < totalDatabaseSize ? "ChunkSaved" : "FileSaved";
         }
 
         public Task<bool> InsertTimDB(SQLiteConnection sQLiteConnection) => Task.FromResult(false);
@@ -66,7 +66,7 @@ namespace TheInventoryManager.Host
     }
 
     /// <summary>The phone itself: what it shows is recorded in HostApp.Messages; its camera and gallery hand over HostApp.Photos.</summary>
-    public class Device : IOrientationService, ISleepOnOff, IToastMessage, IDeviceInfo, ICloseAppOnBackButton, IKeyboardHelper,
+    public class PhoneDevice : IOrientationService, ISleepOnOff, IToastMessage, IDeviceInfo, ICloseAppOnBackButton, IKeyboardHelper,
         IRotedImage, IEmailSend, ISpeechRecognition, IMediaService
     {
         public static string Orientation { get; private set; } = "Unspecified";

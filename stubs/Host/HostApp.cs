@@ -29,12 +29,12 @@ namespace TheInventoryManager.Host
 
         static bool initialised;
 
-        /// <summary>Starts the app on a data folder (its databases in DataDir/databases, its files in DataDir/files).</summary>
+        /// <summary>Starts the app on a data folder (its databases in DataDir/databases, its files in DataDir/files; the phone's personal folder is files/Documents).</summary>
         public static App Start(string dataDir)
         {
             DataDir = Path.GetFullPath(dataDir);
             Directory.CreateDirectory(Path.Combine(DataDir, "databases"));
-            Directory.CreateDirectory(Path.Combine(DataDir, "files"));
+            Directory.CreateDirectory(Path.Combine(DataDir, "files", "Documents"));
             Environment.SetEnvironmentVariable("HOME", Path.Combine(DataDir, "files"));
             lock (Messages) Messages.Clear();
             while (Answers.TryDequeue(out _)) { }
@@ -95,7 +95,7 @@ namespace TheInventoryManager.Host
             lock (Messages) Messages.Add(text);
         }
 
-        static readonly System.Reflection.PropertyInfo platformEnabled = typeof(VisualElement).GetProperty("IsPlatformEnabled", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+        static readonly System.Reflection.PropertyInfo platformEnabled = typeof(VisualElement).GetProperty(nameof(VisualElement.IsPlatformEnabled));
 
         /// <summary>A page on screen has a renderer: only then does Forms send its dialogs. Its child pages come with it.</summary>
         static void Enable(Page page)
