@@ -50,6 +50,14 @@ namespace TheInventoryManager.Domain.Local
         [MaxLength(200)]
         public string Client { get; set; }
         public string ReportTitle { get; set; }
+        public string displayLocalCreatedDateTime
+        {
+            get { return string.IsNullOrEmpty(LocalCreatedDateTime) ? string.Empty : System.Convert.ToDateTime(LocalCreatedDateTime).ToString("dd/MM/yyyy"); }
+        }
+        public string displayExportedDateTime
+        {
+            get { return string.IsNullOrEmpty(ExportedDateTime) ? string.Empty : System.Convert.ToDateTime(ExportedDateTime).ToString("dd/MM/yyyy"); }
+        }
 
 
 

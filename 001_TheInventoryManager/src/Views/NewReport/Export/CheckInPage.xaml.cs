@@ -6,6 +6,7 @@ using TheInventoryManager.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using ListView = Xamarin.Forms.ListView;
 
 namespace TheInventoryManager.Views.NewReport.Export
 {

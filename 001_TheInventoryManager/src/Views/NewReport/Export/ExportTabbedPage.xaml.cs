@@ -21,6 +21,8 @@ using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 using Permission = Plugin.Permissions.Abstractions.Permission;
+using FlyoutPage = Xamarin.Forms.FlyoutPage;
+using TabbedPage = Xamarin.Forms.TabbedPage;
 
 namespace TheInventoryManager.Views.NewReport.Export
 {

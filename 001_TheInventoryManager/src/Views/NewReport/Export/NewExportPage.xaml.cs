@@ -18,13 +18,14 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using FlyoutPage = Xamarin.Forms.FlyoutPage;
+using NavigationPage = Xamarin.Forms.NavigationPage;
 using Xamarin.Forms.Xaml;
 using Rg.Plugins.Popup.Services;
 using TheInventoryManager.Resource;
 
 namespace TheInventoryManager.Views.NewReport.Export
 {
-    [Xamarin.Forms.Xaml.XamlFilePathAttribute("Views\\NewReport\\Export\\NewExportPage.xaml")]
     [Xamarin.Forms.Xaml.XamlCompilationAttribute(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class NewExportPage : global::Xamarin.Forms.ContentPage, IDisposable
     {

@@ -102,7 +102,7 @@ namespace TheInventoryManager.Views.NewReport.Export {
             try {
                 // Add and Edit for the same signer open the same popup with the same arguments, so
                 // the popup itself tells a new signature from an existing one.
-                SignaturePopupPage page = new SignaturePopupPage(inventoryId, (int)SignaturePerson.Tenant);
+                SignaturePopupPage page = new SignaturePopupPage(inventoryId, (int)SignType.Tenant);
                 Rg.Plugins.Popup.Services.PopupNavigation.PushAsync(page);
                 // The refresh handler is attached after PushAsync has started, and that call is
                 // not awaited. If isRefresh were raised before this line ran, the page would not
@@ -119,7 +119,7 @@ namespace TheInventoryManager.Views.NewReport.Export {
 
         private void btnAddClerkSign_Clicked(object sender, EventArgs e) {
             try {
-                SignaturePopupPage page = new SignaturePopupPage(inventoryId, (int)SignaturePerson.Clerk);
+                SignaturePopupPage page = new SignaturePopupPage(inventoryId, (int)SignType.Clerk);
                 Rg.Plugins.Popup.Services.PopupNavigation.PushAsync(page);
                 page.isRefresh += (s1, e1) => {
                     GetSignaturesByInvId(inventoryId);
@@ -132,7 +132,7 @@ namespace TheInventoryManager.Views.NewReport.Export {
 
         private void btnAddVarifierSign_Clicked(object sender, EventArgs e) {
             try {
-                SignaturePopupPage page = new SignaturePopupPage(inventoryId, (int)SignaturePerson.Verifier);
+                SignaturePopupPage page = new SignaturePopupPage(inventoryId, (int)SignType.Verifier);
                 Rg.Plugins.Popup.Services.PopupNavigation.PushAsync(page);
                 page.isRefresh += (s1, e1) => {
                     GetSignaturesByInvId(inventoryId);
@@ -145,7 +145,7 @@ namespace TheInventoryManager.Views.NewReport.Export {
 
         private void BtnEditVerifier_Clicked(object sender, EventArgs e) {
             try {
-                SignaturePopupPage page = new SignaturePopupPage(inventoryId, (int)SignaturePerson.Verifier);
+                SignaturePopupPage page = new SignaturePopupPage(inventoryId, (int)SignType.Verifier);
                 Rg.Plugins.Popup.Services.PopupNavigation.PushAsync(page);
                 page.isRefresh += (s1, e1) => {
                     GetSignaturesByInvId(inventoryId);
@@ -158,7 +158,7 @@ namespace TheInventoryManager.Views.NewReport.Export {
 
         private void BtnEditClerk_Clicked(object sender, EventArgs e) {
             try {
-                SignaturePopupPage page = new SignaturePopupPage(inventoryId, (int)SignaturePerson.Clerk);
+                SignaturePopupPage page = new SignaturePopupPage(inventoryId, (int)SignType.Clerk);
                 Rg.Plugins.Popup.Services.PopupNavigation.PushAsync(page);
                 page.isRefresh += (s1, e1) => {
                     GetSignaturesByInvId(inventoryId);
@@ -171,7 +171,7 @@ namespace TheInventoryManager.Views.NewReport.Export {
 
         private void BtnEditTenant_Clicked(object sender, EventArgs e) {
             try {
-                SignaturePopupPage page = new SignaturePopupPage(inventoryId, (int)SignaturePerson.Tenant);
+                SignaturePopupPage page = new SignaturePopupPage(inventoryId, (int)SignType.Tenant);
                 Rg.Plugins.Popup.Services.PopupNavigation.PushAsync(page);
                 page.isRefresh += (s1, e1) => {
                     GetSignaturesByInvId(inventoryId);

@@ -29,7 +29,7 @@ namespace TheInventoryManager.Views.Popup.Export
             // The title is built from the enum member's name, so renaming a SignType member
             // changes the text the user sees.
             lblTitle.Text = "Add " + ((SignType)this.signType).ToString() + " Signature";
-            if (this.signType == (int)SignType.TenantSignature)
+            if (this.signType == (int)SignType.Tenant)
             {
                 lblName.Text += " (On behalf of all tenants)";
             }
@@ -48,15 +48,15 @@ namespace TheInventoryManager.Views.Popup.Export
             // and fields that are unset leave the entry with no text.
             if (mSignature != null)
             {
-                if (signType == (int)SignType.TenantSignature)
+                if (signType == (int)SignType.Tenant)
                 {
                     txtSignName.Text = mSignature.TenantName;
                 }
-                else if (signType == (int)SignType.AgentSignature)
+                else if (signType == (int)SignType.Clerk)
                 {
                     txtSignName.Text = mSignature.ClerkName;
                 }
-                else if (signType == (int)SignType.VerifierSignature)
+                else if (signType == (int)SignType.Verifier)
                 {
                     txtSignName.Text = mSignature.VerifierName;
                 }
@@ -194,7 +194,7 @@ namespace TheInventoryManager.Views.Popup.Export
                 {
                     txtSignName.Text = string.Empty;
                 }
-                if (signType == (int)SignType.TenantSignature)
+                if (signType == (int)SignType.Tenant)
                 {
                     signatures.TenantSignature = sign;
                     signatures.TenantName = txtSignName.Text;
@@ -207,7 +207,7 @@ namespace TheInventoryManager.Views.Popup.Export
                         isSaved = signatureService.SaveSignature(signatures);
                     }
                 }
-                else if (signType == (int)SignType.AgentSignature)
+                else if (signType == (int)SignType.Clerk)
                 {
                     signatures.AgentSignature = sign;
                     signatures.ClerkName = txtSignName.Text;
@@ -220,7 +220,7 @@ namespace TheInventoryManager.Views.Popup.Export
                         isSaved = signatureService.SaveSignature(signatures);
                     }
                 }
-                else if (signType == (int)SignType.VerifierSignature)
+                else if (signType == (int)SignType.Verifier)
                 {
                     signatures.VerifierSignature = sign;
                     signatures.VerifierName = txtSignName.Text;

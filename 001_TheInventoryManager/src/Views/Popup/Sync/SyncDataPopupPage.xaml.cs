@@ -15,7 +15,7 @@ using static TheInventoryManager.Utility.Common;
 namespace TheInventoryManager.Views.Popup.Sync
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class SyncServerPopupPage : PopupPage, IDisposable
+    public partial class SyncDataPopupPage : PopupPage, IDisposable
     {
         /// <summary>
         /// Path of the local database file that is uploaded and, on success, deleted.
@@ -44,7 +44,14 @@ namespace TheInventoryManager.Views.Popup.Sync
         /// </summary>
         public int incrementValue = 0;
         public event EventHandler isRefresh;
-        public SyncServerPopupPage(string dbPath)
+        /// <summary>
+        /// The start-up import: uploads the old TIMDATA.sqlite found among the backup files in
+        /// App.existingDBPath.
+        /// </summary>
+        public SyncDataPopupPage(System.Collections.Generic.List<string> backupFiles) : this(Path.Combine(App.existingDBPath, "TIMDATA.sqlite"))
+        {
+        }
+        public SyncDataPopupPage(string dbPath)
         {
             this.InitializeComponent();
             this.settingsService = new Services.SettingsService();
