@@ -57,7 +57,8 @@ namespace TheInventoryManager.Host
                 file.Seek(dataStartPosition, SeekOrigin.Begin);
                 await file.WriteAsync(buffer, 0, Math.Min(bufferSize, buffer.Length));
             }
-            return path;
+            // As the Android head answers: the caller goes on while "ChunkSaved", stops at "FileSaved".
+            return dataStartPosition + bufferSize < totalDatabaseSize ? "ChunkSaved" : "FileSaved";
         }
 
         public Task<bool> InsertTimDB(SQLiteConnection sQLiteConnection) => Task.FromResult(false);

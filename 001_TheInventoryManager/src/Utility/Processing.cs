@@ -56,6 +56,8 @@ namespace TheInventoryManager.Utility
         public static async Task<bool> Authenticate(string userName, string password)
         {
             var response = await Common.userAPI.Authentication(userName, password, false, Common.DeviceId);
+            if (response != null && !response.IsSucess)
+                _ = Common.DisplayErrorMessage(response.ErrorMessage);
             if (response == null || !response.IsSucess || !(response.Value is LoginUser user) || user.Result != isLogin.OK.ToString())
                 return false;
             Common.Token = user.Token;
