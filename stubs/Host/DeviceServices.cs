@@ -57,8 +57,7 @@ namespace TheInventoryManager.Host
                 file.Seek(dataStartPosition, SeekOrigin.Begin);
                 await file.WriteAsync(buffer, 0, Math.Min(bufferSize, buffer.Length));
             }
-            // As the Android head answers: the caller goes on while "ChunkSaved", stops at "FileSaved".
-            return dataStartPosition + bufferSize < totalDatabaseSize ? "ChunkSaved" : "FileSaved";
+            return path;
         }
 
         public Task<bool> InsertTimDB(SQLiteConnection sQLiteConnection) => Task.FromResult(false);

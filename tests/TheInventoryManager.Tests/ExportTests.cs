@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -14,6 +15,7 @@ using TheInventoryManager.Views.DropBox;
 using TheInventoryManager.Views.NewReport.Export;
 using TheInventoryManager.Views.Popup.DropBox;
 using TheInventoryManager.Views.Popup.SubmitDatabase;
+using TheInventoryManager.Views.Popup.Sync;
 using Xamarin.Forms;
 using Xunit;
 
@@ -143,6 +145,25 @@ namespace TheInventoryManager.Tests
             HostApp.Tap(page, "btnRestore");
             Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage is DatabaseCompletedPopupPage, 30000));
             Assert.Equal("3 Mill Lane", new SearchReportService().GetAllSearchReports().Single().Addr1);
+        }
+
+        [Fact]
+        public async Task OldDatabaseIsSyncedToTheServerAndRemoved()
+        {
+            await using var server = await StartOnline();
+            Assert.True(await LoginProcessing.Authenticate(Common.UserName, Common.Password));
+            App.existingDBPath = Path.Combine(HostApp.DataDir, "databases");
+            string old = Path.Combine(App.existingDBPath, "TIMDATA.sqlite");
+            File.Copy(App.dbConn.DatabasePath, old);
+            long size = new FileInfo(old).Length;
+            object synced = null;
+            var popup = new SyncDataPopupPage(new List<string> { "TIMDATA.sqlite" });
+            popup.isRefresh += (s, e) => synced = s;
+            await PopupNavigation.PushAsync(popup);
+            Assert.True(HostApp.WaitUntil(() => synced != null, 60000));
+            Assert.Equal(true, synced);
+            Assert.False(File.Exists(old));
+            Assert.Equal(size, new FileInfo(Path.Combine(store, "databases", "clerk@example.com.db")).Length);
         }
     }
 }

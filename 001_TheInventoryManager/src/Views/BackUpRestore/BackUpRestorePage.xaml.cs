@@ -25,15 +25,20 @@ namespace TheInventoryManager.Views.BackUpRestore
             btnRestore.Text = ResourceMessage.strDbRestoreTitle;
         }
 
-        private void btnBackUp_Clicked(object sender, EventArgs e)
+        private async void btnBackUp_Clicked(object sender, EventArgs e)
         {
+            // As before all online work, a fresh sign-in gives the session's token.
+            if (!await LoginProcessing.Authenticate(Common.UserName, Common.Password))
+                return;
             var page = new SubmtDbPopupPage(App.dbConn.DatabasePath, false);
             page.isRefresh += (s, ev) => Completed(s, ResourceMessage.dbComplete, ResourceMessage.dbSubmited);
             PopupNavigation.PushAsync(page);
         }
 
-        private void btnRestore_Clicked(object sender, EventArgs e)
+        private async void btnRestore_Clicked(object sender, EventArgs e)
         {
+            if (!await LoginProcessing.Authenticate(Common.UserName, Common.Password))
+                return;
             var page = new DownloadDbPopupPage();
             // The restore closes App.dbConn and writes the file under it, so the connection is
             // opened again whatever the outcome.
