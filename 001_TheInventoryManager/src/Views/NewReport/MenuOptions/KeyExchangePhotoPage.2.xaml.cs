@@ -399,8 +399,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                 WidthRequest = 100
             };
             Grid.SetRow(flvKeys_Photos, 2);
-            var photoTemplateLoader = new PhotoColumnTemplate { root = this };
-            var photoTemplate = new DataTemplate(photoTemplateLoader.LoadDataTemplate);
+            var photoTemplate = CreatePhotoItemTemplate();
             #endregion
 
             #region No image, canvas and loading
@@ -487,7 +486,6 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                 VerticalOptions = LayoutOptions.FillAndExpand
             };
 
-            photoTemplateLoader.parentValues = new object[] { photoTemplate, flvKeys_Photos, grdMain, stkPage, this };
             flvKeys_Photos.FlowColumnTemplate = photoTemplate;
             grdMain.Children.Add(flvKeys_Photos);
             grdMain.Children.Add(slNoImage);

@@ -376,7 +376,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                 SeparatorVisibility = SeparatorVisibility.None,
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 WidthRequest = 100,
-                FlowColumnTemplate = new DataTemplate(new PhotoTemplate { root = this }.LoadDataTemplate)
+                FlowColumnTemplate = CreatePhotoItemTemplate()
             };
             Grid.SetRow(flvMetet_Photos, 2);
             contentGrid.Children.Add(flvMetet_Photos);

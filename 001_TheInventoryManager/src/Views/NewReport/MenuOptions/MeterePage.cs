@@ -5,10 +5,28 @@ using TheInventoryManager.Extention;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
+[assembly: XamlResourceId("TheInventoryManager.src.Views.NewReport.MenuOptions.MeterePage.xaml", "src/Views/NewReport/MenuOptions/MeterePage.xaml", typeof(TheInventoryManager.Views.NewReport.MenuOptions.MeterePage))]
+
 namespace TheInventoryManager.Views.NewReport.MenuOptions
 {
     public partial class MeterePage : ContentPage, IDisposable
     {
+        private Grid grdNavigationBar, grdMain, grdMeterContants, grdSelectedItems, grdFooter, grdContent;
+        private Label lblTitle, lblNoRecords, lblSelectedItems, lblMovePhotos, lblPhotoCount, lblPhotoCount1;
+        private StackLayout btnAddMeter1, btnCamera1, btnPhotos1, btnCameraGallary1, btnDelete1, btnSave1, slNoRecords, stkSelectAll;
+        private ScrollView scrContent;
+        private ExtPicker drpSelectedItems;
+        private Image btnSpeechAccess, btnMeterAcc, btnSpeechSupp, btnSupplier, btnSpeechLocation, btnAddMeter11;
+        private ExtEntry1 txtIMA, txtSupplier, txtReading, txtSrNo;
+        private ExtEditor txtLocation;
+        private Button btnPhotos11, btnDelete11, btnSave11, btnInitialReportPhoto;
+        private CheckBox imgCheckAll;
+        private Frame frmMovePhoto, frmDeletePhoto, frmDeletePhoto1;
+        private TapGestureRecognizer MovePhotoTap, btnDeletePhoto;
+        private FlowListView flvMeteter_Photos;
+        private SKCanvasView CaptureimageCanvas;
+        private WebView loading;
+        private void InitializeComponent() => __InitComponentRuntime();
 
         #region Private Method
         /// <summary>

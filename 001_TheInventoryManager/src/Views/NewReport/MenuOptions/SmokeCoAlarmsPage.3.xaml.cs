@@ -22,7 +22,6 @@ using Xamarin.Forms.Xaml;
 
 namespace TheInventoryManager.Views.NewReport.MenuOptions
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SmokeCoAlarmsPage : ContentPage, IDisposable
     {
         #region Public methods

@@ -21,10 +21,25 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
+[assembly: XamlResourceId("TheInventoryManager.src.Views.NewReport.MenuOptions.SmokeCoAlarmsPage.xaml", "src/Views/NewReport/MenuOptions/SmokeCoAlarmsPage.xaml", typeof(TheInventoryManager.Views.NewReport.MenuOptions.SmokeCoAlarmsPage))]
+
 namespace TheInventoryManager.Views.NewReport.MenuOptions
 {
     public partial class SmokeCoAlarmsPage : ContentPage
     {
+        private Label lblTitle, lblTitlebarText, lblSmockAlarm, lblCMAlarm, lblMovePhotos, lblPhotoCount;
+        private StackLayout btnCamera, btnCameraGallary, btnDelete, btnSave, btnCamera1, btnCameraGallary1, btnDelete1, btnSave1, stkSelectAll;
+        private Grid grdNavigationBar, grdTapped, grdSmokeAlarm, grdCoAlarm, grdContent;
+        private Frame stkSmockAlarm, stkCMAlarm, frmMovePhoto, frmDeletePhoto;
+        private ScrollView scrollContent;
+        private Image img1Radio1, img1Radio2, radio2YES, radio2No, radio3YES, radio3No, radio3NA, btnSpeechSAlarm, radio4YES, radio4No, radio4NA, radio5YES, radio5No, radio5NA, radio6BO, radio6Mains, radio6NA, btnSpeechCAlarm;
+        private ExtEditor txtLocationNotes, txtCMA_LocationNotes;
+        private Button btnTakePhotos_SmockAlarm, btnPhotos, btnTakePhotos_CMAlarm, btnCMA_Photos;
+        private CheckBox imgCheckAll;
+        private TapGestureRecognizer MovePhotoTap, btnDeletePhoto;
+        private FlowListView flvSA_Photos;
+        private WebView loading;
+        private void InitializeComponent() => __InitComponentRuntime();
         /// <summary>
         /// Binds every x:Name element from the page's XAML to its field; a renamed or removed
         /// element leaves that field null, and any handler using it fails only when it runs.
