@@ -286,6 +286,7 @@ namespace TheInventoryManager.Resource
         /// </summary>
         public static string AlertConfimYes = "Yes";
         public static string AlertConfimNo = "No";
+        public static string tims = "TIMS";
         #endregion variable declaration
 
     }

@@ -206,6 +206,21 @@ namespace TheInventoryManager.Services
             return result > 0;
         }
 
+        public int? GetMaxItemId(string typeName, int inventoryId)
+        {
+            return dbConn.ExecuteScalar<int?>("select MAX(item_id) from [invdata] where TypeName = ? and InventoryID = ?", typeName, inventoryId);
+        }
+
+        public int GetMaxIndexNo(string type, int inventoryId)
+        {
+            return dbConn.ExecuteScalar<int>("select count(*) from [invphoto] where InventoryID = ?", inventoryId) + 1;
+        }
+
+        public bool InsertBinData(invphoto invPhoto)
+        {
+            return dbConn.Execute("insert into invphoto (InventoryID,item_id,itemPhoto) values (?,?,?)", invPhoto.inventoryTable_id, invPhoto.item_id, invPhoto.itemPhoto) > 0;
+        }
+
         /// <summary>
         /// Get Inventory media photo data by Inventory id
         /// </summary>

@@ -14,6 +14,7 @@ using TheInventoryManager.Views.Popup.ActionSheetMenu;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using NavigationPage = Xamarin.Forms.NavigationPage;
 using Xamarin.Forms.Xaml;
 using FileManager = TheInventoryManager.Utility.FileManager;
 
@@ -160,7 +161,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                 txtComments.Keyboard = Keyboard.Create(KeyboardFlags.CapitalizeSentence | KeyboardFlags.Suggestions);
                 txtDescription.Focused += TxtDescription_Focused;
                 txtComments.Focused += TxtComments_Focused;
-                loading.bindGIF();
+                LoadingProcessing.bindGIF(loading);
                 GetCustomCameraByType();
             }
             catch (Exception ex)

@@ -295,7 +295,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                 {
                     var img = new invphoto();
                     img.inventoryTable_id = inventoryId;
-                    img.itemPhoto = photoImage;
+                    img.itemPhoto = imageBytes;
                     img.item_type = typeName.ToString();
                     // The item id and index come from the current maxima for this inventory, so
                     // they must be read before the insert. Two inserts running at once could read

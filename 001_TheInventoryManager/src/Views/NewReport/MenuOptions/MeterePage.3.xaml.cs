@@ -12,7 +12,6 @@ using TheInventoryManager.Views.Camera;
 using TheInventoryManager.Views.Popup;
 using TheInventoryManager.Views.Popup.ActionSheetMenu;
 using TheInventoryManager.Views.Popup.Speak;
-using TouchTracking;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

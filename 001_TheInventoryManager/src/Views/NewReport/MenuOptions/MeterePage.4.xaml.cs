@@ -380,7 +380,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                 {
                     await DependencyService.Get<IMediaService>().OpenGallery();
                 }
-                else if (Device.OS == TargetPlatform.Windows || Device.OS == TargetPlatform.UWP)
+                else if (Device.OS == TargetPlatform.Windows || Device.OS == TargetPlatform.WinPhone)
                 {
                     UserDialogs.Instance.ShowLoading("Loading..");
                     var list = await DependencyService.Get<IMediaService>().OpenGalleryWindow();
@@ -447,7 +447,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                         {
                             await DependencyService.Get<IMediaService>().OpenGallery();
                         }
-                        else if (Device.OS == TargetPlatform.Windows || Device.OS == TargetPlatform.UWP)
+                        else if (Device.OS == TargetPlatform.Windows || Device.OS == TargetPlatform.WinPhone)
                         {
                             UserDialogs.Instance.ShowLoading("Loading..");
                             var list = await DependencyService.Get<IMediaService>().OpenGalleryWindow();

@@ -16,9 +16,8 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using NavigationPage = Xamarin.Forms.NavigationPage;
 using Xamarin.Forms.Xaml;
-using Teme2 = TheInventoryManager.Domain.Local.fieldtemp;
-using Errt = TheInventoryManager.Domain.Local.rtmplate;
 using DLToolkit.Forms.Controls;
 
 namespace TheInventoryManager.Views.NewReport.MenuOptions

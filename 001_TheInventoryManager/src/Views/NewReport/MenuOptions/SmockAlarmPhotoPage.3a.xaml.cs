@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using TheInventoryManager.Extention;
 using TheInventoryManager.Services;
-using BaseEntity = TheInventoryManager.Services.BaseEntity;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 using SkiaSharp;

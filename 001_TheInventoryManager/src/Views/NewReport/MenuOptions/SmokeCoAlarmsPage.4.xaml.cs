@@ -289,7 +289,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                                                     var uploadResult = await dbx.Files.UploadAsync("/Inventory/Inv-" + Guid.NewGuid().ToString() + ".jpg"
                                                         , WriteMode.Overwrite.Instance, false, null, false, null, false, null, fileContent);
 
-                                                    Common.DisplaySuccessMessage(ResourceMessage.imgUploaded, ToastLength.Short);
+                                                    Common.DisplaySuccessMessage(ResourceMessage.imgUploaded, 2);
                                                     // Reloads the list after the upload so the page
                                                     // reflects any change.
                                                     GetPhotosByInvId(inventoryId, sectionName, typeName);

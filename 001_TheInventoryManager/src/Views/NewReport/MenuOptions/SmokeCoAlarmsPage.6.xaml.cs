@@ -16,7 +16,6 @@ using TheInventoryManager.Utility;
 using TheInventoryManager.Views.DropBox;
 using TheInventoryManager.Views.Popup;
 using TheInventoryManager.Views.Popup.MovePhotos;
-using TouchTracking;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

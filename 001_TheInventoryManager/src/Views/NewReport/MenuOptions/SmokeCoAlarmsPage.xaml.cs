@@ -2,6 +2,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using NavigationPage = Xamarin.Forms.NavigationPage;
 using Rg.Plugins.Popup.Extensions;
 using System;
 using TheInventoryManager.Extention;

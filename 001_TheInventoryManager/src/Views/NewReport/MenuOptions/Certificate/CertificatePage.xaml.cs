@@ -8,6 +8,7 @@ using TheInventoryManager.Utility;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using NavigationPage = Xamarin.Forms.NavigationPage;
 using Xamarin.Forms.Xaml;
 
 namespace TheInventoryManager.Views.NewReport.MenuOptions.Certificate
