@@ -1,0 +1,225 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using SkiaSharp;
+using TheInventoryManager.Domain.Local;
+using TheInventoryManager.Extention;
+using TheInventoryManager.Host;
+using TheInventoryManager.Resource;
+using TheInventoryManager.Services;
+using TheInventoryManager.Utility;
+using TheInventoryManager.Views.NewReport;
+using TheInventoryManager.Views.NewReport.MenuOptions;
+using TheInventoryManager.Views.NewReport.MenuOptions.Certificate;
+using Xamarin.Forms;
+using Xunit;
+
+namespace TheInventoryManager.Tests
+{
+    /// <summary>The report menu's options (meters, keys, alarms, certificates, SOC, FHH, HHSRS, portable
+    /// appliances), each opened from the report screen's menu after the Host's start.</summary>
+    public class MenuOptionsTests
+    {
+        int reportId;
+        InventoryReportPage report;
+
+        void OpenReport()
+        {
+            HostApp.Start(ShellTests.NewDataDir());
+            reportId = new ReportService().InsertAddress(new address { InventoryID = 9, Addr1 = "2 Low Road", JobType = "Check In" });
+            report = new InventoryReportPage(reportId, "Check In", 1001, "Layout1", false);
+            Common.MasterPage.Detail = new NavigationPage(report);
+        }
+
+        /// <summary>Report menu → option; waits for its page.</summary>
+        async Task<T> Menu<T>(string option) where T : Page
+        {
+            await HostApp.Tap(report, "grdMenu");
+            await HostApp.Tap(Tappable(Top<Page>(), option));
+            return Top<T>();
+        }
+
+        static T Top<T>() where T : Page
+        {
+            Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage is T), "shown: " + HostApp.CurrentPage);
+            return (T)HostApp.CurrentPage;
+        }
+
+        static System.Collections.Generic.IEnumerable<Element> Descendants(Element e) => new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(Descendants));
+
+        static View Tappable(Element root, string text) => Descendants(root).OfType<View>().Last(v => v.GestureRecognizers.Count > 0
+            && Descendants(v).OfType<Label>().Any(l => l.Text == text));
+
+        /// <summary>The unnamed view whose tap gesture runs this handler.</summary>
+        static View ByHandler(Element root, string handler) => Descendants(root).OfType<View>().First(v => v.GestureRecognizers.OfType<TapGestureRecognizer>()
+            .Any(t => (typeof(TapGestureRecognizer).GetField("Tapped", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(t) as Delegate)?.Method.Name == handler));
+
+        /// <summary>Taps the entry of the list popup on top.</summary>
+        static Task Choose(string option)
+        {
+            Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage.FindByName<ListView>("flvMenu") != null));
+            var cell = (ViewCell)HostApp.CurrentPage.FindByName<ListView>("flvMenu").ItemTemplate.CreateContent();
+            cell.BindingContext = option;
+            return HostApp.Tap(cell.View);
+        }
+
+        static int Count(object source) => (source as IEnumerable)?.Cast<object>().Count() ?? 0;
+
+        static bool Shown(string message) => HostApp.Messages.Contains(message);
+
+        /// <summary>A photo in the phone's gallery, handed over on the next gallery pick.</summary>
+        static void GalleryPhoto()
+        {
+            var path = Path.Combine(HostApp.DataDir, Guid.NewGuid() + ".jpg");
+            using (var bitmap = new SKBitmap(8, 8))
+            using (var data = SKImage.FromBitmap(bitmap).Encode(SKEncodedImageFormat.Jpeg, 80))
+                File.WriteAllBytes(path, data.ToArray());
+            HostApp.Photos.Enqueue(path);
+            App.isGallaryPhoto = true;
+        }
+
+        [Fact]
+        public async Task MetersSaveReadingsAndAPhotoAndRefuseAnEmptyAccessibility()
+        {
+            OpenReport();
+            new DictionaryService().SaveSectionItems(new sectionitems { RoomName = "Meter Cupboard", SectionName = "Meter Readings", TypeName = "Electric", ItemName = "Reading" });
+            var meters = await Menu<MeterePage>("Meters");
+            await HostApp.Tap(meters, "btnAddMeter1");
+            await Choose("Electric");
+            await HostApp.Tap(meters, "btnSave1");
+            Assert.True(HostApp.WaitUntil(() => Shown(ResourceMessage.requiredMeterAcc)));
+            meters.FindByName<Entry>("txtIMA").Text = "Under the stairs";
+            meters.FindByName<Entry>("txtReading").Text = "01234";
+            GalleryPhoto();
+            await HostApp.Tap(meters, "btnCameraGallary1");
+            var service = new MeterService();
+            Assert.True(HostApp.WaitUntil(() => service.GetPhotoByInvId(reportId, "Meter Cupboard", "Meter Details", "Electric").Count == 1));
+            Assert.Equal("01234", service.GetMeterByInvId(reportId, "Meter Cupboard", "Meter Readings", "Electric").ItemName);
+            Assert.True(new SectionItemService().isExistRoom("Meter Cupboard", reportId));
+            await meters.Navigation.PopAsync();
+            var again = await Menu<MeterePage>("Meters");
+            Assert.Equal("Under the stairs", again.FindByName<Entry>("txtIMA").Text);
+            Assert.True(HostApp.WaitUntil(() => Count(again.FindByName<DLToolkit.Forms.Controls.FlowListView>("flvMeteter_Photos").FlowItemsSource) == 1));
+        }
+
+        [Fact]
+        public async Task KeyExchangeSavesAKeyWithCountAndPhotoAndRefusesAnEmptyDescription()
+        {
+            OpenReport();
+            new DictionaryService().SaveSectionItems(new sectionitems { RoomName = "Key Exchange", SectionName = "Key Exchange", TypeName = "Front Door", ItemName = "Yale key" });
+            var keys = await Menu<KeyExchangePage>("Key Exchange");
+            await HostApp.Tap(keys, "btnAdd");
+            await Choose("Front Door");
+            var key = Top<AddKeyExchangePage>();
+            await HostApp.Tap(key, "btnSave");
+            Assert.True(HostApp.WaitUntil(() => Shown(ResourceMessage.requiredDescription)));
+            key.FindByName<Entry>("txtDescription").Text = "Yale key";
+            key.FindByName<Picker>("drpQty").SelectedIndex = 2;
+            GalleryPhoto();
+            await HostApp.Tap(key, "btnCameraGallary1");
+            var saved = () => new SectionItemService().GetAllKeyData(reportId, "Key Exchange").FirstOrDefault();
+            Assert.True(HostApp.WaitUntil(() => saved() != null && new SectionItemService().GetPhotoByInvId(reportId, saved().item_id).Count == 1));
+            Assert.Equal("Yale key", saved().ItemName);
+            Assert.Equal(2, saved().Qty);
+            await key.Navigation.PopAsync();
+            Assert.True(HostApp.WaitUntil(() => Count(keys.FindByName<ListView>("flvKeysData").ItemsSource) == 1));
+        }
+
+        [Fact]
+        public async Task AlarmSavesItsRowsAndAPhotoAndRefusesAnEmptyLocation()
+        {
+            OpenReport();
+            var alarms = await Menu<NewSmokeCoAlarmsPage>("Smoke/CO Alarms");
+            await HostApp.Tap(alarms, "btnAddItem");
+            await Choose("Smoke");
+            var alarm = Top<AlarmPage>();
+            await HostApp.Tap(alarm, "btnSave");
+            Assert.True(HostApp.WaitUntil(() => Shown(ResourceMessage.requiredLocation)));
+            alarm.FindByName<Entry>("txtLocation").Text = "Landing";
+            await HostApp.Tap(alarm.FindByName<Image>("radio2").Parent as View);
+            await HostApp.Tap(alarm, "btnSave");
+            var service = new AlarmsService();
+            Assert.True(HostApp.WaitUntil(() => service.GetAlarmsByName(reportId, "Location", "Alarm 1")?.ItemName == "Landing"));
+            Assert.Equal("Mains", service.GetAlarmsByName(reportId, "How is the alarm powered", "Alarm 1").ItemName);
+            Assert.True(HostApp.WaitUntil(() => Count(alarms.FindByName<ListView>("flvAlarmData").ItemsSource) == 1));
+            await alarm.Navigation.PushAsync(alarm = new AlarmPage(reportId, "Alarm 1"));
+            Assert.Equal("Landing", alarm.FindByName<Entry>("txtLocation").Text);
+            GalleryPhoto();
+            await HostApp.Tap(ByHandler(alarm, "Gallery_Tapped"));
+            Assert.True(HostApp.WaitUntil(() => service.GetPhotoByInvId(reportId, "Alarm 1", "Type").Count == 1 || service.GetPhotoCountByInvId(reportId, "Alarms", "Type", "Alarm 1") == 1));
+        }
+
+        [Fact]
+        public async Task CertificatesSaveAnswersAndDatesAndShowThemAgain()
+        {
+            OpenReport();
+            var certificates = await Menu<CertificatePage>("Certificates");
+            await HostApp.Tap(certificates.FindByName<Image>("imgGasCertYes").Parent as View);
+            certificates.FindByName<ExtDatePicker>("dtGasExpiryDate").NullableDate = new DateTime(2030, 5, 1);
+            await HostApp.Tap(certificates, "stkSave");
+            Assert.True(HostApp.WaitUntil(() => new ReportService().GetAdditionalQuesByInventoryId(reportId)?.GasCertChecked == "Yes"));
+            Assert.Equal(new DateTime(2030, 5, 1), new ReportService().GetAdditionalQuesByInventoryId(reportId).GasCertExpiryDate.Value.Date);
+            var again = await Menu<CertificatePage>("Certificates");
+            Assert.Equal("icon_Radio_Check.png", again.FindByName<Image>("imgGasCertYes").Source.ToString().Replace("File: ", ""));
+        }
+
+        [Fact]
+        public async Task ScheduleOfConditionAddsALineAndRefusesAnEmptyItem()
+        {
+            OpenReport();
+            var soc = await Menu<SOCPage>("Schedule of Condition");
+            await HostApp.Tap(soc, "btnAdd");
+            var popup = Top<Views.Popup.SOCItems.AddSOCItemPopupPage>();
+            await HostApp.Tap(popup, "btnSave");
+            Assert.True(HostApp.WaitUntil(() => Shown(ResourceMessage.requireditemName)));
+            popup.FindByName<Entry>("txtItem").Text = "Walls";
+            popup.FindByName<Editor>("txtComments").Text = "Scuffed";
+            await HostApp.Tap(popup, "btnSave");
+            Assert.True(HostApp.WaitUntil(() => Count(soc.FindByName<ListView>("flvSocData").ItemsSource) == 1));
+            Assert.Equal("Scuffed", new SOCItemService().GetAllSocData(reportId).Single().SOCcomment);
+        }
+
+        [Fact]
+        public async Task FitnessChecklistAddsAQuestionAndRefusesAnEmptyOne()
+        {
+            OpenReport();
+            var fhh = await Menu<FhhPage>("Fitness for Human Habitation");
+            await HostApp.Tap(ByHandler(fhh, "btnAdd_Tapped"));
+            var add = Top<Views.Popup.Fitness.AddFitnessHabitationPopupPage>();
+            await HostApp.Tap(add, "btnSave");
+            Assert.True(HostApp.WaitUntil(() => Shown(ResourceMessage.requiredQuestion)));
+            add.FindByName<Editor>("txtItem").Text = "Is there damp?";
+            await HostApp.Tap(add, "btnSave");
+            Assert.True(HostApp.WaitUntil(() => new SectionItemService().GetInspItemHeader(reportId, "Fitness for Human Habitation").Any(h => h.ItemName == "Is there damp?")));
+            Assert.True(HostApp.WaitUntil(() => Count(fhh.FindByName<ListView>("flvFhhData").ItemsSource) > 0));
+        }
+
+        [Fact]
+        public async Task HhsrsChecklistIsSeededFromTheTemplateAndSavesAnAnswer()
+        {
+            OpenReport();
+            var hhsrs = await Menu<HHSRSChecklistPage>("HHSRS Checklist");
+            var list = hhsrs.FindByName<ListView>("flvHHSRSData");
+            Assert.True(HostApp.WaitUntil(() => Count(list.ItemsSource) > 0), "TIMTEMPLATEDATA.db has no HHSRS rows");
+            var header = list.ItemsSource.Cast<InspectionItemHeader>().First();
+            list.NotifyRowTapped(0, null);
+            var edit = Top<Views.Popup.Fitness.EditFitnessHabitationPopupPage>();
+            edit.FindByName<Editor>("txtAnswer").Text = "Satisfactory";
+            await HostApp.Tap(edit, "btnSave");
+            Assert.True(HostApp.WaitUntil(() => new SectionItemService().GetInspItemsByItemId(reportId, header.ItemID.Value)?.FieldAnswer == "Satisfactory"));
+        }
+
+        [Fact]
+        public async Task PortableApplianceListShowsTheFlaggedItemsByRoom()
+        {
+            OpenReport();
+            new RoomService().SaveInvRooms(new invrooms { InventoryID = reportId, RoomName = "Kitchen", RoomLabel = "Kitchen", RoomOrder = 1 });
+            new SectionItemService().SaveItemInvData(new invdata { InventoryID = reportId, item_id = 1, RoomName = "Kitchen", RoomLabel = "Kitchen", SectionName = "Appliances", TypeName = "room", ItemName = "Kettle", IsPortableAppliance = true, DateTimeAdded = DateTime.Now.ToString("s") });
+            var list = await Menu<Views.NewReport.MenuOptions.PortableAppliance.PortableAppliancePage>("Portable Appliance List");
+            Assert.True(HostApp.WaitUntil(() => Descendants(list).OfType<Label>().Any(l => l.Text == "Kettle")));
+        }
+    }
+}
