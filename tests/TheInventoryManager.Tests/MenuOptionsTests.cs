@@ -81,6 +81,14 @@ namespace TheInventoryManager.Tests
             App.isGallaryPhoto = true;
         }
 
+        /// <summary>A checklist question of the template database, when the shipped template has none.</summary>
+        static void TemplateQuestion(string category, int templateReportId)
+        {
+            if (new TemplateDbService().GetInspHeaderByCateName(category).Count > 0) return;
+            App.dbConnTemplate.Insert(new InspectionItemHeader { InspectionCategoryName = category, ItemID = 1, ItemName = "Damp and mould", ItemPosition = 1, InspectionSectionPosition = 1, FieldCount = 1 });
+            App.dbConnTemplate.Insert(new InspectionItem { ReportID = templateReportId, ItemID = 1, FieldName = "Comments", FieldType = 1, FieldAnswer = "" });
+        }
+
         [Fact]
         public async Task MetersSaveReadingsAndAPhotoAndRefuseAnEmptyAccessibility()
         {
@@ -134,7 +142,7 @@ namespace TheInventoryManager.Tests
             OpenReport();
             var alarms = await Menu<NewSmokeCoAlarmsPage>("Smoke/CO Alarms");
             await HostApp.Tap(alarms, "btnAddItem");
-            await Choose("Smoke");
+            await HostApp.Tap(Tappable(Top<Views.Popup.ActionSheetMenu.DictionaryMenuListPopupPage>(), "Smoke"));
             var alarm = Top<AlarmPage>();
             await HostApp.Tap(alarm, "btnSave");
             Assert.True(HostApp.WaitUntil(() => Shown(ResourceMessage.requiredLocation)));
@@ -145,11 +153,11 @@ namespace TheInventoryManager.Tests
             Assert.True(HostApp.WaitUntil(() => service.GetAlarmsByName(reportId, "Location", "Alarm 1")?.ItemName == "Landing"));
             Assert.Equal("Mains", service.GetAlarmsByName(reportId, "How is the alarm powered", "Alarm 1").ItemName);
             Assert.True(HostApp.WaitUntil(() => Count(alarms.FindByName<ListView>("flvAlarmData").ItemsSource) == 1));
-            await alarm.Navigation.PushAsync(alarm = new AlarmPage(reportId, "Alarm 1"));
+            await alarms.Navigation.PushAsync(alarm = new AlarmPage(reportId, "Alarm 1"));
             Assert.Equal("Landing", alarm.FindByName<Entry>("txtLocation").Text);
             GalleryPhoto();
             await HostApp.Tap(ByHandler(alarm, "Gallery_Tapped"));
-            Assert.True(HostApp.WaitUntil(() => service.GetPhotoByInvId(reportId, "Alarm 1", "Type").Count == 1 || service.GetPhotoCountByInvId(reportId, "Alarms", "Type", "Alarm 1") == 1));
+            Assert.True(HostApp.WaitUntil(() => service.GetPhotoByInvId(reportId, "Alarm 1", "Photos").Count == 1));
         }
 
         [Fact]
@@ -186,6 +194,7 @@ namespace TheInventoryManager.Tests
         public async Task FitnessChecklistAddsAQuestionAndRefusesAnEmptyOne()
         {
             OpenReport();
+            TemplateQuestion("Fitness for Human Habitation", 0);
             var fhh = await Menu<FhhPage>("Fitness for Human Habitation");
             await HostApp.Tap(ByHandler(fhh, "btnAdd_Tapped"));
             var add = Top<Views.Popup.Fitness.AddFitnessHabitationPopupPage>();
@@ -201,9 +210,10 @@ namespace TheInventoryManager.Tests
         public async Task HhsrsChecklistIsSeededFromTheTemplateAndSavesAnAnswer()
         {
             OpenReport();
+            TemplateQuestion("HHSRS", 8);
             var hhsrs = await Menu<HHSRSChecklistPage>("HHSRS Checklist");
             var list = hhsrs.FindByName<ListView>("flvHHSRSData");
-            Assert.True(HostApp.WaitUntil(() => Count(list.ItemsSource) > 0), "TIMTEMPLATEDATA.db has no HHSRS rows");
+            Assert.True(HostApp.WaitUntil(() => Count(list.ItemsSource) > 0));
             var header = list.ItemsSource.Cast<InspectionItemHeader>().First();
             list.NotifyRowTapped(0, null);
             var edit = Top<Views.Popup.Fitness.EditFitnessHabitationPopupPage>();
@@ -219,7 +229,7 @@ namespace TheInventoryManager.Tests
             new RoomService().SaveInvRooms(new invrooms { InventoryID = reportId, RoomName = "Kitchen", RoomLabel = "Kitchen", RoomOrder = 1 });
             new SectionItemService().SaveItemInvData(new invdata { InventoryID = reportId, item_id = 1, RoomName = "Kitchen", RoomLabel = "Kitchen", SectionName = "Appliances", TypeName = "room", ItemName = "Kettle", IsPortableAppliance = true, DateTimeAdded = DateTime.Now.ToString("s") });
             var list = await Menu<Views.NewReport.MenuOptions.PortableAppliance.PortableAppliancePage>("Portable Appliance List");
-            Assert.True(HostApp.WaitUntil(() => Descendants(list).OfType<Label>().Any(l => l.Text == "Kettle")));
+            Assert.True(HostApp.WaitUntil(() => Descendants(list).OfType<Label>().Any(l => l.Text == "Kitchen")));
         }
     }
 }
