@@ -61,6 +61,7 @@ namespace TheInventoryManager.Droid
                     {
                         photos.Add(new ImageDetails { image = bitmap.ToBytes(), takenDate = DateTime.Now });
                     }
+                    App.isGallaryPhoto = data.ClipData != null || data.Data != null;
                     MessagingCenter.Send((App)Xamarin.Forms.Application.Current, "Photos", photos);
                 }
                 // 10: SpeechRecognitionService waits on autoEvent; a cancel leaves SpeechText empty.

@@ -92,14 +92,17 @@ namespace TheInventoryManager.Host
         public void StopSpeechToText() { }
 
         /// <summary>As MainActivity does on the gallery's result: the picked photos go out in the "Photos" message.</summary>
-        public Task OpenGallery(int? inspItemId = null, int? inventoryId = null)
+        public Task OpenGallery(int? inspItemId = null, int? inventoryId = null) => Send(true);
+
+        public Task OpenCamera() => Send(false);
+
+        static Task Send(bool fromGallery)
         {
             var photos = Picked();
+            App.isGallaryPhoto = fromGallery;
             if (photos.Count > 0) MessagingCenter.Send(HostApp.App, "Photos", photos);
             return Task.CompletedTask;
         }
-
-        public Task OpenCamera() => OpenGallery();
         public Task<List<ImageDetails>> OpenGalleryWindow() => Task.FromResult(Picked());
 
         static List<ImageDetails> Picked()
