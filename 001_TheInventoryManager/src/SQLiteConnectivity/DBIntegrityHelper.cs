@@ -90,8 +90,9 @@ namespace TheInventoryManager.SQLiteConnectivity
             {
                 conn.RunInTransaction(() =>
                 {
-                    foreach (var statement in reader.ReadToEnd().Split(new[] { ";\n", ";\r\n" }, StringSplitOptions.RemoveEmptyEntries))
-                        if (!string.IsNullOrWhiteSpace(statement) && !statement.TrimStart().StartsWith("--"))
+                    var lines = reader.ReadToEnd().Split('\n').Where(line => !line.TrimStart().StartsWith("--"));
+                    foreach (var statement in string.Join("\n", lines).Split(new[] { ";\n", ";\r\n" }, StringSplitOptions.RemoveEmptyEntries))
+                        if (!string.IsNullOrWhiteSpace(statement))
                             conn.Execute(statement);
                 });
             }
