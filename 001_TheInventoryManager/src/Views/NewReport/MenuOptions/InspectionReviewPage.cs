@@ -9,13 +9,9 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions {
 	using System.Runtime.CompilerServices;
 	using System.Windows.Input;
 	using System.Xml.Serialization;
-	using Dropbox.Api.Common;
 	using Dropbox.Api.Files;
 	using DLToolkit.Forms.Controls;
-	using FFImageLoading.Svg.Forms;
 	using HtmlAgilityPack;
-	using OfficeOpenXml;
-	using Plugin.LatestVersion.Abstractions;
 	using Plugin.Media;
 	using Plugin.Media.Abstractions;
 	using Plugin.Permissions;
@@ -23,10 +19,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions {
 	using Plugin.Settings;
 	using Rg.Plugins.Popup.Pages;
 	using Rg.Plugins.Popup.Services;
-	using Rg.Plugins.Popup.Animations;
-	using Rg.Plugins.Popup.Contracts;
 	using Rg.Plugins.Popup.Extensions;
-	using Rg.Plugins.Popup.Enums;
 	using SkiaSharp;
 	using SkiaSharp.Views.Forms;
 	using SQLite;

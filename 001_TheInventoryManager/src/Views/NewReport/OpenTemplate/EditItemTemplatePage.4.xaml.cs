@@ -295,7 +295,7 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
                                 if (s1 is int)
                                 {
                                     int photoItemId = (int)s1;
-                                    UploadItemPhotosPopup photosPopup = new UploadItemPhotosPopup(inventoryId,true);
+                                    MoveItemPhotosPopup photosPopup = new MoveItemPhotosPopup(inventoryId,true);
                                     photosPopup.Refresh += async (s, args) =>
                                     {
                                         try

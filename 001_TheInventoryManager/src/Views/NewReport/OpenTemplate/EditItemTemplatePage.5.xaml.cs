@@ -7,7 +7,6 @@ using TheInventoryManager.Utility;
 using TheInventoryManager.Views.Popup.MovePhotos;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static TheInventoryManager.Domain.Local.InvItemsEnums;
 
 namespace TheInventoryManager.Views.NewReport.OpenTemplate
 {

@@ -12,7 +12,6 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
     using Xamarin.Essentials;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
-    using static TheInventoryManager.Utility.GlobalSettings;
     #endregion
     public partial class EditItemTemplatePage : ContentPage
     {

@@ -68,8 +68,8 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions.FixFloPages
             // in its place.
             if (Device.OS == TargetPlatform.Windows || Device.OS == TargetPlatform.WinPhone)
             {
-                NavigationPage.SetHasNavigationBar(this, false);
-                NavigationPage.SetHasBackButton(this, false);
+                Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);
+                Xamarin.Forms.NavigationPage.SetHasBackButton(this, false);
                 grdNavigationBar.IsVisible = true;
             }
 
@@ -680,47 +680,10 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions.FixFloPages
         {
             try
             {
-                // The upload only runs while connected. Offline, the user sees a message, nothing
-                // is saved, and the orientation is set to landscape.
-                if (CrossConnectivity.Current.IsConnected)
-                {
-                    // The media list is reset on each upload.
-                    issueDraftMedias = new List<IssueDraftMedia>();
-                    var photoSizes = await PhotoManager.BlueImpUpload(imageBytes);
-
-                    var originalPath = imagePath;
-                    // When original file names are in use and the inventory has items, the local
-                    // path is built from the item count. Otherwise it stays the picked path.
-                    if (App.isUseOriginalFileName)
-                    {
-                        var items = await new APIRequestService().GetItemsByInventory(inventoryId);
-                        if (items != null && items.Count > 0)
-                        {
-                            originalPath = PhotoManager.OriginalPhotoPath(items.Count);
-                        }
-                    }
-
-                    var newImage = new invphoto
-                    {
-                        lastModified = takenDate ?? DateTime.Now,
-                        itemPhoto = imageBytes,
-                        invoice_id = this.inventoryId,
-                        photoUrls = photoSizes.PhotoUrls,
-                        LargePhotoBytes = imageBytes,
-                        photo_path = imagePath,
-                        local_photo_path = string.IsNullOrWhiteSpace(originalPath) || string.IsNullOrEmpty(originalPath) ? imagePath : originalPath,
-                        OriginalPhotoBytes = imageBytes
-                    };
-
-                    // The media row uses newImage.id as it stands right after construction. The
-                    // invphoto is never inserted anywhere here.
-                    SavePhotos(imageBytes, newImage.id);
-                }
-                else
-                {
-                    Common.DisplayErrorMessage(Resource.ResourceMessage.strNoInternet);
-                    Common.Orientation(Utility.Orientation.Landscape);
-                }
+                // The stamped photo is stored as a media row of the current draft, as the
+                // FixFlo camera page stores its shots.
+                var photoBytes = await PhotoProcessing.DrawTextOnImage(imageBytes, imagePath, takenDate);
+                draftService.InsertIssueDraftMedia(new IssueDraftMedia { InventoryId = inventoryId, IssueDrafId = issueDraftId, EncodedByte = photoBytes });
             }
             catch (Exception ex)
             {
