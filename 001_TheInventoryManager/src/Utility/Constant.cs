@@ -17,7 +17,9 @@ namespace TheInventoryManager.Utility
         IsSyncData,
         UseCustomCamera,
         FixFloEnabled,
-        Version
+        Version,
+        Save_Image,
+        Save_path_of_Image
     }
 
     public enum PhotoEnum
@@ -52,11 +54,15 @@ namespace TheInventoryManager.Utility
     {
         Low,
         Normal,
-        High
+        High,
+        Medium,
+        Custom
     }
 
     public enum TextAppendReplace
     {
+      Default = 0,
+      No_Option = 0,
       Append_All = 1,
       Replace_All = 2
     }
