@@ -21,5 +21,9 @@ namespace TheInventoryManager.Domain.Local
         public byte[] EncodedByte { get; set; }
 
         public int InvPhotoId { get; set; }
+
+        // Screen-only selection flag; not stored.
+        [Ignore]
+        public bool _IsCheckPhoto { get; set; }
     }
 }

@@ -21,6 +21,18 @@ namespace TheInventoryManager.Domain.Local
 
         public int? item_id { get; set; }
 
+        // Screen-only members of the inspection photo tiles (selection, picture); not stored.
+        [Ignore]
+        public bool _IsCheckPhoto { get; set; }
+        [Ignore]
+        public bool IsCheckPhoto { get; set; }
+        [Ignore]
+        public int indexNo { get; set; }
+        [Ignore]
+        public string IsCheck { get; set; }
+        [Ignore]
+        public Xamarin.Forms.ImageSource DisplayItemImage => itemPhoto == null ? null : Xamarin.Forms.ImageSource.FromStream(() => new System.IO.MemoryStream(itemPhoto));
+
         /// <summary>
         /// Image bytes are stored inline in the row.
         /// </summary>

@@ -54,6 +54,7 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
                 // Alpha 0.4 on black dims the photo underneath while keeping it visible.
                 var stackLayout = new StackLayout
                 {
+                    StyleId = "stkCheckDelete",
                     Margin = new Thickness(0),
                     BackgroundColor=new Color(0,0,0,0.4),
                     HorizontalOptions=LayoutOptions.FillAndExpand,
