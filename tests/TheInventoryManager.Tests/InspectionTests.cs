@@ -1,0 +1,166 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using TheInventoryManager.Domain.Local;
+using TheInventoryManager.Extention;
+using TheInventoryManager.Host;
+using TheInventoryManager.Resource;
+using TheInventoryManager.Services;
+using TheInventoryManager.Utility;
+using TheInventoryManager.Views.NewReport;
+using TheInventoryManager.Views.NewReport.MenuOptions;
+using TheInventoryManager.Views.NewReport.MenuOptions.FixFloPages;
+using TheInventoryManager.Views.NewReport.OpenTemplate;
+using Xamarin.Forms;
+using Xunit;
+
+namespace TheInventoryManager.Tests
+{
+    /// <summary>Inspection sections and items, the inspection review and FixFlo issue drafts, from the Host's start.</summary>
+    public class InspectionTests
+    {
+        int reportId;
+        SectionItemService items => new SectionItemService();
+
+        /// <summary>Starts the app, makes an Inspection report (section Exterior: Roof, Walls; each with a
+        /// comments box, a yes/no choice and a check box) through the app's services and opens its report screen.</summary>
+        InventoryReportPage OpenInspection()
+        {
+            HostApp.Start(ShellTests.NewDataDir());
+            reportId = new ReportService().InsertAddress(new address { InventoryID = 9, Addr1 = "2 Low Road", JobType = "Inspection" });
+            foreach (var (id, name) in new[] { (1, "Roof"), (2, "Walls") })
+            {
+                items.SaveInspItemHeader(new InspectionItemHeader { ReportID = reportId, ItemID = id, InspectionCategoryID = 1, InspectionCategoryName = "Exterior", InspectionSectionPosition = 1, ItemName = name, ItemPosition = id, FieldCount = 3, TemplateTypeNumber = 2 });
+                items.SaveInspItem(new InspectionItem { ReportID = reportId, ItemID = id, FieldName = "Comments", FieldType = 1, FieldAnswer = "" });
+                items.SaveInspItem(new InspectionItem { ReportID = reportId, ItemID = id, FieldName = "Yes/No", FieldType = 2, FieldAnswer = "" });
+                items.SaveInspItem(new InspectionItem { ReportID = reportId, ItemID = id, FieldName = "Gutters", FieldType = 3, FieldAnswer = "" });
+            }
+            var page = new InventoryReportPage(reportId, "Template", 1001, "Layout1", false);
+            Common.MasterPage.Detail = new NavigationPage(page);
+            Assert.True(HostApp.WaitUntil(() => page.FindByName<Label>("lblCategoryName").Text == "Exterior"));
+            return page;
+        }
+
+        static T Top<T>() where T : Page
+        {
+            Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage is T), "shown: " + HostApp.CurrentPage);
+            return (T)HostApp.CurrentPage;
+        }
+
+        static Task Choose(string option)
+        {
+            var list = Top<Rg.Plugins.Popup.Pages.PopupPage>().FindByName<ListView>("flvMenu");
+            int row = list.ItemsSource.Cast<object>().ToList().IndexOf(option);
+            var cell = ((ViewCell)list.TemplatedItems[row]).View;
+            if (cell.GestureRecognizers.Count > 0) return HostApp.Tap(cell);
+            list.NotifyRowTapped(row, null);
+            return Task.CompletedTask;
+        }
+
+        /// <summary>The answer row of a field (the page builds one per InspectionItem).</summary>
+        StackLayout Row(EditItemTemplatePage page, int itemId, string field) =>
+            page.FindByName<StackLayout>("slContaints").Children.OfType<Grid>().First().Children.OfType<StackLayout>()
+                .First(r => r.ClassId == "stk" + items.GetAllInspItemsByInvId(reportId, itemId).First(i => i.FieldName == field).InspectionItemID);
+
+        /// <summary>An element of a page built in code (no XAML name scope).</summary>
+        static T Field<T>(Page page, string name) => (T)page.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+
+        static IEnumerable<Element> Descendants(Element e) => new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(Descendants));
+
+        EditItemTemplatePage OpenItem(InventoryReportPage report, int itemId, string name)
+        {
+            report.Navigation.PushAsync(new EditItemTemplatePage(reportId, itemId, name, 1, false, 2, "Exterior", ""));
+            return Top<EditItemTemplatePage>();
+        }
+
+        List<string> Answers(int itemId) => items.GetAllInspItemsByInvId(reportId, itemId).Select(i => i.FieldName + "=" + i.FieldAnswer).ToList();
+
+        [Fact]
+        public async Task ItemAnswersFromTextChoiceCheckAndNotesDictionaryAreSaved()
+        {
+            var report = OpenInspection();
+            new DictionaryService().SaveInspNoteDisc(new InspectionNotesDictionary { InspectionCategoryID = 0, InspectionNote = "Moss on tiles" });
+            var page = OpenItem(report, 1, "Roof");
+
+            var comments = Row(page, 1, "Comments");
+            await HostApp.Tap(((StackLayout)comments.Children[0]).Children.OfType<Image>().First(i => i.Source.ToString().Contains("icon_NotesList")));
+            await Choose("Moss on tiles");
+            ((StackLayout)Row(page, 1, "Yes/No").Children[1]).Children.OfType<ExtRoundPicker>().First().SelectedItem = "Yes";
+            await HostApp.Tap(Row(page, 1, "Gutters"));
+            await HostApp.Tap(page, "btnSave");
+
+            Assert.True(HostApp.WaitUntil(() => !(HostApp.CurrentPage is EditItemTemplatePage)));
+            Assert.Equal(new[] { "Comments=Moss on tiles", "Yes/No=Yes", "Gutters=true" }, Answers(1));
+        }
+
+        [Fact]
+        public async Task ItemIsAddedWithTheSectionsFieldsAndDeletedWithItsPhotos()
+        {
+            var report = OpenInspection();
+            await HostApp.Tap(report, "grdAddItems");
+            var popup = Top<Rg.Plugins.Popup.Pages.PopupPage>();
+            await HostApp.Tap(popup, "btnOk");
+            Assert.True(HostApp.WaitUntil(() => HostApp.Messages.Contains(ResourceMessage.requireditemName)));
+            popup.FindByName<Entry>("txtItemName").Text = "Chimney";
+            await HostApp.Tap(popup, "btnOk");
+            Assert.True(HostApp.WaitUntil(() => items.isExistItemName(reportId, "Chimney", "Exterior")));
+            Assert.Equal(new[] { "Comments=", "Yes/No=", "Gutters=" }, Answers(3));
+
+            items.InsertInspItemPhoto(new invphoto { InventoryID = reportId, item_id = 3, itemPhoto = new byte[] { 1 } });
+            var page = OpenItem(report, 3, "Chimney");
+            await HostApp.Tap(page, "btnDelete");
+            await HostApp.Tap(Top<Rg.Plugins.Popup.Pages.PopupPage>(), "btnYes");
+            Assert.True(HostApp.WaitUntil(() => items.GetItemHeaderByItemId(reportId, 3) == null));
+            Assert.Empty(Answers(3));
+            Assert.Empty(items.GetAllItemPhotoByItemId(reportId, 3));
+        }
+
+        [Fact]
+        public async Task ReviewShowsTheSavedAnswersReadOnly()
+        {
+            var report = OpenInspection();
+            items.UpdateInspItems(reportId, 2, "Cracked render", 1, items.GetAllInspItemsByInvId(reportId, 2)[0].InspectionItemID);
+            await HostApp.Tap(report, "grdReview");
+            var review = Top<InspectionReviewPage>();
+            var view = Field<StackLayout>(review, "slInspView");
+            Assert.True(HostApp.WaitUntil(() => Descendants(view).OfType<Label>().Any(l => l.Text == "Cracked render")));
+            Assert.Contains(Descendants(view).OfType<Label>(), l => l.Text == "Walls");
+        }
+
+        [Fact]
+        public async Task IssueDraftWithAPhotoIsSavedListedAndDeletedAndNeedsATitle()
+        {
+            var report = OpenInspection();
+            new SettingsService().InsertSettings(new settings { sName = "FixFloEnabled", sValue = "1" });
+            items.InsertInspItemPhoto(new invphoto { InventoryID = reportId, item_id = 1, itemPhoto = new byte[] { 1 } });
+            var page = OpenItem(report, 1, "Roof");
+            await HostApp.Tap(page, "btnCreateIssueDraft");
+            var draft = Top<AddIssueDraftPage>();
+            var save = Field<View>(draft, "btnSave");
+
+            Field<Editor>(draft, "txtIssueTitle").Text = " ";
+            Field<Editor>(draft, "txtIssueNote").Text = "Slipped tiles over the porch";
+            await HostApp.Tap(save);
+            Assert.True(HostApp.WaitUntil(() => HostApp.Messages.Contains(ResourceMessage.requiredIssueTitle)));
+            Field<Editor>(draft, "txtIssueTitle").Text = "Roof leak";
+            await HostApp.Tap((View)Field<CheckBox>(draft, "imgCheckAll").Parent); // "include photos"
+            await HostApp.Tap(save);
+            var drafts = new IssueDraftService();
+            Assert.True(HostApp.WaitUntil(() => drafts.GetAllIssuesByInventoryId(reportId).Count == 1));
+            var saved = drafts.GetAllIssuesByInventoryId(reportId)[0];
+            Assert.Equal("Roof leak", saved.IssueTitle);
+            Assert.Single(drafts.GetAllIssuesDraftMediaByDraftId(reportId, saved.Id));
+
+            var list = new IssueDraftListPage(reportId);
+            await report.Navigation.PushAsync(list);
+            var rows = list.FindByName<ListView>("lvDraftIssues");
+            Assert.True(HostApp.WaitUntil(() => rows.ItemsSource?.Cast<IssueDraft>().Single().IssueTitle == "Roof leak"));
+            rows.NotifyRowTapped(0, null);
+            await Choose("Delete");
+            await HostApp.Tap(Top<Rg.Plugins.Popup.Pages.PopupPage>(), "btnYes");
+            Assert.True(HostApp.WaitUntil(() => drafts.GetAllIssuesByInventoryId(reportId).Count == 0));
+            Assert.Empty(drafts.GetAllIssuesDraftMediaByDraftId(reportId, saved.Id));
+        }
+    }
+}
