@@ -49,6 +49,9 @@ namespace TheInventoryManager.Host
                 initialised = true;
             }
             PopupNavigation.PopAllAsync(false);
+            // A new start is a new process: no session is held until the app reads the stored one.
+            Common.UserName = Common.Password = Common.Token = Common.FullName = Common.EmailAddress = null;
+            Common.AccountNumber = Common.UserId = 0;
             App = new App();
             Application.Current = App;
             App.DescendantAdded += (s, e) => { if (e.Element is Page page) Enable(page); };

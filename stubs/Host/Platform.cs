@@ -42,10 +42,12 @@ namespace TheInventoryManager.Host
         }
     }
 
+    /// <summary>No screen to animate on: animations jump to their end, as with the phone's animations turned off.</summary>
     class TimerTicker : Ticker
     {
         Timer timer;
-        protected override void EnableTimer() => timer = new Timer(_ => SendSignals(), null, 0, 16);
+        public override bool SystemEnabled => false;
+        protected override void EnableTimer() => timer = new Timer(_ => { lock (this) SendSignals(); }, null, 0, 16);
         protected override void DisableTimer() => timer?.Dispose();
     }
 
