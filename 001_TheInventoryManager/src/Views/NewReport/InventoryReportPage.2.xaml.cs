@@ -21,6 +21,7 @@ using TheInventoryManager.Views.Popup.Menu;
 using TheInventoryManager.Views.Popup.NewTemplate;
 using Xamarin.Forms;
 using static SQLite.SQLite3;
+using InspectionItemHeader = TheInventoryManager.Domain.Local.InspectionItemHeader;
 
 namespace TheInventoryManager.Views.NewReport
 {
@@ -553,52 +554,8 @@ namespace TheInventoryManager.Views.NewReport
 
                 RoomOptionMenuPopupPage objRoomOptionMenuPopupPage = new RoomOptionMenuPopupPage(new string[] { "Add Items", "Copy Room", "Delete Room", "Rename Room", "Review" }, ResourceMessage.roomOption + invRooms.RoomLabel);                
                 PopupNavigation.PushAsync(objRoomOptionMenuPopupPage, true);
-                objRoomOptionMenuPopupPage.isRefresh += async (se, ev) =>
-                {
-                    var result = se as string;
-                    if (result != null)
-                    {
-                        switch (result)
-                        {
-                            case Constants.ADD_ITEM:
-                                await Common.MasterPage.Detail.Navigation.PushAsync(new AddRoomPage(inventoryId, invRooms.RoomId, string.Empty, "room"));
-                                break;
-                            case Constants.COPY_ROOM:
-                                CopyRoomsPopupPage objCopyRoomsPopupPage = new CopyRoomsPopupPage(invRooms, inventoryId, reportType);
-                                PopupNavigation.PushAsync(objCopyRoomsPopupPage, true);
-                                objCopyRoomsPopupPage.isRefresh += (s1, e1) =>
-                                {
-                                    GetTemplateData(inventoryId);
-                                };
-                                break;
-                            case Constants.DELETE_ROOM:
-                                RoomOptionDeletePopupPage objRoomOptionDeletePopupPage = new RoomOptionDeletePopupPage(ResourceMessage.confirm, ResourceMessage.delete, invRooms.RoomLabel, "Yes", "No");
-                                PopupNavigation.PushAsync(objRoomOptionDeletePopupPage, true);
-                                // The popup's result isn't checked here, so the room is deleted
-                                // whenever the popup raises isRefresh.
-                                objRoomOptionDeletePopupPage.isRefresh += (s1, e1) =>
-                                {
-                                    Residential_Room_DAL resiRoomDAL = new Residential_Room_DAL();
-                                    resiRoomDAL.DeleteRoomWiseDataByroomId(invRooms.RoomId, inventoryId);
-                                    GetTemplateData(inventoryId);
-                                };
-                                break;
-                            case Constants.RENAME_ROOM:
-                                RenameRoomOptionPopupPage objRenameRoomOptionPopupPage = new RenameRoomOptionPopupPage(invRooms, inventoryId);
-                                PopupNavigation.PushAsync(objRenameRoomOptionPopupPage, true);
-                                objRenameRoomOptionPopupPage.isRefresh += (s1, e1) =>
-                                {
-                                    GetTemplateData(inventoryId);
-                                };
-                                break;
-                            case "Review":
-                                await Common.MasterPage.Detail.Navigation.PushAsync(new ReviewPage(inventoryId, string.Empty, isExported, type, reportLayout, accountNo, 0, invRooms.RoomLabel));
-                                break;
-                            default:
-                                break;
-                        }
-                    }
-                };
+                // The room options are handled by GetRoomMenuHandler (InventoryReportPage.5).
+                objRoomOptionMenuPopupPage.isRefresh += GetRoomMenuHandler(invRooms);
             }
             catch (Exception ex)
             {
@@ -650,7 +607,7 @@ namespace TheInventoryManager.Views.NewReport
                                 Navigation.PushAsync(new EditItemTemplatePage(inventoryId, insItemHeader.ItemID, insItemHeader.ItemName, categoryId, isExported, insItemHeader.TemplateTypeNumber, lblCategoryName.Text, insItemHeader.SubText));
                                 break;
                             case Constants.RENAME:
-                                RenameSectionItemPopupPage objRenameSectionItemPopupPage = new RenameSectionItemPopupPage(insItemHeader.InspectionHeaderID, insItemHeader.ItemID, insItemHeader.ItemName);
+                                AddItemPagePopup objRenameSectionItemPopupPage = new AddItemPagePopup(inventoryId, categoryId, lblCategoryName.Text, insItemHeader.ItemID);
                                 PopupNavigation.PushAsync(objRenameSectionItemPopupPage, true);
                                 objRenameSectionItemPopupPage.isRefresh += (s1, e1) =>
                                 {

@@ -194,6 +194,18 @@ namespace TheInventoryManager.Views.NewReport
             }
         }
 
+        // The rows' own tap recognisers take the tap from the lists, so they pass it on as the
+        // lists' ItemTapped would.
+        private void MyViewCell_Tapped(object sender, EventArgs e)
+        {
+            flvRooms_FlowItemTapped(flvRooms, new ItemTappedEventArgs(null, (sender as View).BindingContext));
+        }
+
+        private void ChildViewCell_Tapped(object sender, EventArgs e)
+        {
+            flvHeaderItems_FlowItemTapped(flvHeaderItems, new ItemTappedEventArgs(null, (sender as View).BindingContext));
+        }
+
         public void Dispose()
         {
             // Disposal only forces a full collection of every generation. No resources held by

@@ -312,26 +312,20 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                             // EditButton. EditButton is never added to the layout.
                             var tapGestureRecognizerEdit = new TapGestureRecognizer();
                             tapGestureRecognizerEdit.NumberOfTapsRequired = 1;
-                            // The user is checked first, and nothing happens when the check
-                            // returns false.
                             tapGestureRecognizerEdit.Tapped += async (s1, e2) =>
                             {
-                                var result = await CheckAuthorizationServices.CheckUser();
-                                if (result)
+                                // In selection mode (Multiple Delete) a tap ticks or unticks the item.
+                                if (item._IsDeleteItem)
                                 {
-                                    // Shared state is set before pushing the edit page, so that
-                                    // page and the return to this one know the edit came from the
-                                    // review screen.
-                                    c = item.RoomName;
-                                    editPage = Common.Review;
-                                    Common.backPage = "review";
-                                    // The Review type is passed together with the id so the edit
-                                    // page opens in its review mode.
-                                    ItemDetailsEditPage.RType checkImages = ItemDetailsEditPage.RType.Review;
-                                    await Navigation.PushAsync(new ItemDetailsEditPage(item.item_id, checkImages));
-
+                                    item.IsDeleteCheckItem = !item.IsDeleteCheckItem;
+                                    stkitem.BackgroundColor = item.IsDeleteCheckItem ? Color.FromHex("#ececec") : Color.Transparent;
                                     return;
                                 }
+                                // These keys let the rebuilt list scroll back to this item.
+                                Common.sectionName = item.SectionName;
+                                Common.typeName = itemType.Key;
+                                Common.tempItemId = stkitem.ClassId;
+                                await Navigation.PushAsync(new AddItemPage(inventoryId, drpRoomLabel.SelectedItem.ToString(), roomName, item.item_id, isExported, type, reportLayout, accountNo, true, item.SectionName, item.TypeName, reviewViewModel));
                             };
                             stkitem.GestureRecognizers.Add(tapGestureRecognizerEdit);
 

@@ -259,6 +259,13 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                                     };
                                     tapTapped.Tapped += async (s1, e2) =>
                                     {
+                                        // In selection mode (Multiple Delete) a tap ticks or unticks the item.
+                                        if (item._IsDeleteItem)
+                                        {
+                                            item.IsDeleteCheckItem = !item.IsDeleteCheckItem;
+                                            stkitem.BackgroundColor = item.IsDeleteCheckItem ? Color.FromHex("#ececec") : Color.Transparent;
+                                            return;
+                                        }
                                         // The row is disabled before the animation so a second tap
                                         // cannot push the edit page twice.
                                         stkitem.IsEnabled = false;

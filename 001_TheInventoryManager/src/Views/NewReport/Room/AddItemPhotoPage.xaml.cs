@@ -22,6 +22,7 @@ using TheInventoryManager.Views.Popup;
 using TheInventoryManager.Views.Popup.ActionSheetMenu;
 using TheInventoryManager.Views.Popup.Add_Room_Items;
 using TheInventoryManager.Views.Popup.DropBox;
+using TheInventoryManager.Views.Popup.MovePhotos;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SKPaintSurfaceEventArgs = SkiaSharp.Views.Forms.SKPaintSurfaceEventArgs;
@@ -446,6 +447,22 @@ namespace TheInventoryManager.Views.NewReport.Room
                 {
                     try
                     {
+                        // The popup's move button sends the photo's id: it goes to the item picked next.
+                        if (s1 is int photoId)
+                        {
+                            var movePopup = new MoveItemPhotosPopup(inventoryId, false);
+                            movePopup.Refresh += (s2, e2) =>
+                            {
+                                var item = s2 as invdata;
+                                if (item != null && item.item_id > 0)
+                                {
+                                    sectionItemService.UpdateInvPhotoItemIDById(item.item_id, photoId, inventoryId);
+                                }
+                                GetPhotosByInvId(inventoryId, itemId);
+                            };
+                            await PopupNavigation.PushAsync(movePopup);
+                            return;
+                        }
 
                         if (!Common.isInternetConnected(this))
                         {
