@@ -58,5 +58,15 @@ namespace TheInventoryManager.Domain.Local
 
 
         public string SubText { get; set; }
+
+        // Screen-only members of the report screen's item list; not stored.
+        [Ignore]
+        public bool _IsSelect { get; set; }
+        [Ignore]
+        public string _CheckImage { get; set; }
+        public string CheckChangeImage()
+        {
+            return _IsSelect ? "icon_CheckSquare.png" : "icon_UnCheckSquare.png";
+        }
     }
 }

@@ -55,5 +55,23 @@ namespace TheInventoryManager.Domain.Local
         public int OrigCheckinID {get;set;}
 
         public bool IsPortableAppliance { get; set; }
+
+        // Screen-only members (CopyRoomPage ticks, ReviewPage selection); not stored.
+        [Ignore]
+        public bool _IsSelect { get; set; }
+        [Ignore]
+        public bool IsSelect { get; set; }
+        [Ignore]
+        public string _CheckImage { get; set; }
+        [Ignore]
+        public int room_id { get; set; }
+        [Ignore]
+        public bool _IsDeleteItem { get; set; }
+        [Ignore]
+        public bool IsDeleteCheckItem { get; set; }
+        public string CheckChangeImagItem()
+        {
+            return _IsSelect ? "icon_CheckSquare.png" : "icon_UnCheckSquare.png";
+        }
     }
 }

@@ -14,7 +14,6 @@ using Size = Xamarin.Forms.Size;
 using SkiaSharp.Views.Forms;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
-using TouchTracking;
 
 namespace TheInventoryManager.Views.NewReport.MenuOptions
 {

@@ -4,7 +4,6 @@ using DLToolkit.Forms.Controls;
 using Dropbox.Api.Files;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
-using Rg.Plugins.Popup.Events;
 using Rg.Plugins.Popup.Services;
 using SkiaSharp;
 using System;
