@@ -119,9 +119,11 @@ namespace TheInventoryManager.Tests
             SaveItem("Kitchen", "Door");
             await RoomMenu(report, "Kitchen", "Copy Room");
             var copy = Top<CopyRoomPage>();
-            Field<Picker>(copy, "drpRoomLabel").SelectedItem = "Bedroom";
+            await HostApp.Tap(Tappable(copy, "Select Room"));
+            await Choose("Bedroom");
             await HostApp.Tap(Field<Button>(copy, "btnNext"));
             Descendants(Field<StackLayout>(copy, "grdContents")).OfType<CheckBox>().Last().IsChecked = true;
+            await HostApp.Tap(Tappable(copy, "Include Condition"));
             await HostApp.Tap(Field<Button>(copy, "btnCopy"));
             Assert.True(HostApp.WaitUntil(() => Items("Bedroom").Count == 1));
             Assert.Equal("Door", Items("Bedroom")[0].ItemName);
@@ -231,6 +233,7 @@ namespace TheInventoryManager.Tests
             await HostApp.Tap(report, "grdReview");
             var review = Top<ReviewPage>();
             await HostApp.Tap(Field<StackLayout>(review, "btnDeleteItem"));
+            Assert.True(HostApp.WaitUntil(() => Field<StackLayout>(review, "btnClose").IsVisible));
             await HostApp.Tap(Tappable(Field<StackLayout>(review, "stViews"), "Door"));
             await HostApp.Tap(Field<StackLayout>(review, "btnDeleteItem"));
             await HostApp.Tap(Top<DeleteConfirmationPopupPage>(), "btnYes");
