@@ -37,11 +37,5 @@ namespace TheInventoryManager.Domain.Local
         /// Image bytes are stored inline in the row.
         /// </summary>
         public byte[] itemPhoto { get; set; }
-
-        // Screen-only members of the photo lists (position shown, tick image); not stored.
-        [Ignore]
-        public int indexNo { get; set; }
-        [Ignore]
-        public string IsCheck { get; set; }
     }
 }
