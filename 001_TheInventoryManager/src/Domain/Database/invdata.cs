@@ -69,6 +69,11 @@ namespace TheInventoryManager.Domain.Local
         public bool _IsDeleteItem { get; set; }
         [Ignore]
         public bool IsDeleteCheckItem { get; set; }
+        // The portable appliance list: the room's position and the text shown for the item.
+        [Ignore]
+        public int RoomOrder { get; set; }
+        [Ignore]
+        public string Description => ItemName;
         public string CheckChangeImagItem()
         {
             return _IsSelect ? "icon_CheckSquare.png" : "icon_UnCheckSquare.png";

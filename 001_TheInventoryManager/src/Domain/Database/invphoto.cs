@@ -18,6 +18,18 @@ namespace TheInventoryManager.Domain.Local
 
         public int? OriginCheckinId { get; set; }
 
+        // The meter photo page's names: inventoryTable_id is InventoryID; the others are not stored.
+        [Ignore]
+        public int? inventoryTable_id { get => InventoryID; set => InventoryID = value; }
+        [Ignore]
+        public string item_type { get; set; }
+        [Ignore]
+        public string tenantName { get; set; }
+        [Ignore]
+        public System.DateTime dateCreated { get; set; }
+        [Ignore]
+        public System.DateTime? dateTakenPhoto { get; set; }
+
         // Front cover photo grid of the report details (AddNewReportPage); not stored.
         [Ignore]
         public bool IsRearImage { get; set; }
