@@ -24,28 +24,26 @@ namespace TheInventoryManager.Tests
                 "[{\"UserName\":\"clerk@example.com\",\"Password\":\"s3cret\",\"FirstName\":\"Ann\",\"SurName\":\"Clerk\",\"AccountNumber\":1001}]");
             server = TheInventoryManager.Server.Program.Build(new[] { "--urls", "http://127.0.0.1:0", "--Store", dir, "--Logging:LogLevel:Default=Warning" });
             await server.StartAsync();
-            Environment.SetEnvironmentVariable("TIM_SERVER", server.Urls.First() + "/");
             Utility.HttpClientFactory.BaseAddress = server.Urls.First() + "/";
         }
 
         public async Task DisposeAsync() => await server.DisposeAsync();
 
-        async Task<Page> LogIn(string user, string password, Func<bool> done)
+        async Task<Page> LogIn(string user, string password)
         {
             HostApp.Start(Path.Combine(dir, "app"));
             Page login = HostApp.CurrentPage;
             login.FindByName<Entry>("txtUsername").Text = user;
             login.FindByName<Entry>("txtPassword").Text = password;
             await HostApp.Tap(login, "btnLogin");
-            for (int i = 0; i < 100 && !done(); i++) await Task.Delay(100); // the login handler is async void
             return login;
         }
 
         [Fact]
         public async Task LogInShowsDashboardAndStoresToken()
         {
-            await LogIn("clerk@example.com", "s3cret", () => HostApp.CurrentPage.GetType().Name == "DashboardPage");
-            Assert.Equal("DashboardPage", HostApp.CurrentPage.GetType().Name);
+            await LogIn("clerk@example.com", "s3cret");
+            Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage.GetType().Name == "DashboardPage"));
             Assert.False(string.IsNullOrEmpty(Utility.Common.Token));
             Assert.Equal(Utility.Common.Token, new SettingsService().GetSettingByName("Token").sValue);
             Assert.Equal(1001, Utility.Common.AccountNumber);
@@ -57,8 +55,8 @@ namespace TheInventoryManager.Tests
         public async Task RefusedLogInStaysOnLoginPage(string user, string password, string message)
         {
             string text = (string)typeof(ResourceMessage).GetField(message).GetValue(null);
-            Page login = await LogIn(user, password, () => HostApp.Messages.Contains(text));
-            Assert.Contains(text, HostApp.Messages);
+            Page login = await LogIn(user, password);
+            Assert.True(HostApp.WaitUntil(() => HostApp.Messages.Contains(text)));
             Assert.Same(login, HostApp.CurrentPage);
         }
     }
