@@ -34,15 +34,16 @@ namespace TheInventoryManager.Tests
             Directory.CreateDirectory(Path.Combine(store, "photos", ServerId.ToString()));
             File.WriteAllText(Path.Combine(store, "reports", ServerId + ".json"), "{\"AddressData\":{\"InventoryId\":" + ServerId + ",\"AccountNo\":1001,\"Addr1\":\"7 Oak Road\",\"TownCity\":\"York\",\"Postcode\":\"YO1 7HH\",\"JobType\":\"Inventory\",\"Exported\":true,"
                 + "\"LocalCreatedDateTime\":\"2024-04-01T09:00:00\",\"Latest\":\"2024-04-01T09:00:00\"},\"InvRooms\":[{\"InventoryId\":" + ServerId + ",\"RoomName\":\"Kitchen\",\"RoomOrder\":1}],"
-                + "\"InvDatas\":[{\"InventoryId\":" + ServerId + ",\"ItemId\":1,\"RoomName\":\"Kitchen\",\"SectionName\":\"Fixtures\",\"TypeName\":\"room\",\"ItemName\":\"Sink\"}]}");
+                + "\"InvDatas\":[{\"InventoryId\":" + ServerId + ",\"ItemId\":1,\"RoomName\":\"Kitchen\",\"SectionName\":\"Fixtures\",\"TypeName\":\"room\",\"ItemName\":\"Sink\"}],\"SOCdatas\":[],\"Actions\":[]}");
             File.WriteAllText(Path.Combine(store, "photos", ServerId.ToString(), "1.json"), "{\"Id\":1,\"InventoryId\":" + ServerId + ",\"ItemId\":1,\"Photo\":\"AQID\"}");
         }
 
         /// <summary>Searches from the menu's search page and returns the results page once it lists something.</summary>
-        static SearchReportContentsPage Search(string database, string text)
+        static SearchReportContentsPage Search(string database, string text, string option = "Address")
         {
             var page = Ui.Open<SearchReportPage>("slSearchReport");
             Ui.Find<Picker>(page, "drpDatabase").SelectedItem = database;
+            Ui.Find<Picker>(page, "drpOption").SelectedItem = option;
             Ui.Find<Entry>(page, "txtSearch").Text = text;
             HostApp.Tap(Ui.Find<Button>(page, "btnSearch"));
             Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage is SearchReportContentsPage results
@@ -77,7 +78,7 @@ namespace TheInventoryManager.Tests
         {
             ShellTests.StartLoggedIn();
             MakeLocalReport();
-            Act(Search("Local", "LS1"), "Delete");
+            Act(Search("Local", "LS1", "Postcode"), "Delete");
             Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage is DeleteConfirmationPopupPage));
             HostApp.Answers.Enqueue("Yes"); // the report was never exported: the page asks again
             HostApp.Tap(HostApp.CurrentPage, "btnYes");
@@ -111,13 +112,14 @@ namespace TheInventoryManager.Tests
         {
             ShellTests.StartLoggedIn();
             MakeLocalReport();
-            Act(Search("Local", "Leeds"), "Convert to Check Out");
+            Act(Search("Local", "Leeds", "Town / City"), "Convert to Check Out");
             Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage is ConvertReportConfirmPopupPage));
             HostApp.Tap(Ui.Find<View>(HostApp.CurrentPage, "btnContinue"));
             Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage.GetType().Name == "InventoryReportPage", 20000));
             var copy = new SearchReportService().GetAllSearchReports().Single(a => a.InventoryID != LocalId);
             Assert.Equal("Check Out", copy.JobType);
-            Assert.Equal(LocalId, copy.origCheckinID);
+            Assert.Equal(0, copy.origCheckinID); // never exported: not linked, the clerk is told
+            Assert.Contains(ResourceMessage.convertLocalMessage, HostApp.Messages);
             var service = new ConvertReportService();
             Assert.Equal("Lounge", service.GetAllInvRoomsbyByInvId(copy.InventoryID).Single().RoomName);
             Assert.Equal("Door", service.GetAllInvDataByInventoryId(copy.InventoryID).Single().ItemName);
