@@ -161,6 +161,19 @@ namespace TheInventoryManager.Tests
         }
 
         [Fact]
+        public async Task LegacyAlarmsPageShowsTheOldAnswersAndSavesOne()
+        {
+            OpenReport();
+            var service = new AlarmsService();
+            service.SaveInvData(new invdata { InventoryID = reportId, item_id = 1, RoomName = "Alarms", RoomLabel = "Alarms", SectionName = "Smoke Alarm", TypeName = "Exists", ItemName = "Yes" });
+            var alarms = await Menu<SmokeCoAlarmsPage>("Smoke/CO Alarms");
+            Assert.Equal("icon_Radio_Check.png", alarms.FindByName<Image>("img1Radio1").Source.ToString().Replace("File: ", ""));
+            await HostApp.Tap(alarms, "radio3No");
+            await HostApp.Tap(alarms, "btnSave");
+            Assert.True(HostApp.WaitUntil(() => service.GetInvDataByInvId(reportId, "Smoke Alarm", "PowerType")?.ItemName == "Mains"));
+        }
+
+        [Fact]
         public async Task CertificatesSaveAnswersAndDatesAndShowThemAgain()
         {
             OpenReport();
