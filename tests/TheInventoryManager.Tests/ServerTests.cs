@@ -24,7 +24,6 @@ namespace TheInventoryManager.Tests
                 "[{\"UserName\":\"clerk@example.com\",\"Password\":\"s3cret\",\"FirstName\":\"Ann\",\"SurName\":\"Clerk\",\"AccountNumber\":1001}]");
             server = TheInventoryManager.Server.Program.Build(new[] { "--urls", "http://127.0.0.1:0", "--Store", dir, "--Logging:LogLevel:Default=Warning" });
             await server.StartAsync();
-            Utility.HttpClientFactory.BaseAddress = server.Urls.First() + "/";
         }
 
         public async Task DisposeAsync() => await server.DisposeAsync();
@@ -32,6 +31,7 @@ namespace TheInventoryManager.Tests
         async Task<Page> LogIn(string user, string password)
         {
             HostApp.Start(Path.Combine(dir, "app"));
+            Utility.HttpClientFactory.BaseAddress = server.Urls.First() + "/"; // after Start: its first run sets it from TIM_SERVER
             Page login = HostApp.CurrentPage;
             login.FindByName<Entry>("txtUsername").Text = user;
             login.FindByName<Entry>("txtPassword").Text = password;
