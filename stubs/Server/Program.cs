@@ -126,9 +126,10 @@ namespace TheInventoryManager.Server
             app.MapGet("/Address/GetInventoryDownload/{inventoryId:int}", (int inventoryId, HttpContext c) =>
             {
                 if (Report(c, inventoryId) is not JsonObject download) return Error("Report not found", 404);
-                download["SOCDatas"] = download["SOCdatas"]?.DeepClone();
-                download["ActionsList"] = download["Actions"]?.DeepClone();
-                foreach (string key in new[] { "SOCdatas", "Actions", "ExportLog", "Signatures", "IssueDrafts", "ExportInfo", "UserName" }) download.Remove(key);
+                // Parts the export did not send stay out, so the app keeps its empty lists.
+                foreach (var (from, to) in new[] { ("SOCdatas", "SOCDatas"), ("Actions", "ActionsList") })
+                    if (download[from] is JsonNode part) { download.Remove(from); download[to] = part; }
+                foreach (string key in new[] { "ExportLog", "Signatures", "IssueDrafts", "ExportInfo", "UserName" }) download.Remove(key);
                 // Photos are listed without their bytes; the app fetches each by its id.
                 download["InvPhotos"] = new JsonArray(Files(P("photos", inventoryId.ToString())).Select(p => { p["Photo"] = null; return (JsonNode)p; }).ToArray());
                 return Results.Json(download);
