@@ -83,9 +83,10 @@ namespace TheInventoryManager.Tests
             HostApp.Answers.Enqueue("Yes"); // the report was never exported: the page asks again
             HostApp.Tap(HostApp.CurrentPage, "btnYes");
             var service = new ConvertReportService();
-            Assert.True(HostApp.WaitUntil(() => !new SearchReportService().isExistReport(LocalId)));
+            // The rows go table by table on the handler's own thread: wait for a table deleted after the others.
+            Assert.True(HostApp.WaitUntil(() => service.GetAllInvRoomsbyByInvId(LocalId).Count == 0));
+            Assert.False(new SearchReportService().isExistReport(LocalId));
             Assert.Empty(service.GetAllInvDataByInventoryId(LocalId));
-            Assert.Empty(service.GetAllInvRoomsbyByInvId(LocalId));
             Assert.Empty(service.GetAllInvPhotoByInvId(LocalId));
         }
 
