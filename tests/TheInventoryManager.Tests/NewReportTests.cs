@@ -109,7 +109,7 @@ namespace TheInventoryManager.Tests
         }
 
         [Fact]
-        public async Task FrontOfPropertyPhotoFromTheCameraIsStored()
+        public async Task PropertyPhotosAreListedApartAndDeletedFromThePhotoPopup()
         {
             var tabs = await OpenNewReport();
             new SettingsService().UpdateSettings(new settings { sName = "UseCustomCamera", sValue = "1" });
@@ -126,6 +126,27 @@ namespace TheInventoryManager.Tests
             int id = new IdTableService().GetLastIdTable().CounterNumber;
             Assert.True(HostApp.WaitUntil(() => new ReportService().GetAllPhotoByItemId(id, "Front of Property").Count == 1));
             Assert.Equal(1, new ReportService().GetInvRoomsCount(id, "Front of Property"));
+
+            // A front cover photo is listed in the front cover list only.
+            HostApp.Photos.Enqueue(photo);
+            await HostApp.Tap(page, "btnFCPCamera");
+            Assert.True(HostApp.WaitUntil(() => new ReportService().GetAllPhotoByItemId(id, "Front of Property", 0).Count == 1));
+            Assert.Single(new ReportService().GetAllPhotoByItemId(id, "Front of Property"));
+
+            // Its photo page opens the photo in the popup, whose Delete removes it.
+            await HostApp.Tap(((StackLayout)page.FindByName<Button>("btnFCPCamera").Parent).Children.OfType<Button>().Single(b => b.Text == "Photos"));
+            Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage is ReportPhotoPage));
+            var list = Ui.Find<DLToolkit.Forms.Controls.FlowListView>(HostApp.CurrentPage, "flvItemPhotos");
+            Assert.True(HostApp.WaitUntil(() => list.FlowItemsSource?.Count == 1));
+            var tile = (View)list.FlowColumnTemplate.CreateContent();
+            tile.BindingContext = list.FlowItemsSource[0];
+            await HostApp.Tap(tile);
+            Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage is Views.Popup.NewReport.ReportPhotoPopupPage));
+            var carousel = HostApp.CurrentPage.FindByName<CarouselView.FormsPlugin.Abstractions.CarouselViewControl>("cvReportPhotos");
+            HostApp.Answers.Enqueue("Yes");
+            await HostApp.Tap(((View)carousel.ItemTemplate.CreateContent()).FindByName<Image>("btnDelete"));
+            Assert.True(HostApp.WaitUntil(() => new ReportService().GetAllPhotoByItemId(id, "Front of Property", 0).Count == 0));
+            Assert.Single(new ReportService().GetAllPhotoByItemId(id, "Front of Property"));
         }
     }
 }

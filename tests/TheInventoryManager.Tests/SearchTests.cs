@@ -63,11 +63,12 @@ namespace TheInventoryManager.Tests
         }
 
         [Fact]
-        public void LocalReportIsFoundByAddressAndOpened()
+        public void LocalReportIsFoundByTownAndOpened()
         {
             ShellTests.StartLoggedIn();
             MakeLocalReport();
-            var results = Search("Local", "elm");
+            new ConvertReportService().SaveAddress(new address { InventoryID = LocalId + 1, Addr1 = "3 Elm Close", Postcode = "LS2 1AA", JobType = "Inventory" }); // no town
+            var results = Search("Local", "leeds", "Town / City");
             Assert.Equal(LocalId, ((address)results.FindByName<ListView>("flvSearchReports").ItemsSource.Cast<object>().Single()).InventoryID);
             Act(results, "Open");
             Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage.GetType().Name == "InventoryReportPage"));

@@ -42,22 +42,21 @@ namespace TheInventoryManager.Services
                 {
                     if (searchType == "Address")
                     {
-                        // The match is a case-insensitive substring check with both sides trimmed.
-                        // If a field is null the exception is logged and the full, unfiltered list
-                        // loaded above is returned.
-                        searchReports = searchReports.Where(x => x.Addr1.Trim().ToLower().Contains(searchText.Trim().ToLower())).ToList();
+                        // The match is a case-insensitive substring check with both sides trimmed;
+                        // a row whose field is empty (null) does not match.
+                        searchReports = searchReports.Where(x => x.Addr1?.Trim().ToLower().Contains(searchText.Trim().ToLower()) == true).ToList();
                     }
                     else if(searchType == "TownCity")
                     {
-                        searchReports = searchReports.Where(x => x.TownCity.Trim().ToLower().Contains(searchText.Trim().ToLower())).ToList();
+                        searchReports = searchReports.Where(x => x.TownCity?.Trim().ToLower().Contains(searchText.Trim().ToLower()) == true).ToList();
                     }
                     else if(searchType == "County")
                     {
-                        searchReports = searchReports.Where(x => x.County.Trim().ToLower().Contains(searchText.Trim().ToLower())).ToList();
+                        searchReports = searchReports.Where(x => x.County?.Trim().ToLower().Contains(searchText.Trim().ToLower()) == true).ToList();
                     }
                     else if(searchType == "Postcode")
                     {
-                        searchReports = searchReports.Where(x => x.Postcode.Trim().ToLower().Contains(searchText.Trim().ToLower())).ToList();
+                        searchReports = searchReports.Where(x => x.Postcode?.Trim().ToLower().Contains(searchText.Trim().ToLower()) == true).ToList();
                     }
                     else if (searchType == "ReportNumber")
                     {

@@ -145,9 +145,12 @@ namespace TheInventoryManager.Utility
             return File.GetLastWriteTime(path);
         }
 
-        /// <summary>indexNo is a screen-only number that each photo list sets as it loads; nothing stored needs renumbering.</summary>
-        public static void UpdateInvPhotoIndexNo()
+        /// <summary>Numbers the photos 1..n in list order; indexNo is a screen-only number (the photo popup opens at indexNo - 1).</summary>
+        public static void UpdateInvPhotoIndexNo(List<Domain.Local.invphoto> photos)
         {
+            int i = 1;
+            foreach (var photo in photos)
+                photo.indexNo = i++;
         }
 
         public static T JsonDeserialize<T>(string json) => JsonConvert.DeserializeObject<T>(json);

@@ -1,6 +1,7 @@
 using SQLite;
 using System;
 using System.ComponentModel;
+using System.Linq;
 namespace TheInventoryManager.Domain.Local
 {
     public class address : INotifyPropertyChanged
@@ -67,6 +68,9 @@ namespace TheInventoryManager.Domain.Local
         public string displayReportId => Convert.ToString(InventoryID);
         public string displayTitle => Addr1 + " " + TownCity + " " + Postcode;
         public string DisplayReportTitle => string.IsNullOrEmpty(ReportTitle) ? JobType : ReportTitle;
+        public string displayLocalDateTime1 => !string.IsNullOrEmpty(CompletedDateTime) ? "Completed: " + Convert.ToDateTime(CompletedDateTime).ToString("dd/MM/yyyy")
+            : !string.IsNullOrEmpty(ExportedDateTime) ? "Exported: " + displayExportedDateTime : "Created: " + displayLocalCreatedDateTime;
+        public string displayAddress => string.Join(", ", new[] { Addr1, Addr2, TownCity, County, Postcode }.Where(x => !string.IsNullOrWhiteSpace(x)));
         [Ignore]
         public string _CheckImage { get; set; }
         [Ignore]

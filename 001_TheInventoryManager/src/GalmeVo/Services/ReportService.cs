@@ -241,10 +241,11 @@ namespace TheInventoryManager.Services
             else
             {
                 // In this branch itemId is not used at all. The room's photos are found through
-                // its General/General invdata row.
+                // its General/General invdata row; the front cover photos (item 0, listed by the
+                // branch above) are left out.
                 invphotoList = dbConn.Query<invphoto>("select * from" + "[invphoto] where InventoryID = ? and item_id in " +
                                                        "(select Item_Id from" + "[invdata] where InventoryID = ? and RoomName = ? and TypeName = ? and SectionName= ?) order by id",
-                                                        InventoryId, InventoryId, RoomName, "General", "General").ToList();
+                                                        InventoryId, InventoryId, RoomName, "General", "General").Where(x => x.item_id != 0).ToList();
             }
 
 

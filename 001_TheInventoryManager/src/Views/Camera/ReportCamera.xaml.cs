@@ -609,10 +609,10 @@ namespace TheInventoryManager.Views.Camera
                 itemId = itemId == null ? null : itemId + 1;
 
                 // A result of 0 means no item exists yet for this room. Any other value is reused
-                // as the photo's item id.
+                // as the photo's item id, except for FOC photos, which always take item id 0.
                 int? result1 = reportService.GetItemIdByInventory(inventroyId, photoType);
 
-                if (result1 == 0)
+                if (result1 == 0 || isFOCPhoto)
                 {
                     //add invtory data at first for photos
                     Domain.Local.invdata invData = new Domain.Local.invdata()

@@ -145,8 +145,9 @@ namespace TheInventoryManager.Views.NewReport
 
                 var invdataItemId = reportService.GetItemIdByInventory(inventroyId, photoType);
                 // A zero id for this photo type means no item row exists yet. Otherwise the photo
-                // is linked to the existing item and the +1 id is discarded.
-                if (invdataItemId == 0)
+                // is linked to the existing item and the +1 id is discarded. Front cover photos
+                // always go to the item 0 row, made here if it is missing.
+                if (invdataItemId == 0 || isFCPhoto)
                 {
                     invdata randomInvdata = new invdata
                     {

@@ -360,7 +360,7 @@ namespace TheInventoryManager.Views.NewReport
                                 // from the file.
                                 DateTime? date = DateTime.Now;
                                 ProcessPhoto(mediaData, results.Path, true, PhotoEnum.Front_of_Property.ToString().Replace("_", " "), date);
-                                GetImageByItemId(inventroyId, PhotoEnum.Front_of_Property.ToString().Replace("_", " "), true);
+                                GetFCPImageByItemId(inventroyId, PhotoEnum.Front_of_Property.ToString().Replace("_", " "), true);
                                 results.Dispose();
                             }
                         }

@@ -143,7 +143,7 @@ namespace TheInventoryManager.Views.NewReport
                                             // a name ever repeats.
                                             await dbx.Files.UploadAsync("/Inventory/Inv-" + System.Guid.NewGuid().ToString() + ".jpg", WriteMode.Overwrite.Instance, body: stream);
                                             Common.DisplaySuccessMessage(ResourceMessage.imgUploaded, 2);
-                                            GetFCPImageByItemId(inventroyId, PhotoEnum.Front_of_Property.ToString().Replace("_", " "), false);
+                                            GetFCPImageByItemId(inventroyId, PhotoEnum.Front_of_Property.ToString().Replace("_", " "), true);
                                         }
                                     }
                                     else

@@ -10,6 +10,7 @@ using TheInventoryManager.Services;
 using TheInventoryManager.Utility;
 using TheInventoryManager.Views.DropBox;
 using TheInventoryManager.Views.Popup.NewReport;
+using TheInventoryManager.Views.Popup.MovePhotos;
 using Rg.Plugins.Popup.Services;
 using TheInventoryManager.Extention;
 
@@ -91,13 +92,26 @@ namespace TheInventoryManager.Views.NewReport
 
                         var popup = new ReportPhotoPopupPage(invPhoto.InventoryID, invPhoto.item_id, invPhoto.itemPhoto, invPhoto.id, invPhoto.indexNo, photoType, isFCPhoto);
 
-                        // The popup reports its outcome through the sender's string: "Dropbox"
-                        // uploads the passed image bytes, "Remove" only reloads the photo list.
+                        // The popup reports its outcome through the sender: the photo's id moves
+                        // it to the item picked next, "Dropbox" uploads the passed image bytes,
+                        // "Remove" only reloads the photo list.
                         popup.isRefresh += async (s1, e1) =>
                         {
                             try
                             {
-                                if (s1.ToString() == "Dropbox")
+                                if (s1 is int photoId)
+                                {
+                                    var movePopup = new MoveItemPhotosPopup(inventroyId, false);
+                                    movePopup.Refresh += (s2, e2) =>
+                                    {
+                                        var item = s2 as invdata;
+                                        if (item != null && item.item_id > 0)
+                                            new SectionItemService().UpdateInvPhotoItemIDById(item.item_id, photoId, inventroyId);
+                                        GetImageByItemId(inventroyId, photoType);
+                                    };
+                                    await PopupNavigation.PushAsync(movePopup);
+                                }
+                                else if (s1.ToString() == "Dropbox")
                                 {
                                     // The loading dialog is shown before the connectivity check,
                                     // so the early return still reaches the finally block that

@@ -164,11 +164,10 @@ namespace TheInventoryManager.Views.NewReport
             // Keeps the loading indicator on screen for 500 ms before the store calls below, which
             // run synchronously.
             await Task.Delay(500);
-            // The index numbers are updated before the query, so the ordering by indexNo uses the
-            // refreshed values.
-            Common.UpdateInvPhotoIndexNo();
             invPhotos = new List<invphoto>();
             invPhotos = reportService.GetAllPhotoByItemId(InventoryId, photoType, isFCPhoto ? 0 : -1);
+            // The photos are numbered 1..n in list order before the ordering by indexNo.
+            Common.UpdateInvPhotoIndexNo(invPhotos);
             invPhotos = invPhotos.OrderBy(x => x.indexNo).ToList();
             flvItemPhotos.FlowItemsSource = invPhotos;
             lblPhotoCount.Text = invPhotos.Count().ToString();
