@@ -68,9 +68,18 @@ namespace TheInventoryManager.Tests
 
         static IEnumerable<Element> Descendants(Element e) => new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(Descendants));
 
-        EditItemTemplatePage OpenItem(InventoryReportPage report, int itemId, string name)
+        /// <summary>The report screen's row of an item: 0 its answered box, 1 its name (a tap opens it), 2 its "..." menu.</summary>
+        View ItemRow(InventoryReportPage report, int itemId, int part)
         {
-            report.Navigation.PushAsync(new EditItemTemplatePage(reportId, itemId, name, 1, false, 2, "Exterior", ""));
+            var list = report.FindByName<ListView>("flvHeaderItems");
+            Assert.True(HostApp.WaitUntil(() => list.ItemsSource.Cast<InspectionItemHeader>().Any(h => h.ItemID == itemId)));
+            int row = list.ItemsSource.Cast<InspectionItemHeader>().ToList().FindIndex(h => h.ItemID == itemId);
+            return ((Grid)((ViewCell)list.TemplatedItems[row]).View).Children[part];
+        }
+
+        async Task<EditItemTemplatePage> OpenItem(InventoryReportPage report, int itemId)
+        {
+            await HostApp.Tap(ItemRow(report, itemId, 1));
             return Top<EditItemTemplatePage>();
         }
 
@@ -81,7 +90,7 @@ namespace TheInventoryManager.Tests
         {
             var report = OpenInspection();
             new DictionaryService().SaveInspNoteDisc(new InspectionNotesDictionary { InspectionCategoryID = 0, InspectionNote = "Moss on tiles" });
-            var page = OpenItem(report, 1, "Roof");
+            var page = await OpenItem(report, 1);
 
             var comments = Row(page, 1, "Comments");
             await HostApp.Tap(((StackLayout)comments.Children[0]).Children.OfType<Image>().First(i => i.Source.ToString().Contains("icon_NotesList")));
@@ -92,6 +101,43 @@ namespace TheInventoryManager.Tests
 
             Assert.True(HostApp.WaitUntil(() => !(HostApp.CurrentPage is EditItemTemplatePage)));
             Assert.Equal(new[] { "Comments=Moss on tiles", "Yes/No=Yes", "Gutters=true" }, Answers(1));
+            Assert.True(HostApp.WaitUntil(() => ((CheckBox)ItemRow(report, 1, 0)).IsChecked));
+            Assert.False(((CheckBox)ItemRow(report, 2, 0)).IsChecked);
+        }
+
+        [Fact]
+        public async Task ItemRowMenuRenamesAndDeletesTheItem()
+        {
+            var report = OpenInspection();
+            await HostApp.Tap(ItemRow(report, 2, 2));
+            await Choose("Rename");
+            var rename = Top<Rg.Plugins.Popup.Pages.PopupPage>();
+            rename.FindByName<Entry>("txtItemName").Text = "Front walls";
+            await HostApp.Tap(rename, "btnOk");
+            Assert.True(HostApp.WaitUntil(() => Descendants(ItemRow(report, 2, 1)).OfType<Label>().Any(l => l.Text == "Front walls")));
+
+            await HostApp.Tap(ItemRow(report, 2, 2));
+            await Choose("Delete");
+            await HostApp.Tap(Top<Rg.Plugins.Popup.Pages.PopupPage>(), "btnYes");
+            Assert.True(HostApp.WaitUntil(() => items.GetItemHeaderByItemId(reportId, 2) == null));
+            Assert.Empty(Answers(2));
+        }
+
+        [Fact]
+        public async Task GalleryPhotosReachTheItemAndAreTickedOnItsPhotosPage()
+        {
+            var report = OpenInspection();
+            var page = await OpenItem(report, 1);
+            MenuOptionsTests.GalleryPhoto();
+            await HostApp.Tap(page, "btnCameraGallary");
+            Assert.True(HostApp.WaitUntil(() => items.GetAllItemPhotoByItemId(reportId, 1).Count == 1));
+
+            await HostApp.Tap(Descendants(page).OfType<Button>().First(b => b.Text == "Photos")); // the item has a check box
+            var photos = Top<EditItemTemplatePhotoPage>();
+            var list = photos.FindByName<DLToolkit.Forms.Controls.FlowListView>("flvItemPhotos");
+            Assert.True(HostApp.WaitUntil(() => list.FlowItemsSource?.Count == 1));
+            await HostApp.Tap(Descendants(((ViewCell)list.TemplatedItems[0]).View).OfType<StackLayout>().First(s => s.GestureRecognizers.Count > 0 && s.Children.FirstOrDefault() is Image));
+            Assert.Equal("Delete (1)", photos.FindByName<Label>("lblPhotoCount").Text);
         }
 
         [Fact]
@@ -108,7 +154,7 @@ namespace TheInventoryManager.Tests
             Assert.Equal(new[] { "Comments=", "Yes/No=", "Gutters=" }, Answers(3));
 
             items.InsertInspItemPhoto(new invphoto { InventoryID = reportId, item_id = 3, itemPhoto = new byte[] { 1 } });
-            var page = OpenItem(report, 3, "Chimney");
+            var page = await OpenItem(report, 3);
             await HostApp.Tap(page, "btnDelete");
             await HostApp.Tap(Top<Rg.Plugins.Popup.Pages.PopupPage>(), "btnYes");
             Assert.True(HostApp.WaitUntil(() => items.GetItemHeaderByItemId(reportId, 3) == null));
@@ -134,7 +180,7 @@ namespace TheInventoryManager.Tests
             var report = OpenInspection();
             new SettingsService().InsertSettings(new settings { sName = "FixFloEnabled", sValue = "1" });
             items.InsertInspItemPhoto(new invphoto { InventoryID = reportId, item_id = 1, itemPhoto = new byte[] { 1 } });
-            var page = OpenItem(report, 1, "Roof");
+            var page = await OpenItem(report, 1);
             await HostApp.Tap(page, "btnCreateIssueDraft");
             var draft = Top<AddIssueDraftPage>();
             var save = Field<View>(draft, "btnSave");
@@ -145,12 +191,16 @@ namespace TheInventoryManager.Tests
             Assert.True(HostApp.WaitUntil(() => HostApp.Messages.Contains(ResourceMessage.requiredIssueTitle)));
             Field<Editor>(draft, "txtIssueTitle").Text = "Roof leak";
             await HostApp.Tap((View)Field<CheckBox>(draft, "imgCheckAll").Parent); // "include photos"
-            await HostApp.Tap(save);
+            MenuOptionsTests.GalleryPhoto();
+            await HostApp.Tap(Field<View>(draft, "btnCameraGallary")); // saves the draft, then the pick is its own shot
             var drafts = new IssueDraftService();
             Assert.True(HostApp.WaitUntil(() => drafts.GetAllIssuesByInventoryId(reportId).Count == 1));
             var saved = drafts.GetAllIssuesByInventoryId(reportId)[0];
-            Assert.Equal("Roof leak", saved.IssueTitle);
-            Assert.Single(drafts.GetAllIssuesDraftMediaByDraftId(reportId, saved.Id));
+            Assert.True(HostApp.WaitUntil(() => drafts.GetAllIssuesDraftMediaByDraftId(reportId, saved.Id).Count == 2));
+            await HostApp.Tap(save);
+            Assert.True(HostApp.WaitUntil(() => !(HostApp.CurrentPage is AddIssueDraftPage)));
+            Assert.Equal("Roof leak", drafts.GetAllIssuesByInventoryId(reportId)[0].IssueTitle);
+            Assert.Equal(2, drafts.GetAllIssuesDraftMediaByDraftId(reportId, saved.Id).Count); // the ticked photo and the draft's own shot
 
             var list = new IssueDraftListPage(reportId);
             await report.Navigation.PushAsync(list);

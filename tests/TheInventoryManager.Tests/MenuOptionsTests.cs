@@ -71,7 +71,7 @@ namespace TheInventoryManager.Tests
         static bool Shown(string message) => HostApp.Messages.Contains(message);
 
         /// <summary>A photo in the phone's gallery, handed over on the next gallery pick.</summary>
-        static void GalleryPhoto()
+        internal static void GalleryPhoto()
         {
             var path = Path.Combine(HostApp.DataDir, Guid.NewGuid() + ".jpg");
             using (var bitmap = new SKBitmap(8, 8))
@@ -204,7 +204,7 @@ namespace TheInventoryManager.Tests
         }
 
         [Fact]
-        public async Task FitnessChecklistAddsAQuestionAndRefusesAnEmptyOne()
+        public async Task FitnessChecklistAddsAQuestionRefusesAnEmptyOneAndDeletesByLongPress()
         {
             OpenReport();
             TemplateQuestion("Fitness for Human Habitation", 0);
@@ -215,12 +215,19 @@ namespace TheInventoryManager.Tests
             Assert.True(HostApp.WaitUntil(() => Shown(ResourceMessage.requiredQuestion)));
             add.FindByName<Editor>("txtItem").Text = "Is there damp?";
             await HostApp.Tap(add, "btnSave");
-            Assert.True(HostApp.WaitUntil(() => new SectionItemService().GetInspItemHeader(reportId, "Fitness for Human Habitation").Any(h => h.ItemName == "Is there damp?")));
-            Assert.True(HostApp.WaitUntil(() => Count(fhh.FindByName<ListView>("flvFhhData").ItemsSource) > 0));
+            var list = fhh.FindByName<ListView>("flvFhhData");
+            Assert.True(HostApp.WaitUntil(() => list.ItemsSource.Cast<InspectionItemHeader>().Any(h => h.ItemName == "Is there damp?")));
+            HostApp.Answers.Enqueue("Delete");
+            HostApp.Answers.Enqueue("YES");
+            Pressed(list, list.ItemsSource.Cast<InspectionItemHeader>().ToList().FindIndex(h => h.ItemName == "Is there damp?")).HandleLongPress(null, EventArgs.Empty);
+            Assert.True(HostApp.WaitUntil(() => !new SectionItemService().GetInspItemHeader(reportId, "Fitness for Human Habitation").Any(h => h.ItemName == "Is there damp?")));
         }
 
+        /// <summary>The grid of a list row that takes the presses (the phone's renderer calls its handlers).</summary>
+        static ExtGrid Pressed(ListView list, int row) => Descendants(((ViewCell)list.TemplatedItems[row]).View).OfType<ExtGrid>().Single();
+
         [Fact]
-        public async Task HhsrsChecklistIsSeededFromTheTemplateAndSavesAnAnswer()
+        public async Task HhsrsChecklistIsSeededFromTheTemplateShowsASavedAnswerAndEditsTheQuestionByLongPress()
         {
             OpenReport();
             TemplateQuestion("HHSRS", 8);
@@ -233,6 +240,10 @@ namespace TheInventoryManager.Tests
             edit.FindByName<Editor>("txtAnswer").Text = "Satisfactory";
             await HostApp.Tap(edit, "btnSave");
             Assert.True(HostApp.WaitUntil(() => new SectionItemService().GetInspItemsByItemId(reportId, header.ItemID.Value)?.FieldAnswer == "Satisfactory"));
+            Assert.True(HostApp.WaitUntil(() => Descendants(Pressed(list, 0)).OfType<Label>().Any(l => l.Text == "Satisfactory" && l.IsVisible)));
+            HostApp.Answers.Enqueue("Edit Question");
+            Pressed(list, 0).HandleLongPress(null, EventArgs.Empty);
+            Top<Views.Popup.Fitness.AddFitnessHabitationPopupPage>();
         }
 
         [Fact]

@@ -64,6 +64,20 @@ namespace TheInventoryManager.Domain.Local
         public bool _IsSelect { get; set; }
         [Ignore]
         public string _CheckImage { get; set; }
+        // What the item rows show (report screen, FHH and HHSRS lists): the sub text, the item's
+        // first answer (DisplayComment, filled by the page that loads the rows) and whether it has one.
+        [Ignore]
+        public string DisplaySubText => SubText;
+        [Ignore]
+        public bool isSubText => !string.IsNullOrEmpty(SubText);
+        [Ignore]
+        public string DisplayComment { get; set; }
+        [Ignore]
+        public bool isComment => !string.IsNullOrEmpty(DisplayComment);
+        [Ignore]
+        public string DisplayFitnessAnsImage => isComment ? "icon_CheckAns.png" : "icon_UnCheckAns.png";
+        [Ignore]
+        public string DisplayHHSRSAnsImage => DisplayFitnessAnsImage;
         public string CheckChangeImage()
         {
             return _IsSelect ? "icon_CheckSquare.png" : "icon_UnCheckSquare.png";

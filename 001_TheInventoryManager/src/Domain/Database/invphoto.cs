@@ -52,7 +52,7 @@ namespace TheInventoryManager.Domain.Local
         [Ignore]
         public int indexNo { get; set; }
         [Ignore]
-        public string IsCheck { get; set; }
+        public string IsCheck { get; set; } = "icon_UnCheckWhite.png";
         [Ignore]
         public Xamarin.Forms.ImageSource DisplayItemImage => itemPhoto == null ? null : Xamarin.Forms.ImageSource.FromStream(() => new System.IO.MemoryStream(itemPhoto));
 

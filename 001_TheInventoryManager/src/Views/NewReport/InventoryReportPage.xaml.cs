@@ -28,6 +28,8 @@ namespace TheInventoryManager.Views.NewReport
         public InventoryReportPage(int inventoryId, string type,int accountNo, string reportLayout,bool isExported)
         {
             InitializeComponent();
+            // The inspection item rows (tap opens the item, its "..." menu renames or deletes it) are built by CreateItemTemplate (.7).
+            flvHeaderItems.ItemTemplate = CreateItemTemplate();
 
 			Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.SetUseSafeArea(On<Xamarin.Forms.PlatformConfiguration.iOS>(), false);
             Common.Orientation(Utility.Orientation.Unspecified);
@@ -380,6 +382,7 @@ namespace TheInventoryManager.Views.NewReport
                         // The check image is worked out per header before binding, so the list
                         // shows each header's current checked state.
                         checkedHeader._CheckImage = checkedHeader.CheckChangeImage();
+                        checkedHeader.DisplayComment = sectionItemService.GetAnswerByItemId(inventoryId, checkedHeader.ItemID)?.FieldAnswer;
                     }
 
                     flvHeaderItems.ItemsSource = inspectionItemHeaders.ToList();

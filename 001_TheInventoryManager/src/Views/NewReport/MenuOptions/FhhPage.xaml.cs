@@ -78,6 +78,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                 List<InspectionItemHeader> resources = sectionItemService.GetInspItemHeader(inventoryId, "Fitness for Human Habitation");
                 if (resources.Count > 0)
                 {
+                    resources.ForEach(header => header.DisplayComment = sectionItemService.GetAnswerByItemId(inventoryId, header.ItemID)?.FieldAnswer);
                     flvFhhData.IsVisible = true;
                     flvFhhData.ItemsSource = resources.ToList();
                     slNoRecords.IsVisible = false;

@@ -222,11 +222,9 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
                                         // child of the block, which must be a Label.
                                         Label item = (stkmain.Children.LastOrDefault()) as Label;
 
-                                        // The check state is taken from the image file name once
-                                        // the "File: " prefix is stripped from the source's string
-                                        // form. A checked box stores the label text and an
-                                        // unchecked one stores an empty string.
-                                        if ((ctrls as Image).Source.ToString().Replace("File: ", "") == "icon_CheckSquare.png")
+                                        // A checked box stores the label text and an unchecked
+                                        // one stores an empty string.
+                                        if ((ctrls as CheckBox).IsChecked)
                                         {
                                             inspectionItem.FieldAnswer = item.Text;
                                         }

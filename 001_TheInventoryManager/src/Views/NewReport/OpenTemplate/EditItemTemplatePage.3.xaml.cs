@@ -633,8 +633,8 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
         }
 
         /// <summary>
-        /// On Android and iOS, the media service handles picking and storing the photos itself. On
-        /// Windows, the picked photos come back here and are stamped and saved one by one.
+        /// On Android and iOS, the picked photos come back in the "Photos" message; on Windows they
+        /// come back here. Either way they are stamped and saved one by one.
         /// </summary>
         public async void OpenGallary()
         {
@@ -643,6 +643,20 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
                 List<TheInventoryManager.Utility.ImageDetails> photos = new List<TheInventoryManager.Utility.ImageDetails>();
                 if (Device.OS == TargetPlatform.Android || Device.OS == TargetPlatform.iOS)
                 {
+                    // Taken once, by the page that asked (as EditItemTemplatePhotoPage does).
+                    App.currPhotoPage = this;
+                    MessagingCenter.Unsubscribe<App, List<TheInventoryManager.Utility.ImageDetails>>(this, "Photos");
+                    MessagingCenter.Subscribe<App, List<TheInventoryManager.Utility.ImageDetails>>(this, "Photos", (s1, arg) =>
+                    {
+                        if (arg.Count() > 0)
+                        {
+                            foreach (var itemPhoto in arg)
+                                ProcessPhoto(itemPhoto.image, itemPhoto.imgPath, InspItemId, itemPhoto.takenDate);
+                            isRefresh = false;
+                            GetImageByItemId(inventoryId, InspItemId);
+                            MessagingCenter.Unsubscribe<App, List<TheInventoryManager.Utility.ImageDetails>>(this, "Photos");
+                        }
+                    });
                     await DependencyService.Get<DependencyServices.IMediaService>().OpenGallery(InspItemId, inventoryId);
                 }
                 else if (Device.OS == TargetPlatform.WinPhone || Device.OS == TargetPlatform.Windows)

@@ -97,6 +97,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                 List<InspectionItemHeader> mInspItemsLst = sectionItemService.GetInspItemHeader(inventoryId, "HHSRS");
                 if (mInspItemsLst.Count > 0)
                 {
+                    mInspItemsLst.ForEach(header => header.DisplayComment = sectionItemService.GetAnswerByItemId(inventoryId, header.ItemID)?.FieldAnswer);
                     flvHHSRSData.IsVisible = true;
                     flvHHSRSData.ItemsSource = mInspItemsLst.ToList();
                     slNoRecords.IsVisible = false;

@@ -539,8 +539,22 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions.FixFloPages
                     List<ImageDetails> list = new List<ImageDetails>();
                     if (Device.OS == TargetPlatform.iOS || Device.OS == TargetPlatform.Android)
                     {
-                        // On iOS and Android the picker is opened with inventoryId, and photos
-                        // picked there are not processed by this handler.
+                        // On iOS and Android the picked photos come back in the "Photos" message,
+                        // taken once (as EditItemTemplatePhotoPage does) and stored as on Windows.
+                        MessagingCenter.Unsubscribe<App, List<ImageDetails>>(this, "Photos");
+                        MessagingCenter.Subscribe<App, List<ImageDetails>>(this, "Photos", (s1, arg) =>
+                        {
+                            if (arg.Count() > 0)
+                            {
+                                foreach (var item in arg)
+                                {
+                                    ProcessPhoto(item.image, item.imgPath, item.takenDate);
+                                }
+                                isRefresh = false;
+                                GetIssueDraftMediaByDraftId(inventoryId, issueDraftId);
+                                MessagingCenter.Unsubscribe<App, List<ImageDetails>>(this, "Photos");
+                            }
+                        });
                         await DependencyService.Get<IMediaService>().OpenGallery(0, inventoryId);
                     }
                     else if (Device.OS == TargetPlatform.WinPhone || Device.OS == TargetPlatform.Windows)
@@ -652,11 +666,12 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions.FixFloPages
                     var includePhotos = invphotos.Where(x => x._IsCheckPhoto).ToList();
                     if (includePhotos.Count > 0)
                     {
-                        // Any checked photo makes the old draft media links get deleted first, so
-                        // the new set replaces the old one rather than adding to it. If no photo
-                        // is checked, the existing links are left as they are, so unchecking every
-                        // photo does not clear them.
-                        draftService.DeleteDraftMediaById(issueDraftId); // Delete Old IssueDraftMedia
+                        // Any checked photo makes the old links to the item's photos get deleted
+                        // first, so the new set replaces the old one rather than adding to it; the
+                        // draft's own camera and gallery shots stay. If no photo is checked, the
+                        // existing links are left as they are, so unchecking every photo does not
+                        // clear them.
+                        new Services.SectionItemService().DeleteDraftMedia(inventoryId, ItemId); // Delete Old links
                     }
                     foreach (var includePhoto in includePhotos)
                     {
