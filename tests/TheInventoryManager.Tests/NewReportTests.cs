@@ -16,14 +16,14 @@ namespace TheInventoryManager.Tests
     public class NewReportTests
     {
         /// <summary>Dashboard "add new" tile → New Report page (report type and template tabs).</summary>
-        static async Task<TemplateTabbedPage> OpenNewReport()
+        internal static async Task<TemplateTabbedPage> OpenNewReport()
         {
             await HostApp.Tap(ShellTests.StartLoggedIn(), "grdAddNew");
             Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage is TemplateTabbedPage));
             return (TemplateTabbedPage)HostApp.CurrentPage;
         }
 
-        static AddNewReportPage OpenReportType(TemplateTabbedPage tabs, string reportType)
+        internal static AddNewReportPage OpenReportType(TemplateTabbedPage tabs, string reportType)
         {
             var list = tabs.reportTypePage.FindByName<ListView>("flvReportType");
             list.NotifyRowTapped(((System.Collections.IList)list.ItemsSource).IndexOf(reportType), null);
@@ -31,7 +31,7 @@ namespace TheInventoryManager.Tests
             return (AddNewReportPage)HostApp.CurrentPage;
         }
 
-        static void FillAddress(Page page, string postcode = "AB1 2CD")
+        internal static void FillAddress(Page page, string postcode = "AB1 2CD")
         {
             page.FindByName<Entry>("txtAddress1").Text = "1 High Street";
             page.FindByName<Entry>("txtPostcode").Text = postcode;

@@ -32,6 +32,11 @@ namespace TheInventoryManager.Tests
         {
             HostApp.Start(ShellTests.NewDataDir());
             reportId = new ReportService().InsertAddress(new address { InventoryID = 7, Addr1 = "1 High Street", JobType = "Inventory" });
+            return ShowReport(rooms);
+        }
+
+        InventoryReportPage ShowReport(params string[] rooms)
+        {
             for (int i = 0; i < rooms.Length; i++)
                 new RoomService().SaveInvRooms(new invrooms { InventoryID = reportId, RoomName = rooms[i], RoomLabel = rooms[i], RoomOrder = i + 1 });
             var page = new InventoryReportPage(reportId, "Inventory", 1001, "Layout1", false);
@@ -185,11 +190,55 @@ namespace TheInventoryManager.Tests
             await HostApp.Tap(item, "btnPhotos");
             HostApp.Answers.Enqueue("Camera");
             ((IMenuItemController)Top<AddItemPhotoPage>().FindByName<ToolbarItem>("btnGetPoto")).Activate();
+            var camera = Top<AddItemCamera>();
             using (var bitmap = new SKBitmap(40, 30))
-                Top<AddItemCamera>().FindByName<ExtCameraView>("Camera").SetPhotoResult(SKImage.FromBitmap(bitmap).Encode(SKEncodedImageFormat.Jpeg, 80).ToArray());
+                camera.FindByName<ExtCameraView>("Camera").SetPhotoResult(SKImage.FromBitmap(bitmap).Encode(SKEncodedImageFormat.Jpeg, 80).ToArray());
             var saved = Items("Bedroom").Single();
             Assert.Equal(("Flooring", "Carpet", "Grey", "Good"), (saved.SectionName, saved.ItemName, saved.Colour, saved.Condition));
             Assert.True(HostApp.WaitUntil(() => new SectionItemService().GetPhotoByInvId(reportId, saved.item_id).Count == 1));
+            await HostApp.Tap(camera, "stkBack");
+            var photos = Top<AddItemPhotoPage>().FindByName<DLToolkit.Forms.Controls.FlowListView>("flvItemPhotos");
+            Assert.True(HostApp.WaitUntil(() => photos.FlowItemsSource.Count == 1));
+        }
+
+        [Fact]
+        public async Task CleaningActionSaveShowsNoError()
+        {
+            var report = OpenReport("Kitchen");
+            int door = SaveItem("Kitchen", "Door");
+            await HostApp.Tap(report, "grdReview");
+            await HostApp.Tap(Tappable(Field<StackLayout>(Top<ReviewPage>(), "stViews"), "Door"));
+            await HostApp.Tap(Top<AddItemPage>(), "btnCleaning");
+            var cleaning = Top<Views.Popup.CleaningAndMaintenance.CleanSchedulePopupPage>();
+            cleaning.FindByName<Editor>("txtNotes").Text = "Clean the oven";
+            await HostApp.Tap(cleaning, "btnSave");
+            Assert.True(HostApp.WaitUntil(() => new ActionService().GetActionByItemId(reportId, door, (int)BasicDictionaryType.CleaningSchedule) != null));
+            Assert.False(HostApp.WaitUntil(() => HostApp.Messages.Contains(new NullReferenceException().Message), 1000));
+        }
+
+        /// <summary>The new-report page made before stays subscribed to "Photos": the item's gallery photo is its alone.</summary>
+        [Fact]
+        public async Task GalleryPhotoOfAnItemInANewReportGoesOnlyToTheItem()
+        {
+            var made = NewReportTests.OpenReportType(await NewReportTests.OpenNewReport(), "Inventory");
+            NewReportTests.FillAddress(made);
+            await HostApp.Tap(made, "btnSave");
+            Top<InventoryReportPage>();
+            reportId = new IdTableService().GetLastIdTable().CounterNumber;
+            var report = ShowReport("Kitchen");
+            int door = SaveItem("Kitchen", "Door");
+            await HostApp.Tap(report, "grdReview");
+            await HostApp.Tap(Tappable(Field<StackLayout>(Top<ReviewPage>(), "stViews"), "Door"));
+            await HostApp.Tap(Top<AddItemPage>(), "btnPhotos");
+            string photo = System.IO.Path.Combine(HostApp.DataDir, "door.jpg");
+            using (var bitmap = new SKBitmap(40, 30))
+                System.IO.File.WriteAllBytes(photo, SKImage.FromBitmap(bitmap).Encode(SKEncodedImageFormat.Jpeg, 80).ToArray());
+            HostApp.Photos.Enqueue(photo);
+            HostApp.Answers.Enqueue("Gallery");
+            ((IMenuItemController)Top<AddItemPhotoPage>().FindByName<ToolbarItem>("btnGetPoto")).Activate();
+            Assert.True(HostApp.WaitUntil(() => new SectionItemService().GetPhotoByInvId(reportId, door).Count == 1));
+            Assert.Equal("Door", string.Join(",", App.dbConn.Query<invdata>("select * from invdata where InventoryID = ?", reportId).Select(i => i.ItemName)));
+            Assert.Equal("Kitchen", string.Join(",", App.dbConn.Query<invrooms>("select * from invrooms where InventoryID = ?", reportId).Select(r => r.RoomLabel)));
         }
 
         [Fact]

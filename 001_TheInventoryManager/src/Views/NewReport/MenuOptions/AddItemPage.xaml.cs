@@ -128,13 +128,22 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
         void btnCleaning_Clicked(object sender, EventArgs e)
         {
             if (SaveItem())
-                PopupNavigation.PushAsync(new CleanSchedulePopupPage(GetAction(BasicDictionaryType.CleaningSchedule)), true);
+            {
+                var popup = new CleanSchedulePopupPage(GetAction(BasicDictionaryType.CleaningSchedule));
+                // The popup raises isRefresh as it closes; the action is read again at the next tap.
+                popup.isRefresh += (s1, e1) => { };
+                PopupNavigation.PushAsync(popup, true);
+            }
         }
 
         void btnMaintenance_Clicked(object sender, EventArgs e)
         {
             if (SaveItem())
-                PopupNavigation.PushAsync(new MaintenancePopupPage(GetAction(BasicDictionaryType.MaintenanceSchedule)), true);
+            {
+                var popup = new MaintenancePopupPage(GetAction(BasicDictionaryType.MaintenanceSchedule));
+                popup.isRefresh += (s1, e1) => { };
+                PopupNavigation.PushAsync(popup, true);
+            }
         }
 
         Actions GetAction(BasicDictionaryType actionType)

@@ -71,6 +71,7 @@ namespace TheInventoryManager.Views.NewReport.Room
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            App.currPhotoPage = this;
             lblTitle.Text = "Photos";
             ImageRow3();
 
@@ -89,6 +90,8 @@ namespace TheInventoryManager.Views.NewReport.Room
             // there returns nothing directly.
             MessagingCenter.Subscribe<App, List<ImageDetails>>(this, "Photos", (s1, arg) =>
             {
+                // Only the photo page shown last takes the pick; the others stay subscribed.
+                if (App.currPhotoPage != this) return;
                 imgBytes = arg.ToList();
                 if (imgBytes.Count() > 0)
                 {
@@ -312,7 +315,9 @@ namespace TheInventoryManager.Views.NewReport.Room
                             if (cameraStatus == Plugin.Permissions.Abstractions.PermissionStatus.Granted)
                             {
                                 isRefresh = true;
-                                Navigation.PushAsync(new AddItemCamera(inventoryId, RoomName, RoomLabel, sectionName, typeName, itemId));
+                                var camera = new AddItemCamera(inventoryId, RoomName, RoomLabel, sectionName, typeName, itemId);
+                                camera.isRefresh += (s2, e2) => GetPhotosByInvId(inventoryId, itemId);
+                                Navigation.PushAsync(camera);
                             }
                             else
                             {
@@ -345,7 +350,9 @@ namespace TheInventoryManager.Views.NewReport.Room
                         if (cameraStatus == Plugin.Permissions.Abstractions.PermissionStatus.Granted)
                         {
                             isRefresh = true;
-                            Navigation.PushAsync(new AddItemCamera(inventoryId, RoomName, RoomLabel, sectionName, typeName, itemId));
+                            var camera = new AddItemCamera(inventoryId, RoomName, RoomLabel, sectionName, typeName, itemId);
+                            camera.isRefresh += (s1, e1) => GetPhotosByInvId(inventoryId, itemId);
+                            Navigation.PushAsync(camera);
                         }
                         else
                         {
@@ -368,7 +375,9 @@ namespace TheInventoryManager.Views.NewReport.Room
                             return;
                         }
                         isRefresh = true;
-                        Navigation.PushAsync(new AddItemCamera(inventoryId, RoomName, RoomLabel, sectionName, typeName, itemId));
+                        var camera = new AddItemCamera(inventoryId, RoomName, RoomLabel, sectionName, typeName, itemId);
+                        camera.isRefresh += (s1, e1) => GetPhotosByInvId(inventoryId, itemId);
+                        Navigation.PushAsync(camera);
                     }, "2130837895");
                     actionConfig.Add("Gallery", () => { OpenGallary(); }, "2130837912");
                     UserDialogs.Instance.ActionSheet(actionConfig);
@@ -383,37 +392,12 @@ namespace TheInventoryManager.Views.NewReport.Room
 
         #region On Save Gallery Photo
         /// <summary>
-        /// Every photo gets its own invdata row marked ItemName "Photo" and a matching invphoto
-        /// row. Both use the next item id after the one that GetItemIdByInvData returns.
+        /// The photo goes to this page's item, as the camera's do (AddItemCamera.SavePhotos).
         /// </summary>
         public void SavePhotos(byte[] itemPhoto)
         {
             try
             {
-                int? itemId = 0;
-                itemId = sectionItemService.GetItemIdByInvData(inventoryId);
-
-                // If the service returns null, the lifted addition keeps it null. invdata then
-                // gets 0 through GetValueOrDefault, while invphoto keeps null.
-                itemId = itemId + 1;
-                invdata invData = new invdata()
-                {
-                    AdditionalComments = "",
-                    Brand = "",
-                    Qty = 0,
-                    InventoryID = inventoryId,
-                    RoomName = RoomName,
-                    RoomLabel = RoomLabel,
-                    Colour = "",
-                    Condition = "",
-                    DateTimeAdded = string.Format("{0:yyyy-MM-dd HH:mm:ss.ffffff}", Convert.ToDateTime(DateTime.Now, new System.Globalization.CultureInfo("en-GB"))),
-                    item_id = itemId.GetValueOrDefault(),
-                    Notes = "",
-                    SectionName = sectionName,
-                    ItemName = "Photo",
-                    TypeName = typeName
-                };
-                sectionItemService.SaveRoomItemPhotoInvData(invData);
                 invphoto invPhoto = new invphoto()
                 {
                     InventoryID = inventoryId,
