@@ -88,7 +88,7 @@ namespace TheInventoryManager.Tests
             await Choose("Moss on tiles");
             ((StackLayout)Row(page, 1, "Yes/No").Children[1]).Children.OfType<ExtRoundPicker>().First().SelectedItem = "Yes";
             await HostApp.Tap(Row(page, 1, "Gutters"));
-            await HostApp.Tap(page, "btnSave");
+            await HostApp.Tap(page, "btnSave1");
 
             Assert.True(HostApp.WaitUntil(() => !(HostApp.CurrentPage is EditItemTemplatePage)));
             Assert.Equal(new[] { "Comments=Moss on tiles", "Yes/No=Yes", "Gutters=true" }, Answers(1));
@@ -109,7 +109,7 @@ namespace TheInventoryManager.Tests
 
             items.InsertInspItemPhoto(new invphoto { InventoryID = reportId, item_id = 3, itemPhoto = new byte[] { 1 } });
             var page = OpenItem(report, 3, "Chimney");
-            await HostApp.Tap(page, "btnDelete");
+            await HostApp.Tap(page, "btnDelete1");
             await HostApp.Tap(Top<Rg.Plugins.Popup.Pages.PopupPage>(), "btnYes");
             Assert.True(HostApp.WaitUntil(() => items.GetItemHeaderByItemId(reportId, 3) == null));
             Assert.Empty(Answers(3));

@@ -26,10 +26,12 @@ namespace TheInventoryManager.Tests
         int reportId;
         InventoryReportPage report;
 
-        void OpenReport()
+        void OpenReport(params string[] rooms)
         {
             HostApp.Start(ShellTests.NewDataDir());
             reportId = new ReportService().InsertAddress(new address { InventoryID = 9, Addr1 = "2 Low Road", JobType = "Check In" });
+            foreach (var room in rooms)
+                new RoomService().SaveInvRooms(new invrooms { InventoryID = reportId, RoomName = room, RoomLabel = room, RoomOrder = 1 });
             report = new InventoryReportPage(reportId, "Check In", 1001, "Layout1", false);
             Common.MasterPage.Detail = new NavigationPage(report);
         }
@@ -114,7 +116,7 @@ namespace TheInventoryManager.Tests
         }
 
         [Fact]
-        public async Task KeyExchangeSavesAKeyWithCountAndPhotoAndRefusesAnEmptyDescription()
+        public async Task KeyExchangeSavesAKeyWithCountPhotoAndLaterCommentAndRefusesAnEmptyDescription()
         {
             OpenReport();
             new DictionaryService().SaveSectionItems(new sectionitems { RoomName = "Key Exchange", SectionName = "Key Exchange", TypeName = "Front Door", ItemName = "Yale key" });
@@ -125,15 +127,19 @@ namespace TheInventoryManager.Tests
             await HostApp.Tap(key, "btnSave");
             Assert.True(HostApp.WaitUntil(() => Shown(ResourceMessage.requiredDescription)));
             key.FindByName<Entry>("txtDescription").Text = "Yale key";
-            key.FindByName<Picker>("drpQty").SelectedIndex = 2;
+            await HostApp.Tap(ByHandler(key, "btnQty_Clicked"));
+            await Choose("3");
             GalleryPhoto();
             await HostApp.Tap(key, "btnCameraGallary1");
             var saved = () => new SectionItemService().GetAllKeyData(reportId, "Key Exchange").FirstOrDefault();
             Assert.True(HostApp.WaitUntil(() => saved() != null && new SectionItemService().GetPhotoByInvId(reportId, saved().item_id).Count == 1));
-            Assert.Equal("Yale key", saved().ItemName);
-            Assert.Equal(2, saved().Qty);
-            await key.Navigation.PopAsync();
+            key.FindByName<Editor>("txtComments").Text = "Spare";
+            await HostApp.Tap(key, "btnSave");
+            Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage == keys));
+            Assert.Equal(("Yale key", 3, "Spare"), (saved().ItemName, saved().Qty, saved().Notes));
             Assert.True(HostApp.WaitUntil(() => Count(keys.FindByName<ListView>("flvKeysData").ItemsSource) == 1));
+            keys.FindByName<ListView>("flvKeysData").NotifyRowTapped(0, null);
+            Assert.Equal("3", Top<AddKeyExchangePage>().FindByName<Label>("lblQty").Text);
         }
 
         [Fact]
@@ -236,13 +242,23 @@ namespace TheInventoryManager.Tests
         }
 
         [Fact]
-        public async Task PortableApplianceListShowsTheFlaggedItemsByRoom()
+        public async Task PortableApplianceListShowsTheItemsFlaggedOnTheItemPageByRoom()
         {
-            OpenReport();
-            new RoomService().SaveInvRooms(new invrooms { InventoryID = reportId, RoomName = "Kitchen", RoomLabel = "Kitchen", RoomOrder = 1 });
-            new SectionItemService().SaveItemInvData(new invdata { InventoryID = reportId, item_id = 1, RoomName = "Kitchen", RoomLabel = "Kitchen", SectionName = "Appliances", TypeName = "room", ItemName = "Kettle", IsPortableAppliance = true, DateTimeAdded = DateTime.Now.ToString("s") });
+            OpenReport("Lounge");
+            var rooms = report.FindByName<ListView>("flvRooms");
+            Assert.True(HostApp.WaitUntil(() => Count(rooms.ItemsSource) == 1));
+            rooms.NotifyRowTapped(0, null);
+            await Choose("Add Items");
+            var item = Top<AddItemPage>();
+            item.FindByName<Picker>("drpSection").SelectedItem = "Fixtures";
+            item.FindByName<Picker>("drpType").SelectedItem = "room";
+            item.FindByName<Editor>("txtItemName").Text = "Table lamp";
+            item.FindByName<CheckBox>("chkPortableAppliance").IsChecked = true;
+            await HostApp.Tap(item, "btnSave");
+            Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage == report));
             var list = await Menu<Views.NewReport.MenuOptions.PortableAppliance.PortableAppliancePage>("Portable Appliance List");
-            Assert.True(HostApp.WaitUntil(() => Descendants(list).OfType<Label>().Any(l => l.Text == "Kitchen")));
+            Assert.True(HostApp.WaitUntil(() => Descendants(list).OfType<Label>().Any(l => l.Text == "Lounge")));
+            Assert.Contains(Descendants(list).OfType<Label>(), l => l.Text == "Table lamp");
         }
     }
 }

@@ -36,7 +36,7 @@ namespace TheInventoryManager.Utility
         public static string typeName { get; set; }
         public static string tempItemId { get; set; }
         public static string backPage { get; set; }
-        public static List<string> qty = new List<string> { "1", "2", "3", "4", "5", "6", "7", "8", "9", "10" };
+        public static List<string> qty = new List<string> { "0", "1", "2", "3", "4", "5", "6", "7", "8", "9", "10" };
 
         public static UserAPI userAPI = new UserAPI();
         public static ReportAPI reportAPI = new ReportAPI();

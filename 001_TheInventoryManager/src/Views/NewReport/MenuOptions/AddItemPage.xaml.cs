@@ -59,6 +59,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                 txtCondition.Text = invData.Condition;
                 txtExtent.Text = invData.AdditionalComments;
                 txtNotes.Text = invData.Notes;
+                chkPortableAppliance.IsChecked = invData.IsPortableAppliance;
             }
         }
 
@@ -214,6 +215,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
             invData.Condition = txtCondition.Text;
             invData.AdditionalComments = txtExtent.Text;
             invData.Notes = txtNotes.Text;
+            invData.IsPortableAppliance = chkPortableAppliance.IsChecked;
 
             if (!isNew)
                 return sectionItemService.UpdateRoomItemPhotoInvData(invData, invData.item_id);

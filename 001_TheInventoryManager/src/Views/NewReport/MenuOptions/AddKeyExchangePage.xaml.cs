@@ -600,6 +600,8 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                         LastSavedItemId = LastItemId;
                         this.itemId = LastItemId;
                         isEditMode = true;
+                        // Read back for the row id (d_id) that the next save's update matches on.
+                        invData = sectionItemService.GetKeyDataByItemId(inventoryId, LastItemId);
                         // When isCameraClick is set, the success toast is skipped.
                         if (!isCameraClick)
                         {
@@ -613,7 +615,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
 
 
                     // Carrying d_id over lets the update target the row loaded by
-                    // GetKeyExchangeByInvId. When nothing was loaded, d_id keeps its default.
+                    // GetKeyExchangeByInvId or read back after the insert.
                     if (invData != null)
                     {
                         newInvData.d_id = invData.d_id;

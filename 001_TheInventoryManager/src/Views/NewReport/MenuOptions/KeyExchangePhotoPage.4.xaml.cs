@@ -40,6 +40,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
         {
             InitializeComponent();
             NavigationPage.SetHasNavigationBar(this, false);
+            grdNavigationBar.IsVisible = true;
             this.inventoryId = inventoryId;
             this.sectionName = sectionName;
             this.typeName = typeName;
