@@ -8,7 +8,8 @@ namespace TheInventoryManager.Server
     /// <summary>
     /// Stand-in for the company's web API: only the endpoints that API/*.cs call. Everything is kept
     /// in the folder given by the setting Store: users.json (written by hand), reports/{id}.json,
-    /// photos/{id}/{n}.json, comments/{id}.json, databases/{user}.db. Settings: --urls, --Store.
+    /// photos/{id}/{n}.json, comments/{id}.json, databases/{user}.db,
+    /// dictionaries/{account}/{id}.json. Settings: --urls, --Store.
     /// </summary>
     public class Program
     {
@@ -177,6 +178,29 @@ namespace TheInventoryManager.Server
             app.MapGet("/Export/UserDatabaseFile/{token}", (string token) =>
                 tokens.TryGetValue(token, out var user) && File.Exists(P("databases", (string)user["UserName"] + ".db"))
                     ? Results.File(P("databases", (string)user["UserName"] + ".db"), "application/octet-stream") : Results.NotFound());
+
+            // A dictionary backup is kept under the account with its id and date: dictionaries/{account}/{id}.json.
+            app.MapPost("/Dictionary/BackupDictionary", async (HttpContext c) =>
+            {
+                var backup = (await JsonNode.ParseAsync(c.Request.Body)).AsObject();
+                string dir = P("dictionaries", Account(c).ToString());
+                lock (gate)
+                {
+                    int id = Files(dir).Select(d => (int)d["DictionaryId"]).Append(0).Max() + 1;
+                    backup["DictionaryId"] = id;
+                    backup["AccountNumber"] = Account(c);
+                    backup["AddedDateTime"] = DateTime.Now;
+                    Write(Path.Combine(dir, id + ".json"), backup);
+                }
+                return Results.Json(true);
+            });
+
+            app.MapGet("/Dictionary/GetDictionaryList", (HttpContext c) =>
+                Results.Json(new JsonArray(Files(P("dictionaries", Account(c).ToString())).OrderByDescending(d => (int)d["DictionaryId"])
+                    .Select(d => (JsonNode)new JsonObject { ["DictionaryId"] = d["DictionaryId"].DeepClone(), ["AccountNo"] = Account(c), ["AddedDateTime"] = d["AddedDateTime"].DeepClone() }).ToArray())));
+
+            app.MapGet("/Dictionary/GetRecordsByDictionaryId/{dictionaryId:int}", (int dictionaryId, HttpContext c) =>
+                Read(P("dictionaries", Account(c).ToString(), dictionaryId + ".json")) is JsonObject backup ? Results.Json(backup) : Error("Dictionary backup not found", 404));
 
             return app;
         }

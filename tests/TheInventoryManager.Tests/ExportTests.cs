@@ -148,6 +148,38 @@ namespace TheInventoryManager.Tests
         }
 
         [Fact]
+        public async Task DictionaryIsRestoredFromTheChosenBackup()
+        {
+            await using var server = await StartOnline();
+            var dictionaries = new DictionaryService();
+            dictionaries.SaveColour(new colour { Colour = "Teal" });
+            var page = Ui.Open<BackUpRestorePage>("slBackUp");
+            HostApp.Tap(page, "btnDictBackUp");
+            Assert.True(HostApp.WaitUntil(() => HostApp.Messages.Contains(ResourceMessage.dictAddSuccess)));
+            dictionaries.deleteColor(dictionaries.GetAllColours().Single(c => c.Colour == "Teal").c_id);
+            HostApp.Messages.Clear();
+            HostApp.Tap(page, "btnDictBackUp");
+            Assert.True(HostApp.WaitUntil(() => HostApp.Messages.Contains(ResourceMessage.dictAddSuccess)));
+
+            HostApp.Tap(page, "btnDictList");
+            var list = page.FindByName<ListView>("lsvDictionary");
+            Assert.True(HostApp.WaitUntil(() => list.IsVisible));
+            list.NotifyRowTapped(1, null); // the older backup, listed below the newer one
+            HostApp.Tap(page, "btnDictRestore");
+            Assert.True(HostApp.WaitUntil(() => HostApp.Messages.Contains(ResourceMessage.dicStored)));
+            Assert.Contains("Teal", dictionaries.GetAllColours().Select(c => c.Colour));
+        }
+
+        [Fact]
+        public async Task DictionaryRestoreWithNoBackupSaysSo()
+        {
+            await using var server = await StartOnline();
+            var page = Ui.Open<BackUpRestorePage>("slBackUp");
+            HostApp.Tap(page, "btnDictList");
+            Assert.True(HostApp.WaitUntil(() => HostApp.Messages.Contains(ResourceMessage.noDiscBackUp)));
+        }
+
+        [Fact]
         public async Task OldDatabaseIsSyncedToTheServerAndRemoved()
         {
             await using var server = await StartOnline();
