@@ -48,6 +48,11 @@ namespace TheInventoryManager.Host
                 Init();
                 initialised = true;
             }
+            // As MainActivity before LoadApplication: the screen in Forms units, and the version, here the
+            // versionName of the Android head's AndroidManifest.xml.
+            App.ScreenWidth = (int)Device.Info.ScaledScreenSize.Width;
+            App.ScreenHeight = (int)Device.Info.ScaledScreenSize.Height;
+            App.AppVersionName = "3.0";
             PopupNavigation.PopAllAsync(false);
             // A new start is a new process: no session is held until the app reads the stored one.
             Common.UserName = Common.Password = Common.Token = Common.FullName = Common.EmailAddress = null;
@@ -59,6 +64,8 @@ namespace TheInventoryManager.Host
             Enable(App.MainPage);
             Watch(App.MainPage);
             App.MainPage.SendAppearing();
+            // Forms' FlyoutPage doesn't pass Appearing on; on the phone the start page (its detail) appears with it.
+            (App.MainPage as FlyoutPage)?.Detail.SendAppearing();
             typeof(Application).GetMethod("SendStart", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.Invoke(App, null);
             return App;
         }

@@ -58,25 +58,46 @@ namespace TheInventoryManager.Tests
             Assert.True(HostApp.WaitUntil(() => !(HostApp.CurrentPage is AddDictionaryPopupPage)));
         }
 
+        /// <summary>On screen: it and every element around it are visible.</summary>
+        static bool Shown(Element element) => !(element is VisualElement view) || view.IsVisible && Shown(view.Parent);
+
         static void TapRow(ListView list, string name) => list.NotifyRowTapped(Names(list).IndexOf(name), null);
 
+        /// <summary>A row's option by tapping the row and choosing from the menu popup.</summary>
+        static Action<string, string> ByTap(ListView list) => (name, option) => { TapRow(list, name); Ui.Choose(option); };
+
+        /// <summary>A row's option from its long-press context actions.</summary>
+        static void LongPress(ListView list, string name, string option)
+        {
+            var cell = (ViewCell)list.ItemTemplate.CreateContent();
+            cell.BindingContext = ((IEnumerable<Domain.Local.Dictionary>)list.ItemsSource).Single(d => d.DictionaryName == name);
+            ((IMenuItemController)cell.ContextActions.Single(a => a.Text == option)).Activate();
+        }
+
+        /// <summary>Android's picker: its dialog focuses it, the choice (null: cancelled) is set, and dismissing it raises Unfocused.</summary>
+        static void Pick(Page page, string name, string item)
+        {
+            var picker = (IVisualElementController)page.FindByName<Picker>(name);
+            picker.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
+            if (item != null) ((Picker)picker).SelectedItem = item;
+            picker.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
+        }
+
         /// <summary>Adds "Teal", renames it "Sea Green" and deletes it; each step reaches the table and the list.</summary>
-        static void Keep(Page page, ListView list, Func<IEnumerable<string>> table)
+        static void Keep(Page page, ListView list, Func<IEnumerable<string>> table, Action<string, string> choose)
         {
             HostApp.Tap(page, "btnAddDictionary");
             Save("Teal");
             Assert.Contains("Teal", table());
             Assert.Contains("Teal", Names(list));
 
-            TapRow(list, "Teal");
-            Ui.Choose("Edit");
+            choose("Teal", "Edit");
             Save("Sea Green");
             Assert.Contains("Sea Green", table());
             Assert.DoesNotContain("Teal", table());
             Assert.Contains("Sea Green", Names(list));
 
-            TapRow(list, "Sea Green");
-            Ui.Choose("Delete");
+            choose("Sea Green", "Delete");
             Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage is DeleteConfirmationPopupPage));
             HostApp.Tap(HostApp.CurrentPage, "btnYes");
             Assert.True(HostApp.WaitUntil(() => !Names(list).Contains("Sea Green")));
@@ -90,16 +111,19 @@ namespace TheInventoryManager.Tests
             var page = Ui.Open<Views.Dictionary.DictionaryPage>("slDictionary");
             var list = page.FindByName<ListView>("flvDictionarys");
 
-            page.FindByName<Picker>("drpSelectCategory").SelectedItem = "Colours";
-            Assert.Contains("Magnolia", Names(list));
-            Keep(page, list, () => new DictionaryService().GetAllColours().Select(c => c.Colour));
-
-            page.FindByName<Picker>("drpSelectCategory").SelectedItem = "Items";
-            page.FindByName<Picker>("drpRooms").SelectedItem = "Lounge";
-            page.FindByName<Picker>("drpSection").SelectedItem = "Fixtures";
-            page.FindByName<Picker>("drpType").SelectedItem = "room";
+            Pick(page, "drpSelectCategory", null);
+            Pick(page, "drpSelectCategory", "Items");
+            Pick(page, "drpRooms", "Lounge");
+            Pick(page, "drpSection", "Fixtures");
+            Assert.True(Shown(page.FindByName<View>("drpType")));
+            Pick(page, "drpType", "room");
             Assert.Equal(new[] { "Door", "Window" }, Names(list));
-            Keep(page, list, () => new DictionaryService().GetAllItems("Lounge", "Fixtures", "room").Select(i => i.ItemName));
+            Assert.True(Shown(list) && Shown(page.FindByName<View>("btnAddDictionary")));
+            Keep(page, list, () => new DictionaryService().GetAllItems("Lounge", "Fixtures", "room").Select(i => i.ItemName), (name, option) => LongPress(list, name, option));
+
+            Pick(page, "drpSelectCategory", "Colours");
+            Assert.Contains("Magnolia", Names(list));
+            Keep(page, list, () => new DictionaryService().GetAllColours().Select(c => c.Colour), ByTap(list));
         }
 
         [Fact]

@@ -196,7 +196,11 @@ namespace TheInventoryManager.Tests
             var popup = Top<Views.Popup.SOCItems.AddSOCItemPopupPage>();
             await HostApp.Tap(popup, "btnSave");
             Assert.True(HostApp.WaitUntil(() => Shown(ResourceMessage.requireditemName)));
-            popup.FindByName<Entry>("txtItem").Text = "Walls";
+            await HostApp.Tap(popup, "btnItems");
+            Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage.FindByName<ListView>("flvMenu") != null));
+            var seeded = HostApp.CurrentPage.FindByName<ListView>("flvMenu");
+            seeded.NotifyRowTapped(((System.Collections.Generic.IList<string>)seeded.ItemsSource).IndexOf("Walls"), null);
+            Assert.True(HostApp.WaitUntil(() => popup.FindByName<Entry>("txtItem").Text == "Walls"));
             popup.FindByName<Editor>("txtComments").Text = "Scuffed";
             await HostApp.Tap(popup, "btnSave");
             Assert.True(HostApp.WaitUntil(() => Count(soc.FindByName<ListView>("flvSocData").ItemsSource) == 1));

@@ -41,6 +41,7 @@ namespace TheInventoryManager.Tests
         {
             Page dashboard = StartLoggedIn();
             Assert.Equal("DashboardPage", dashboard.GetType().Name);
+            Assert.True(HostApp.WaitUntil(() => new SettingsService().GetSettingByName("Version")?.sValue == "3.0"));
             await HostApp.Tap(dashboard, "grdSetting");
             Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage.GetType().Name == "PreferencesPage"));
         }

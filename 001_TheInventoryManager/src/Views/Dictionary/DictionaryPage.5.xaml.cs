@@ -23,6 +23,9 @@ namespace TheInventoryManager.Views.Dictionary
         /// </summary>
         private void gxd(object s1, EventArgs e1)
         {
+            // A picker dismissed with no category chosen has no list to reload.
+            if (drpSelectCategory.SelectedItem == null)
+                return;
             if (drpSelectCategory.SelectedItem.ToString() == "Colours")
             {
                 GetDictionaryColour();
@@ -41,9 +44,10 @@ namespace TheInventoryManager.Views.Dictionary
             }
             else if (drpSelectCategory.SelectedItem.ToString() == "Items")
             {
-                // Items needs a selected room, section and type. Calling ToString on a picker with
-                // no selection throws.
-                GetDictionaryItems(drpRooms.SelectedItem.ToString(), drpSection.SelectedItem.ToString(), drpType.SelectedItem.ToString());
+                // Items needs a selected room, section and type: until all three are chosen there is
+                // no list to reload.
+                if (drpRooms.SelectedItem != null && drpSection.SelectedItem != null && drpType.SelectedItem != null)
+                    GetDictionaryItems(drpRooms.SelectedItem.ToString(), drpSection.SelectedItem.ToString(), drpType.SelectedItem.ToString());
             }
             else if (drpSelectCategory.SelectedItem.ToString() == "Extent of Damage")
             {
@@ -69,10 +73,10 @@ namespace TheInventoryManager.Views.Dictionary
             {
                 GetAllCleaningShedule(4);
             }
-            else if (drpSelectCategory.SelectedItem.ToString() == "Inspection Items")
+            else if (drpSelectCategory.SelectedItem.ToString() == "Inspection Items" && drpRooms.SelectedItem != null)
             {
                 // For Inspection Items the room picker holds groups, mapped by text to codes 1 to
-                // 4. Any other text leaves the list as it is.
+                // 4. Any other text, or no group chosen yet, leaves the list as it is.
                 if (drpRooms.SelectedItem.ToString() == "Interior")
                     GetAllInspItems(1);
                 else if (drpRooms.SelectedItem.ToString() == "Exterior")
@@ -82,7 +86,7 @@ namespace TheInventoryManager.Views.Dictionary
                 else if (drpRooms.SelectedItem.ToString() == "Legionella Items")
                     GetAllInspItems(4);
             }
-            else if (drpSelectCategory.SelectedItem.ToString() == "Inspection Comments")
+            else if (drpSelectCategory.SelectedItem.ToString() == "Inspection Comments" && drpRooms.SelectedItem != null)
             {
                 if (drpRooms.SelectedItem.ToString() == "General")
                     GetAllInspComments(0);
@@ -95,6 +99,15 @@ namespace TheInventoryManager.Views.Dictionary
                 else if (drpRooms.SelectedItem.ToString() == "Legionella Comments")
                     GetAllInspComments(4);
             }
+        }
+
+        /// <summary>
+        /// The row's long-press Edit and Delete: the row's entry and the action's CommandParameter.
+        /// </summary>
+        private void OnContextActionClicked(object sender, EventArgs e)
+        {
+            var action = (MenuItem)sender;
+            OnDictionaryOptionSelected(action.BindingContext as TheInventoryManager.Domain.Local.Dictionary, action.CommandParameter);
         }
 
         private void OnDictionaryOptionSelected(TheInventoryManager.Domain.Local.Dictionary dictionary, object se)
