@@ -99,8 +99,13 @@ namespace TheInventoryManager.Host
         static Task Send(bool fromGallery)
         {
             var photos = Picked();
-            App.isGallaryPhoto = fromGallery;
-            if (photos.Count > 0) MessagingCenter.Send(HostApp.App, "Photos", photos);
+            // The result comes back after the call has returned, as the activity's result does on the phone.
+            if (photos.Count > 0)
+                Task.Delay(50).ContinueWith(_ =>
+                {
+                    App.isGallaryPhoto = fromGallery;
+                    MessagingCenter.Send(HostApp.App, "Photos", photos);
+                });
             return Task.CompletedTask;
         }
         public Task<List<ImageDetails>> OpenGalleryWindow() => Task.FromResult(Picked());

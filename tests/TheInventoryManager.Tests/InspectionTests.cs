@@ -138,6 +138,11 @@ namespace TheInventoryManager.Tests
             Assert.True(HostApp.WaitUntil(() => list.FlowItemsSource?.Count == 1));
             await HostApp.Tap(Descendants(((ViewCell)list.TemplatedItems[0]).View).OfType<StackLayout>().First(s => s.GestureRecognizers.Count > 0 && s.Children.FirstOrDefault() is Image));
             Assert.Equal("Delete (1)", photos.FindByName<Label>("lblPhotoCount").Text);
+
+            MenuOptionsTests.GalleryPhoto(); // and from the Photos page itself
+            HostApp.Answers.Enqueue("Gallery");
+            ((IMenuItemController)photos.FindByName<ToolbarItem>("btnGetPoto")).Activate();
+            Assert.True(HostApp.WaitUntil(() => items.GetAllItemPhotoByItemId(reportId, 1).Count == 2));
         }
 
         [Fact]

@@ -82,6 +82,8 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            // The page shown last is the one a gallery pick belongs to.
+            App.currPhotoPage = this;
 
             //set page title
             lblTitle.Text = "Photos";
