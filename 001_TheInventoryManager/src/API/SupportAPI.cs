@@ -62,8 +62,8 @@ namespace TheInventoryManager.API
                 using (HttpClientFactory httpClientFactory = new HttpClientFactory(null, null, Common.Token))
                 {
                     string jsonString = JsonConvert.SerializeObject(submitUserDatabase);
-                    var httpResponse = httpClientFactory.PostAsync("Export/SubmitUserDatabase", jsonString).Result;
-                    var result = httpResponse.Content.ReadAsStringAsync().Result;
+                    var httpResponse = await httpClientFactory.PostAsync("Export/SubmitUserDatabase", jsonString);
+                    var result = await httpResponse.Content.ReadAsStringAsync();
                     if (httpResponse.StatusCode == System.Net.HttpStatusCode.OK)
                     {
                         response.Value = JsonConvert.DeserializeObject<string>(result);
