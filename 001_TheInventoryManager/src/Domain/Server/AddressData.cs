@@ -65,7 +65,7 @@ namespace TheInventoryManager.Domain.Server
         }
         /// <summary>
         /// Uses the first date that is set, in the order completed, exported, created. With all
-        /// three null, reading LocalCreatedDateTime.Value throws InvalidOperationException.
+        /// three null, the text is "Created: " with no date.
         /// </summary>
         public string displayLocalDateTime1
         {
@@ -76,7 +76,7 @@ namespace TheInventoryManager.Domain.Server
                 else if (ExportedDateTime.HasValue)
                     return "Exported: " + ExportedDateTime.Value.ToString("dd/MM/yyyy");
                 else
-                    return "Created: " + LocalCreatedDateTime.Value.ToString("dd/MM/yyyy");
+                    return "Created: " + ((LocalCreatedDateTime.HasValue) ? LocalCreatedDateTime.Value.ToString("dd/MM/yyyy") : string.Empty);
             }
         }
         public string displayReportId
