@@ -102,10 +102,9 @@ namespace TheInventoryManager.Services
             {
                 try
                 {
-                    // Reads back the highest InventoryID in the table rather than the id just
-                    // written. The two match only when the inserted id is the largest one. If the
-                    // table is empty, FirstOrDefault gives null and the catch below handles it.
-                    inventoryId = dbConn.Query<address>("select * from [address] Order By InventoryID desc").FirstOrDefault().InventoryID;
+                    // Reads back the row with the InventoryID just written. If no such row is
+                    // found, FirstOrDefault gives null and the catch below handles it.
+                    inventoryId = dbConn.Query<address>("select * from [address] where InventoryID = ?", address.InventoryID).FirstOrDefault().InventoryID;
                 }
                 catch (Exception ex)
                 {
