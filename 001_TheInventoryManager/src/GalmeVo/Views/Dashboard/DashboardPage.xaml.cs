@@ -111,7 +111,7 @@ namespace TheInventoryManager.Views.Dashboard
                     DependencyService.Get<ICameraPermission>().GetCamaraAccessPermission();
                 }
 
-                if (!isAppUpdated && !backgroundWorker.IsBusy)
+                if (!isAppUpdated && backgroundWorker != null && !backgroundWorker.IsBusy)
                 {
                     backgroundWorker.RunWorkerAsync();
                 }
@@ -122,7 +122,7 @@ namespace TheInventoryManager.Views.Dashboard
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
-            backgroundWorker.CancelAsync();
+            backgroundWorker?.CancelAsync();
             GC.Collect(GC.MaxGeneration, GCCollectionMode.Forced);
         }
 
