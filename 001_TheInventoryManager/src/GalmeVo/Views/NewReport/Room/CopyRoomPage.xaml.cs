@@ -65,10 +65,10 @@ namespace GalmeVo.Views.NewReport.Room
                     var fact = Math.Min(widthfact, heightfact);
                     grdRoomItems.Scale = fact;
                     // Scale shrinks around the centre, so the grid is shifted up and sideways to
-                    // move it back toward the top-left. With the numbers above, X = (800 - 380) /
-                    // 2 = 210.
+                    // move it back toward the top-left. With the numbers above, X = -(800 - 380) /
+                    // 2 = -210.
                     grdRoomItems.TranslationY = -(height*fact) / 1.5;
-                    grdRoomItems.TranslationX = ((width) - (width *fact))/2;
+                    grdRoomItems.TranslationX = -((width) - (width *fact))/2;
                     grdRoomItems.VerticalOptions = LayoutOptions.StartAndExpand;
                     grdRoomItems.HorizontalOptions = LayoutOptions.Start;
 
