@@ -77,10 +77,10 @@ namespace TheInventoryManager.Services
             try
             {
                 // The 21 placeholders match the column list one for one; adding or reordering a
-                // column means changing the list and the arguments together. The Invoiced column
-                // is given address.InventoryID, and InventoryID is supplied explicitly rather than
+                // column means changing the list and the arguments together. InventoryID is
+                // supplied explicitly rather than
                 // left to the table.
-                isUpdated = dbConn.Execute("insert into address (Addr1,Addr2,TownCity,County,Postcode,TenantName,PreparedBy,JobType,ReportTitle,LocalCreatedDateTime,Exported,ExportedDateTime,Completed,CompletedDateTime,Lock,Invoiced, origCheckinID,AuditTrail, LocalRecord,Client,InventoryID) values (?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?)", address.Addr1, address.Addr2, address.TownCity, address.County, address.Postcode, address.TenantName, address.PreparedBy, address.JobType, address.ReportTitle, address.LocalCreatedDateTime, address.Exported, address.ExportedDateTime, address.Completed, address.CompletedDateTime, address.Lock, address.InventoryID, address.origCheckinID, address.AuditTrail, address.LocalRecord, address.Client, address.InventoryID);
+                isUpdated = dbConn.Execute("insert into address (Addr1,Addr2,TownCity,County,Postcode,TenantName,PreparedBy,JobType,ReportTitle,LocalCreatedDateTime,Exported,ExportedDateTime,Completed,CompletedDateTime,Lock,Invoiced, origCheckinID,AuditTrail, LocalRecord,Client,InventoryID) values (?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?)", address.Addr1, address.Addr2, address.TownCity, address.County, address.Postcode, address.TenantName, address.PreparedBy, address.JobType, address.ReportTitle, address.LocalCreatedDateTime, address.Exported, address.ExportedDateTime, address.Completed, address.CompletedDateTime, address.Lock, address.Invoiced, address.origCheckinID, address.AuditTrail, address.LocalRecord, address.Client, address.InventoryID);
             }
             catch (Exception ex)
             {
@@ -98,7 +98,7 @@ namespace TheInventoryManager.Services
         public int SaveAddressData(address address)
         {
             int isUpdated = 0;
-            if (dbConn.Execute("insert into address (Addr1,Addr2,TownCity,County,Postcode,TenantName,PreparedBy,JobType,ReportTitle,LocalCreatedDateTime,Exported,ExportedDateTime,Completed,CompletedDateTime,Lock,Invoiced, origCheckinID,AuditTrail, LocalRecord,Client,InventoryID) values (?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?)", address.Addr1, address.Addr2, address.TownCity, address.County, address.Postcode, address.TenantName, address.PreparedBy, address.JobType, address.ReportTitle, address.LocalCreatedDateTime, address.Exported, address.ExportedDateTime, address.Completed, address.CompletedDateTime, address.Lock, address.InventoryID, address.origCheckinID, address.AuditTrail, address.LocalRecord, address.Client, address.InventoryID) > 0)
+            if (dbConn.Execute("insert into address (Addr1,Addr2,TownCity,County,Postcode,TenantName,PreparedBy,JobType,ReportTitle,LocalCreatedDateTime,Exported,ExportedDateTime,Completed,CompletedDateTime,Lock,Invoiced, origCheckinID,AuditTrail, LocalRecord,Client,InventoryID) values (?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?)", address.Addr1, address.Addr2, address.TownCity, address.County, address.Postcode, address.TenantName, address.PreparedBy, address.JobType, address.ReportTitle, address.LocalCreatedDateTime, address.Exported, address.ExportedDateTime, address.Completed, address.CompletedDateTime, address.Lock, address.Invoiced, address.origCheckinID, address.AuditTrail, address.LocalRecord, address.Client, address.InventoryID) > 0)
             {
                 try
                 {
