@@ -614,7 +614,7 @@ namespace TheInventoryManager.Services
                 {
                     return dbConn.Query<sectionitems>("SELECT * FROM [sectionitems] WHERE (RoomName = '1' OR RoomName = '2' OR RoomName = '3' OR RoomName = '4' OR RoomName = '5') AND sectionName=? Group By TypeName", sectionName).OrderBy(x => x.SectionName).ToList();
                 }
-                else if (sectionName != "Front of Property" && sectionName != "Rear of Property" || sectionName != "General")
+                else if (sectionName != "Front of Property" && sectionName != "Rear of Property" && sectionName != "General")
                 {
                     return dbConn.Query<sectionitems>("select* from[sectionitems] where RoomName = ? and SectionName = ? Group By TypeName", roomName, sectionName).OrderBy(x => x.TypeName).ToList();
                 }
