@@ -81,13 +81,14 @@ namespace TheInventoryManager.Services
         /// </summary>
         public bool UpdateInventoryId(int oldInvId, int newInvId)
         {
-            // Only the last statement's row count decides the result, so earlier tables with no
+            // Only the address row count decides the result, so other tables with no
             // matching rows do not make this return false.
             int appRes = 0;
+            int addrRes = 0;
 
             try
             {
-                appRes = dbConn.Execute("update address set InventoryID = ? where InventoryID = ? "
+                addrRes = dbConn.Execute("update address set InventoryID = ? where InventoryID = ? "
                                                 , newInvId, oldInvId);
 
                 appRes = dbConn.Execute("update propertyinfo set InventoryID = ? where InventoryID = ? "
@@ -124,8 +125,8 @@ namespace TheInventoryManager.Services
                                                 , newInvId, oldInvId);
 
                 // Address was already moved at the start, so this second pass matches no rows
-                // unless new rows appeared with the old id; its count is what the method returns.
-                appRes = dbConn.Execute("update address set InventoryID = ? where InventoryID = ? "
+                // unless new rows appeared with the old id; its count is added to the first pass.
+                appRes = addrRes + dbConn.Execute("update address set InventoryID = ? where InventoryID = ? "
                                                 , newInvId, oldInvId);
             }
             catch (Exception ex)
