@@ -166,16 +166,15 @@ namespace TheInventoryManager.Services
         }
 
         /// <summary>
-        /// The itemId argument is not used in the query, so the result is every photo linked to any
-        /// draft of this inventory.
+        /// Returns the photos linked to the drafts of the given item in this inventory.
         /// </summary>
         public List<invphoto> GetAllIssuesDraftMediaByItemId(int InventoryId, int itemId)
         {
             try
             {
-                // The inventory id is passed twice because both the outer and inner queries filter
-                // on it.
-                return dbConn.Query<invphoto>("Select * from [InvPhoto] where InventoryId=? and Id in (Select InvPhotoId from [IssueDraftMedia] where InventoryID=?)", InventoryId, InventoryId).ToList();
+                // The inventory id is passed three times because the outer and both inner queries
+                // filter on it.
+                return dbConn.Query<invphoto>("Select * from [InvPhoto] where InventoryId=? and Id in (Select InvPhotoId from [IssueDraftMedia] where InventoryID=? and IssueDrafId in (Select Id from [IssueDraft] where InventoryId=? and ItemId=?))", InventoryId, InventoryId, InventoryId, itemId).ToList();
             }
             catch (Exception ex)
             {
