@@ -150,9 +150,9 @@ namespace TheInventoryManager.Services
         {
             try
             {
-                // AND binds tighter than OR, so the room filter applies only to 'Meter Readings';
-                // Supplier and Meter Details rows match from any room in the inventory.
-                return dbConn.Query<invdata>("select TypeName from[invdata] where InventoryID = ? and (RoomName = ? and SectionName='Meter Readings' or SectionName='Supplier' or SectionName='Meter Details') and (TypeName != '' or TypeName != null) group by TypeName", inventoryId, RoomName).Select(x => x.TypeName).ToList();
+                // The room filter applies to 'Meter Readings', 'Supplier' and 'Meter Details' rows
+                // alike.
+                return dbConn.Query<invdata>("select TypeName from[invdata] where InventoryID = ? and (RoomName = ? and (SectionName='Meter Readings' or SectionName='Supplier' or SectionName='Meter Details')) and (TypeName != '' or TypeName != null) group by TypeName", inventoryId, RoomName).Select(x => x.TypeName).ToList();
             }
             catch (Exception ex)
             {
