@@ -130,6 +130,7 @@ namespace TheInventoryManager.Services
                 dbConn.Execute("delete from [TenantApprovalTenantCommentsPhotos] where ReportNumber = ?", inventoryId);
                 dbConn.Execute("delete from [TenantApprovalAdditionalComment] where ReportNumber = ?", inventoryId);
 
+                isDeleted = true;
                 return isDeleted;
             }
             catch(Exception ex)
