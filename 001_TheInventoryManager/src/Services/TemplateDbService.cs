@@ -132,9 +132,9 @@ namespace TheInventoryManager.Services
 
         public bool SaveInspItem(InspectionItem inspectionItem)
         {
-            // The SQL names seven columns and seven placeholders but passes only six values, so
-            // FieldOptions has no value of its own.
-            return dbConn.Execute("insert into InspectionItem (ItemID,ReportID,FieldType,FieldName,FieldAnswer,GuidanceNotes, FieldOptions)values (?,?,?,?,?,?,?)", inspectionItem.ItemID, inspectionItem.ReportID, inspectionItem.FieldType, inspectionItem.FieldName, inspectionItem.FieldAnswer, inspectionItem.GuidanceNotes) > 0;
+            // The SQL names seven columns and seven placeholders and passes a value for each,
+            // including FieldOptions.
+            return dbConn.Execute("insert into InspectionItem (ItemID,ReportID,FieldType,FieldName,FieldAnswer,GuidanceNotes, FieldOptions)values (?,?,?,?,?,?,?)", inspectionItem.ItemID, inspectionItem.ReportID, inspectionItem.FieldType, inspectionItem.FieldName, inspectionItem.FieldAnswer, inspectionItem.GuidanceNotes, inspectionItem.FieldOptions) > 0;
         }
 
         public void Dispose()
