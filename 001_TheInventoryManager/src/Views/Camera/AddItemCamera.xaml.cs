@@ -395,6 +395,7 @@ namespace TheInventoryManager.Views.Camera
                     canvas.DrawText(Convert.ToString(DateTime.Now.ToString("dd MMM yyyy hh:mm")), imgcanvasBackground.Width - 50, imgcanvasBackground.Height - 20, paint);
 
                     byte[] itemPhoto = e.Surface.Snapshot().Encode().ToArray();
+                    imgcanvasBackground = null;
 
                     SavePhotos(itemPhoto);
                     var settings = settingsService.GetSettingByName(Settings.StorePhotos.ToString());
