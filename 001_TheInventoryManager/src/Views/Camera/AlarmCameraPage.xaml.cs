@@ -501,7 +501,7 @@ namespace TheInventoryManager.Views.Camera
 
         /// <summary>
         /// Handler wired to OnPhotoResult in XAML. A null result would throw at Success and be
-        /// caught and reported. The capture button is re-enabled only on success, after
+        /// caught and reported. The capture button is re-enabled after each reported result, after
         /// Camera_OnCaptureProcess disabled it.
         /// </summary>
         private async void CameraView_OnPhotoResult(PhotoResultEventArgs result)
@@ -537,6 +537,11 @@ namespace TheInventoryManager.Views.Camera
                         imgStore.Source = ImageSource.FromStream(() => new MemoryStream(image));
                     }
                     this.lblImageCount.Text = Convert.ToString(this.totalClick);
+                    this.frmFlash.IsVisible = false;
+                    this.btnTakePhoto.IsEnabled = true;
+                }
+                else
+                {
                     this.frmFlash.IsVisible = false;
                     this.btnTakePhoto.IsEnabled = true;
                 }
