@@ -457,15 +457,19 @@ namespace TheInventoryManager.Views.Camera
         }
         /// <summary>
         /// Wired as OnPhotoResult in the XAML. Re-enabling the shutter here pairs with
-        /// Camera_OnCaptureProcess disabling it, but an unsuccessful result returns before that
-        /// step.
+        /// Camera_OnCaptureProcess disabling it, and an unsuccessful result also hides the flash
+        /// overlay and re-enables it before returning.
         /// </summary>
         async void CameraView_OnPhotoResult(PhotoResultEventArgs result)
         {
             try
             {
                 if (!result.Success)
+                {
+                    frmFlash.IsVisible = false;
+                    btnTakePhoto.IsEnabled = true;
                     return;
+                }
                 byte[] photo = result.Image;
                 frmFlash.IsVisible = true;
                 await Task.Delay(300);
