@@ -428,20 +428,25 @@ namespace TheInventoryManager.Views.Camera
         }
 
         /// <summary>
-        /// Handler wired in XAML. A null Image hides the flash overlay and shows a message, but
-        /// btnTakePhoto stays disabled, because re-enabling happens only at the end of the success
-        /// path or via a later result.
+        /// Handler wired in XAML. A null Image hides the flash overlay and shows a message, and
+        /// btnTakePhoto is re-enabled on that path, on a failed result and at the end of the
+        /// success path.
         /// </summary>
         private async void CameraView_OnPhotoResult(PhotoResultEventArgs result)
         {
             try
             {
                 if (result == null || !result.Success)
+                {
+                    frmFlash.IsVisible = false;
+                    btnTakePhoto.IsEnabled = true;
                     return;
+                }
 
                 if(result.Image == null)
                 {
                     frmFlash.IsVisible = false;
+                    btnTakePhoto.IsEnabled = true;
                     Common.DisplayInfoTopMessage("Image could not be taken.");
                     return;
                 }
