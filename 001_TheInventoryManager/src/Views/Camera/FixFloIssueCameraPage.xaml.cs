@@ -21,6 +21,7 @@ namespace TheInventoryManager.Views.Camera
     public partial class FixFloIssueCameraPage : ContentPage, IDisposable
     {
         SKImage imgcanvasBackground;
+        bool isCanvasBackgroundSaved = true;
         int inventoryId, IssueDrafId;
         public int totalClick;
         public bool isUpdateUI = true;
@@ -310,6 +311,7 @@ namespace TheInventoryManager.Views.Camera
                         newImageInfo.Height = Convert.ToInt32(DeviceDisplay.MainDisplayInfo.Height);
                         finalBitmap = original.Resize(newImageInfo, SKBitmapResizeMethod.Box);
                         imgcanvasBackground = SKImage.FromBitmap(finalBitmap);
+                        isCanvasBackgroundSaved = false;
                     }
                 }
             }
@@ -345,10 +347,14 @@ namespace TheInventoryManager.Views.Camera
                     // up from the bottom of the background image. The text is drawn in yellow
                     // outline, not filled.
                     canvas.DrawText(Convert.ToString(DateTime.Now.ToString("dd MMM yyyy hh:mm")), imgcanvasBackground.Width - 50, imgcanvasBackground.Height - 20, textPaint);
-                    // Each paint with a background image encodes the whole surface and saves it as
-                    // a new draft photo, so every repaint adds another record.
-                    byte[] itemPhoto = e.Surface.Snapshot().Encode().ToArray();
-                    SavePhotos(itemPhoto);
+                    // The first paint with a new background image encodes the whole surface and
+                    // saves it as a new draft photo; later repaints of the same image add nothing.
+                    if (!isCanvasBackgroundSaved)
+                    {
+                        byte[] itemPhoto = e.Surface.Snapshot().Encode().ToArray();
+                        SavePhotos(itemPhoto);
+                        isCanvasBackgroundSaved = true;
+                    }
                     if (Device.OS == TargetPlatform.Android || Device.OS == TargetPlatform.iOS)
                     {
                         canvas.Clear();
@@ -448,7 +454,7 @@ namespace TheInventoryManager.Views.Camera
                 lblImageCount.Text = Convert.ToString(totalClick);
                 frmFlash.IsVisible = false;
                 // Turns the capture button back on. Camera_OnCaptureProcess turned it off when
-                // capture started, so an early return above leaves the button disabled.
+                // capture started; the finally block below also covers early returns and errors.
                 btnTakePhoto.IsEnabled = true;
 
             }
@@ -456,6 +462,11 @@ namespace TheInventoryManager.Views.Camera
             {
                 FileManager.SaveLog(Environment.NewLine + " [Error] " + ex.ToString());
                 Common.DisplayErrorMessage(ex.Message);
+            }
+            finally
+            {
+                frmFlash.IsVisible = false;
+                btnTakePhoto.IsEnabled = true;
             }
         }
         void BtnTakePhoto_Clicked(System.Object sender, System.EventArgs e)
