@@ -26,6 +26,7 @@ namespace TheInventoryManager.Views.Camera
         private string typeName;
         private string itemName;
         private SKImage imgcanvasBackground;
+        private SKImage savedcanvasBackground;
         public int totalClick;
         private bool isFirstVisit;
         private int? itemId;
@@ -372,9 +373,12 @@ namespace TheInventoryManager.Views.Camera
                     // The whole surface is encoded, timestamp included, so the stored photo
                     // matches what was drawn.
                     byte[] itemPhoto = e.Surface.Snapshot().Encode().ToArray();
-                    SavePhotos(itemPhoto);
+                    bool isNewPhoto = imgcanvasBackground != savedcanvasBackground;
+                    savedcanvasBackground = imgcanvasBackground;
+                    if (isNewPhoto)
+                        SavePhotos(itemPhoto);
                     settings settings = settingsService.GetSettingByName(Utility.Settings.StorePhotos.ToString());
-                    if (settings != null)
+                    if (settings != null && isNewPhoto)
                     {
                         // The setting value "1" means every photo is also copied to the device
                         // gallery, under the folder name "TimPhotos".
@@ -433,9 +437,10 @@ namespace TheInventoryManager.Views.Camera
                         TypeName = typeName
                     };
                     sectionItemService.SaveKeyData(idata);
+                    itemId = idata.item_id;
                 }
-                // The photo row uses the itemId passed to the constructor, not the newitemId
-                // computed above.
+                // The photo row uses itemId, which refers to the item created above when one was
+                // needed.
                 invphoto photoData = new invphoto
                 {
                     InventoryID = inventoryId,
@@ -508,10 +513,6 @@ namespace TheInventoryManager.Views.Camera
                 }
                 lblImageCount.Text = Convert.ToString(totalClick);
                 frmFlash.IsVisible = false;
-                // Re-enables the capture button that Camera_OnCaptureProcess disabled, so only one
-                // capture runs at a time. If an exception occurs before this line, the button
-                // stays disabled.
-                btnTakePhoto.IsEnabled = true;
             }
             catch (Exception ex)
             {
@@ -520,6 +521,10 @@ namespace TheInventoryManager.Views.Camera
             }
             finally
             {
+                // Hides the flash overlay and re-enables the capture button that
+                // Camera_OnCaptureProcess disabled, so only one capture runs at a time.
+                frmFlash.IsVisible = false;
+                btnTakePhoto.IsEnabled = true;
                 GC.Collect(GC.MaxGeneration, GCCollectionMode.Forced);
             }
         }
