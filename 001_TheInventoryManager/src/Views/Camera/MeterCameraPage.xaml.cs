@@ -560,8 +560,8 @@ namespace TheInventoryManager.Views.Camera
         }
 
         /// <summary>
-        /// A failed result returns early and leaves btnTakePhoto disabled. Camera_OnCaptureProcess
-        /// disabled it, and only a successful result enables it again.
+        /// A failed result hides the flash overlay and enables btnTakePhoto again before returning.
+        /// Camera_OnCaptureProcess disabled it.
         /// </summary>
         async private void CameraView_OnPhotoResult(PhotoResultEventArgs result)
         {
@@ -596,6 +596,8 @@ namespace TheInventoryManager.Views.Camera
                 }
                 else
                 {
+                    frmFlash.IsVisible = false;
+                    btnTakePhoto.IsEnabled = true;
                     return;
                 }
                 lblImageCount.Text = Convert.ToString(totalClick);
