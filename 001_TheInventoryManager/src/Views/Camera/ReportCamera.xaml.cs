@@ -536,6 +536,13 @@ namespace TheInventoryManager.Views.Camera
 
                         SavePhotos(itemPhoto);
 
+                        imgcanvasBackground = null;
+
+                        if (Device.OS == TargetPlatform.iOS || Device.OS == TargetPlatform.Android)
+                        {
+                            canvas.Clear();
+                        }
+
                         // A copy goes to the device gallery only when the StorePhotos setting is
                         // exactly "1"; a missing setting skips it.
                         var photosSetting = settingsService.GetSettingByName(Utility.Settings.StorePhotos.ToString());
@@ -547,13 +554,6 @@ namespace TheInventoryManager.Views.Camera
                                 // saves within the same millisecond would get the same name.
                                 await DependencyService.Get<DependencyServices.IMediaService>().SaveImageFile(DateTime.Now.ToString("yyyyMMddHHmmssfff"), "TimPhotos", itemPhoto);
                             }
-                        }
-
-                        imgcanvasBackground = null;
-
-                        if (Device.OS == TargetPlatform.iOS || Device.OS == TargetPlatform.Android)
-                        {
-                            canvas.Clear();
                         }
                     }
                 }
@@ -744,6 +744,8 @@ namespace TheInventoryManager.Views.Camera
             {
                 if (!result.Success)
                 {
+                    frmFlash.IsVisible = false;
+                    btnTakePhoto.IsEnabled = true;
                     return;
                 }
 
