@@ -52,6 +52,7 @@ namespace TheInventoryManager.Views.Dictionary
         ListView flvDictionarys;
         Label lblNoRecords;
         Image btnAddDictionary11;
+        bool isCascadingSelection;
 
         public DictionaryPage()
         {
@@ -185,6 +186,7 @@ namespace TheInventoryManager.Views.Dictionary
         #region  Picker Events
         async void drpRooms_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isCascadingSelection) return;
             // Colours start in the cleared style and switch to the active style only when an item
             // is selected.
             var textColor = Config.PickerColorClear;
@@ -207,10 +209,13 @@ namespace TheInventoryManager.Views.Dictionary
             lblRooms.Text = drpRooms.SelectedItem.ToString();
 
             // Picking a room resets section and type to their first entries. Assigning
-            // SelectedIndex here also raises those pickers' own SelectedIndexChanged handlers.
+            // SelectedIndex here also raises those pickers' own SelectedIndexChanged handlers,
+            // which return at once while isCascadingSelection is set.
             // Both pickers must hold at least one item, because their SelectedItem is read right
             // after.
+            isCascadingSelection = true;
             drpSection.SelectedIndex = drpType.SelectedIndex = 0;
+            isCascadingSelection = false;
             lblSection.Text = drpSection.SelectedItem.ToString();
             lblType.Text = drpType.SelectedItem.ToString();
             drpSection.TitleColor = placeholderColor;
@@ -220,11 +225,12 @@ namespace TheInventoryManager.Views.Dictionary
             drpType.TextColor = textColor;
             drpType.Image = "icondropdown2";
 
-            await GetDictionaryData();
+            await GetDictionaryDataForSelection();
         }
 
         async void drpSection_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isCascadingSelection) return;
             var textColor = Config.PickerColorClear;
             var placeholderColor = Config.PickerColorClear;
             Image image = new Image();
@@ -244,7 +250,9 @@ namespace TheInventoryManager.Views.Dictionary
 
             // Picking a section resets room and type to index 0. Both pickers need at least one
             // item, because their SelectedItem is read on the next lines.
+            isCascadingSelection = true;
             drpRooms.SelectedIndex = drpType.SelectedIndex = 0;
+            isCascadingSelection = false;
             lblRooms.Text = drpRooms.SelectedItem.ToString();
             lblType.Text = drpType.SelectedItem.ToString();
             drpRooms.TitleColor = placeholderColor;
@@ -254,11 +262,12 @@ namespace TheInventoryManager.Views.Dictionary
             drpType.TextColor = textColor;
             drpType.Image = "icondropdown2";
 
-            await GetDictionaryData();
+            await GetDictionaryDataForSelection();
         }
 
         async void drpType_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (isCascadingSelection) return;
             var textColor = Config.PickerColorClear;
             var placeholderColor = Config.PickerColorClear;
             Image image = new Image();
@@ -278,7 +287,9 @@ namespace TheInventoryManager.Views.Dictionary
 
             // Picking a type resets room and section to index 0. Both pickers need at least one
             // item, because their SelectedItem is read on the next lines.
+            isCascadingSelection = true;
             drpRooms.SelectedIndex = drpSection.SelectedIndex = 0;
+            isCascadingSelection = false;
             lblRooms.Text = drpRooms.SelectedItem.ToString();
             lblSection.Text = drpSection.SelectedItem.ToString();
             drpRooms.TitleColor = placeholderColor;
@@ -288,7 +299,7 @@ namespace TheInventoryManager.Views.Dictionary
             drpSection.TextColor = textColor;
             drpSection.Image = "icondropdown2";
 
-            await GetDictionaryData();
+            await GetDictionaryDataForSelection();
         }
 
         async void drpSelectCategory_SelectedIndexChanged(object sender, EventArgs e)
@@ -790,6 +801,18 @@ namespace TheInventoryManager.Views.Dictionary
             // callers only await it for ordering.
             await Task.FromResult(true);
             return true;
+        }
+
+        /// <summary>
+        /// Reloads the list with the filter shown by the pickers, read the same way as in OnAppearing.
+        /// </summary>
+        Task<bool> GetDictionaryDataForSelection()
+        {
+            var roomID = drpRooms.SelectedIndex != -1 ? DictionaryModelView.SelectedRoom.RoomId : 0;
+            var sectionID = drpSection.SelectedIndex != -1 ? DictionaryModelView.SelectedSection.IPSectionId : 0;
+            var type = drpType.SelectedIndex != -1 ? drpType.SelectedItem.ToString() : "";
+            var category = drpSelectCategory.SelectedIndex != -1 ? drpSelectCategory.SelectedItem.ToString() : "";
+            return GetDictionaryData(roomID, sectionID, type, category);
         }
 
         #region From JSON
