@@ -117,7 +117,7 @@ namespace TheInventoryManager.Views.DropBox
                         // parameters always holds at least one element, so the Count check does
                         // not stop index 1 or the '=' split from throwing; the catch below then
                         // logs and shows the message.
-                        string token = parameters[1].Split('=')[1];
+                        string token = parameters[1].StartsWith("access_token=") ? parameters[1].Split('=')[1] : null;
 
                         if (!string.IsNullOrEmpty(token))
                         {
@@ -159,7 +159,7 @@ namespace TheInventoryManager.Views.DropBox
 
 
 
-        public void DropboxImage(byte[] imgbyte, int id, string dropboxToken)
+        public async void DropboxImage(byte[] imgbyte, int id, string dropboxToken)
         {
             try
             {
@@ -168,10 +168,10 @@ namespace TheInventoryManager.Views.DropBox
                     using (var dbx = new DropboxClient(dropboxToken))
                     {
                         var memoryStream = new MemoryStream(imgbyte);
-                        // Blocking on .Result makes the success message and pop wait for the
+                        // Awaiting the upload makes the success message and pop wait for the
                         // upload; a fresh GUID in each name means Overwrite never replaces an
                         // existing photo.
-                        dbx.Files.UploadAsync("/Inventory/Inv-" + Guid.NewGuid().ToString() + ".jpg", WriteMode.Overwrite.Instance, body: memoryStream).Result.ToString();
+                        await dbx.Files.UploadAsync("/Inventory/Inv-" + Guid.NewGuid().ToString() + ".jpg", WriteMode.Overwrite.Instance, body: memoryStream);
                         Common.DisplaySuccessMessage(ResourceMessage.imgUploaded, 2);
                         Navigation.PopAsync();
                     }
@@ -180,6 +180,7 @@ namespace TheInventoryManager.Views.DropBox
             catch (Exception ex)
             {
                 FileManager.SaveLog(Environment.NewLine + " [Error] " + ex.ToString());
+                Common.DisplayErrorMessage(ex.Message);
             }
         }
 
