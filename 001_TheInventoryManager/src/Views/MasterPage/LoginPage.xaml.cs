@@ -699,8 +699,8 @@ namespace TheInventoryManager.Views.MasterPage
                 var IsChecked = imgCheck.Source.ToString().Replace("File: ", "");
 
                 Settings.LastUserName = mLoginUser.UserName;
-                Settings.LastPassword = password;
-                Settings.IsChecked = true;
+                Settings.IsChecked = IsChecked == "icon_Checked.png";
+                Settings.LastPassword = Settings.IsChecked ? password : string.Empty;
 
                 this.settingsService.deleteSettingByName(Utility.Settings.Username.ToString());
                 this.settingsService.deleteSettingByName(Utility.Settings.Password.ToString());
@@ -717,7 +717,10 @@ namespace TheInventoryManager.Views.MasterPage
                     sName = Utility.Settings.Password.ToString(),
                     sValue = password
                 };
-                this.settingsService.InsertSettings(objPassword);
+                if (Settings.IsChecked)
+                {
+                    this.settingsService.InsertSettings(objPassword);
+                }
 
                 Domain.Local.settings objToken = new Domain.Local.settings()
                 {
