@@ -487,6 +487,7 @@ namespace TheInventoryManager.Views.NewReport
                 }
                 else
                 {
+                    grdFCPPhotos.Children.Clear();
                     btnFCPExpandCollups.Source = iconDown;
                     grdFCPPhotos.IsVisible = false;
                 }
@@ -548,7 +549,8 @@ namespace TheInventoryManager.Views.NewReport
             catch (Exception ex)
             {
                 FileManager.SaveLog(Environment.NewLine + " [Error] " + ex.ToString());
-                Common.DisplayErrorMessage(ex.Message);
+                FCP_backgroundWorker.ReportProgress(2);
+                Device.BeginInvokeOnMainThread(() => Common.DisplayErrorMessage(ex.Message));
             }
         }
         private async void FCP_backgroundWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
