@@ -82,7 +82,7 @@ namespace TheInventoryManager.Views.NewReport
                     invPhotos = objItem;
                     flvItemPhotos.FlowItemsSource = null;
                 }
-                int count = objItem.Count();
+                int count = objItem?.Count() ?? 0;
                 if (count > 0)
                 {
                     slNoImage.IsVisible = false;
@@ -95,7 +95,7 @@ namespace TheInventoryManager.Views.NewReport
                     flvItemPhotos.FlowItemsSource = objItem;
                     // The count is zero in this branch, so the height request becomes 0 and the
                     // grid collapses behind the placeholder.
-                    flvItemPhotos.HeightRequest = objItem.Count;
+                    flvItemPhotos.HeightRequest = objItem?.Count ?? 0;
                     // The placeholder shows only when there are no photos. The delete frame and
                     // select-all controls are hidden in both branches.
                     slNoImage.IsVisible = true;
@@ -171,7 +171,7 @@ namespace TheInventoryManager.Views.NewReport
                     invFCPPhotos = objItem;
                     flvFCPItemPhotos.FlowItemsSource = null;
                 }
-                int count = objItem.Count();
+                int count = objItem?.Count() ?? 0;
                 if (count > 0)
                 {
                     slFCPNoImage.IsVisible = false;
@@ -183,7 +183,7 @@ namespace TheInventoryManager.Views.NewReport
                     invFCPPhotos = objItem;
                     flvFCPItemPhotos.FlowItemsSource = objItem;
                     // The count is zero here, so the grid height request becomes 0.
-                    flvFCPItemPhotos.HeightRequest = objItem.Count;
+                    flvFCPItemPhotos.HeightRequest = objItem?.Count ?? 0;
                     slFCPNoImage.IsVisible = true;
                     frmFCPDeletePhoto.IsVisible = false;
                     stkFCPSelectAll.IsVisible = false;
