@@ -85,7 +85,7 @@ namespace TheInventoryManager.Views.NewReport
                     flvROPItemPhotos.FlowItemsSource = null;
                 }
 
-                if (incidentPhoto.Count() > 0)
+                if (incidentPhoto != null && incidentPhoto.Count() > 0)
                 {
                     slROPNoImage.IsVisible = false;
                     frmROPDeletePhoto.IsVisible = false;
@@ -96,7 +96,7 @@ namespace TheInventoryManager.Views.NewReport
                 {
                     invROPPhotos = incidentPhoto;
                     flvROPItemPhotos.FlowItemsSource = incidentPhoto;
-                    flvROPItemPhotos.HeightRequest = incidentPhoto.Count;
+                    flvROPItemPhotos.HeightRequest = incidentPhoto?.Count ?? 0;
                     slROPNoImage.IsVisible = true;
                     frmROPDeletePhoto.IsVisible = false;
                     stkROPSelectAll.IsVisible = false;
