@@ -234,9 +234,9 @@ namespace TheInventoryManager.Views.NewReport
                 if (templateInvData.Count() > 0)
                 {
                     // Item ids continue from the value returned for this report. For example, 7
-                    // gives 8, 9 and 10 for three template rows. A null result stays null when
-                    // incremented, so every row then gets item_id 0.
-                    int? itemId = reportService.GetItemIdByInventory(inventroyId);
+                    // gives 8, 9 and 10 for three template rows. A null result starts from 0, so
+                    // the rows get 1, 2 and 3.
+                    int? itemId = reportService.GetItemIdByInventory(inventroyId) ?? 0;
 
                     for (int i = 0; i < templateInvData.Count(); i++)
                     {
@@ -511,9 +511,12 @@ namespace TheInventoryManager.Views.NewReport
 
                     IdTable idTableObj = new IdTable
                     {
-                        CounterID = counter.CounterID,
                         CounterNumber = invId
                     };
+                    if (counter != null)
+                    {
+                        idTableObj.CounterID = counter.CounterID;
+                    }
                     tableService.SaveIdTable(idTableObj);
                 }
                 else
