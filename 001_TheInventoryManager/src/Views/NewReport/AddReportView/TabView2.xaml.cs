@@ -113,6 +113,8 @@ namespace TheInventoryManager.Views.NewReport.AddReportView
 
                 cfg.Add("Camera", async () =>
                 {
+                    try
+                    {
                     // The plugin returns null when the user cancels, so file can end up null after
                     // either action.
                     MediaFile photo = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions()
@@ -124,6 +126,11 @@ namespace TheInventoryManager.Views.NewReport.AddReportView
 
                     file = photo;
                     isActive = true;
+                    }
+                    catch (Exception ex)
+                    {
+                        Common.DisplayErrorMessage(ex.Message);
+                    }
                 }, "2130837810");
 
                 cfg.Add("Gallery", async () =>
