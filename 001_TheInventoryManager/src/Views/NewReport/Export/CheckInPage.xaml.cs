@@ -104,8 +104,8 @@ namespace TheInventoryManager.Views.NewReport.Export
                 // Only items recorded under the "Key Exchange" name are listed here.
                 var keysData = reportService.GetAllKeysByInvId(inventoryId, "Key Exchange");
 
-                // On an empty result the old ItemsSource and HeightRequest are left as they were;
-                // only the note is shown over them.
+                // On an empty result the list is cleared and shrunk to its header allowance, and
+                // the note is shown.
                 if (keysData.Count() > 0)
                 {
                     flvKeyExhange.ItemsSource = keysData.ToList();
@@ -117,6 +117,8 @@ namespace TheInventoryManager.Views.NewReport.Export
                 }
                 else
                 {
+                    flvKeyExhange.ItemsSource = null;
+                    flvKeyExhange.HeightRequest = 50;
                     lblNoKeyData.IsVisible = true;
                 }
             }
@@ -143,6 +145,8 @@ namespace TheInventoryManager.Views.NewReport.Export
                 }
                 else
                 {
+                    flvMeterReading.ItemsSource = null;
+                    flvMeterReading.HeightRequest = 50;
                     lblNoMeterData.IsVisible = true;
                 }
             }
