@@ -498,10 +498,9 @@ namespace TheInventoryManager.Views.NewReport
                                             body: mem);
                                         Common.DisplaySuccessMessage(ResourceMessage.imgUploaded, 2);
 
-                                        // Reloads through GetInnitialImageByItemId using the
-                                        // check-in id. This replaces the list shown for the
-                                        // current context.
-                                        GetInnitialImageByItemId(OriginCheckinId, itemId);
+                                        // Reloads through the same query as the page, so the
+                                        // list for the current context is kept.
+                                        GetInitialReportPhotos();
                                     }
                                 }
                                 else
