@@ -143,14 +143,14 @@ namespace TheInventoryManager.Views.NewReport
         private async Task AddNewRoomHeader()
         {
             bool permissionsGranted = false;
-            // This loop has no exit other than a granted camera permission: it asks again on every
-            // refusal, so AddNewRoom only runs once the permission is held.
+            // The camera permission is asked once: a refusal returns, so AddNewRoom only runs
+            // once the permission is held.
             while (permissionsGranted == false)
             {
                 permissionsGranted = await AppPermissions.RequestCameraPermissions();
-                if (permissionsGranted)
+                if (!permissionsGranted)
                 {
-                    break;
+                    return;
                 }
             }
             await AddNewRoom();
@@ -226,26 +226,26 @@ namespace TheInventoryManager.Views.NewReport
                         {
                             return;
                         }
-                        // The cast assumes ItemsSource is a List<Category>. Rows whose runtime
+                        // The rows of ItemsSource are read as Category. Rows whose runtime
                         // type is exactly Category are skipped, so only derived row types can
                         // match.
-                        var index = ((List<Category>)flvRooms.ItemsSource).FindIndex(x => x.Name != null && x.Name.Equals(action) && x.GetType() != typeof(Category));
+                        var lstRows = flvRooms.ItemsSource.Cast<Category>().ToList();
+                        var index = lstRows.FindIndex(x => x.Name != null && x.Name.Equals(action) && x.GetType() != typeof(Category));
                         // Only a match after position 0 of the list is scrolled to. A match at the
                         // very first row, or no match (-1), leaves the view as it is.
                         if (index > 0)
                         {
-                            Category category = ((List<Category>)flvRooms.ItemsSource).ElementAtOrDefault(index);
+                            Category category = lstRows.ElementAtOrDefault(index);
 
                             if (category != null)
                             {
                                 flvRooms.ScrollTo(category, ScrollToPosition.Start, true);
                                 index = lstCategory.FindIndex(x => x.Equals(action));
-                                // This moves to the category after the chosen one in lstCategory.
-                                // The last entry gives -1, so ElementAtOrDefault returns null,
-                                // nothing matches, and CategorySelection gets null and falls back
-                                // to loadedReport.Rooms. With three names, picking index 0 selects
-                                // index 1, and picking index 2 gives -1.
-                                index = index >= lstCategory.Count - 1 ? -1 : ++index;                                
+                                // This selects the chosen category in lstCategory. A name not
+                                // found gives -1, so ElementAtOrDefault returns null, nothing
+                                // matches, and CategorySelection gets null and falls back to
+                                // loadedReport.Rooms.
+                                index = index >= lstCategory.Count ? -1 : index;                                
                                 CategorySelection(loadedReport.Categories.Find(x => x.Name != null && x.Name.Equals(lstCategory.ElementAtOrDefault(index))));
                             }
                         }
@@ -487,10 +487,10 @@ namespace TheInventoryManager.Views.NewReport
             if (roomItem.Items.Count(x => x.Items != null && x.Items.Count > 0) > 0)
             {
                 _count = roomItem.Items.Count;
-                lstItems = roomItem.Items.FirstOrDefault().Items;
+                lstItems = roomItem.Items.FirstOrDefault().Items?.ToList();
             }
             // A room with no items shows lstItems, which may be just the placeholder.
-            lstMedia = roomItem.Items.FirstOrDefault() != null ? roomItem.Items.FirstOrDefault().Items : lstItems;
+            lstMedia = roomItem.Items.FirstOrDefault() != null ? roomItem.Items.FirstOrDefault().Items?.ToList() : lstItems;
             RoomDescription(roomItem.Description);
             await DownloadMissingImages(roomItem);
             // ItemsSource is cleared before a new collection is assigned, so the list rebuilds
@@ -573,12 +573,12 @@ namespace TheInventoryManager.Views.NewReport
             if (lstNegativeItems != null && lstNegativeItems.Count > 0)
             {
                 await loadReportViewModel.DownloadContentFromFTP(lstNegativeItems);
-                // Once the download finishes, the room is laid out again after 1 s, on a
-                // background task that is not awaited.
+                // Once the download finishes, the room is laid out again on the main thread after
+                // 1 s, from a background task that is not awaited.
                 Task.Run(async () =>
                 {
                     await Task.Delay(1000);
-                    ArrangeImageWithDescription(selectedRoom);
+                    Device.BeginInvokeOnMainThread(() => ArrangeImageWithDescription(selectedRoom));
                 });
             }
         }
