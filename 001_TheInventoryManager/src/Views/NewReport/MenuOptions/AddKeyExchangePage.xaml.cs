@@ -115,6 +115,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
 
                 List<Utility.ImageDetails> imgBytes = new List<Utility.ImageDetails>();
 
+                MessagingCenter.Unsubscribe<App, List<Utility.ImageDetails>>(this, "Photos");
                 MessagingCenter.Subscribe<App, List<Utility.ImageDetails>>(this, "Photos", (s1, arg) =>
                  {
                      // App.currPhotoPage is set in OnAppearing, so only the page shown last
@@ -159,6 +160,8 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                 }
                 txtDescription.Keyboard = Keyboard.Create(KeyboardFlags.CapitalizeSentence | KeyboardFlags.Suggestions);
                 txtComments.Keyboard = Keyboard.Create(KeyboardFlags.CapitalizeSentence | KeyboardFlags.Suggestions);
+                txtDescription.Focused -= TxtDescription_Focused;
+                txtComments.Focused -= TxtComments_Focused;
                 txtDescription.Focused += TxtDescription_Focused;
                 txtComments.Focused += TxtComments_Focused;
                 LoadingProcessing.bindGIF(loading);
@@ -277,7 +280,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                 }
 
 
-                if ((mattressPhoto).ToList().Count() > 0)
+                if (mattressPhoto != null && mattressPhoto.Count > 0)
                 {
                     grdFooter.IsVisible = true;
                     frmDeletePhoto.IsVisible = false;
@@ -285,11 +288,11 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                 }
                 else
                 {
-                    invPhotos = mattressPhoto;
+                    invPhotos = mattressPhoto ?? new List<invphoto>();
                     flvKeys_Photos.FlowItemsSource = invPhotos;
                     // With no photos, the count is 0, so the grid collapses to zero height and the
                     // footer is hidden.
-                    flvKeys_Photos.HeightRequest = mattressPhoto.Count;
+                    flvKeys_Photos.HeightRequest = invPhotos.Count;
                     grdFooter.IsVisible = false;
                     frmDeletePhoto.IsVisible = false;
                     stkSelectAll.IsVisible = false;
