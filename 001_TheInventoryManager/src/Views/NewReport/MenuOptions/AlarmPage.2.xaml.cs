@@ -72,7 +72,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
         }
 
         /// <summary>
-        /// Gives every stored section a consecutive "Alarm n" name, starting at 1, in the sorted
+        /// Gives every stored section a consecutive "Alarm n" name, starting at 1, in the numeric
         /// order of the current names. All rows of one section get the same new name.
         /// </summary>
         public void ReOrderAlarms()
@@ -82,7 +82,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
             {
                 var bb = new ObservableCollection<Grouping<string, invdata>>(
                              from al in alarms
-                             orderby al.SectionName
+                             orderby GetCounter(al.SectionName), al.SectionName
                              group al by al.SectionName into sectiongroup
                              select new Grouping<string, invdata>(Convert.ToString(sectiongroup.Key), sectiongroup)
                              );
@@ -124,8 +124,8 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
         }
 
         /// <summary>
-        /// Builds the name for a new section from the number of the last section name in sort
-        /// order, plus one. With no alarms stored, this gives "Alarm 1".
+        /// Builds the name for a new section from the highest section number stored, plus one.
+        /// With no alarms stored, this gives "Alarm 1".
         /// </summary>
         public string GetAlarmSection()
         {
@@ -135,7 +135,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
             if (alarms != null && alarms.Count > 0)
             {
                 var lastGroup = (from x in alarms
-                                 orderby x.SectionName
+                                 orderby GetCounter(x.SectionName)
                                  group x by x.SectionName into g
                                  select g).LastOrDefault();
 
@@ -148,8 +148,8 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
             return secName;
         }
         /// <summary>
-        /// Only the first digit in the name is read, so "Alarm 3" gives 3. A name with no digit
-        /// gives 0.
+        /// The first run of digits in the name is read, so "Alarm 12" gives 12. A name with no
+        /// digit gives 0.
         /// </summary>
         public int GetCounter(string sectionName)
         {
@@ -159,7 +159,10 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
             {
                 if (Char.IsDigit(sectionName[i]))
                 {
-                    counterString = Convert.ToString(sectionName[i]);
+                    counterString += Convert.ToString(sectionName[i]);
+                }
+                else if (counterString.Length > 0)
+                {
                     break;
                 }
             }
@@ -281,8 +284,8 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                     }
                 }
 
-                // The loading dialog is hidden only on the success path; the catch block below
-                // does not hide it.
+                // The loading dialog is hidden here on the success path; the catch block below
+                // hides it on failure.
                 UserDialogs.Instance.HideLoading();
                 if (!isSavedFromCamera)
                 {
@@ -291,6 +294,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
             }
             catch (Exception ex)
             {
+                UserDialogs.Instance.HideLoading();
                 FileManager.SaveLog(Environment.NewLine + " [Error] " + ex.ToString());
                 Common.DisplayErrorMessage(ex.Message);
 
