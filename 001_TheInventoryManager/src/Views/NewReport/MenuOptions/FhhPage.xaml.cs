@@ -30,6 +30,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
         List<InspectionItemHeader> mInspectionItemHeaders;
         bool isContaxtMenu;
         bool isExported;
+        bool isSeedAttempted;
         #endregion
         #region "Constructor"
         public FhhPage(int inventoryId, bool isExported)
@@ -86,15 +87,18 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                     // every load.
                     mInspectionItemHeaders = resources.ToList();
                 }
-                else if (resources.Count == 0)
+                else if (resources.Count == 0 && !isSeedAttempted)
                 {
+                    isSeedAttempted = true;
                     // The report has no headers for this category yet, so the template's headers
                     // and items are copied in before the list is loaded again. Nothing is copied
                     // when headers already exist, so seeding happens once per report.
                     await SaveInspItemHeader("Fitness for Human Habitation", inventoryId);
                     // Reload so the copies just saved are shown and cached in
                     // mInspectionItemHeaders.
-                    GetAllInspItemHeaderByInvId(inventoryId);
+                    await GetAllInspItemHeaderByInvId(inventoryId);
+                    // Cleared after the reload, so only that nested reload skips seeding.
+                    isSeedAttempted = false;
                 }
                 else
                 {
