@@ -463,7 +463,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions.FixFloPages
                                 // scrolls down to the footer.
                                 FixFloCameraPage.isRefresh += (s1, e1) =>
                                 {
-                                    GetIssueDraftMediaByDraftId(inventoryId, issueDraftId);
+                                    GetIssueDraftMediaByDraftId(inventoryId, ItemId ?? 0);
                                     scrContent.ScrollToAsync(grdFooter, ScrollToPosition.End, false);
                                 };
                             }
@@ -496,7 +496,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions.FixFloPages
                                     // ProcessPhoto is not awaited, so the grid can reload before
                                     // the photo's media row has been inserted.
                                     ProcessPhoto(imageBytes, mediafile.Path, DateTime.Now);
-                                    GetIssueDraftMediaByDraftId(inventoryId, issueDraftId);
+                                    GetIssueDraftMediaByDraftId(inventoryId, ItemId ?? 0);
                                     scrContent.ScrollToAsync(grdFooter, ScrollToPosition.End, false);
                                     mediafile.Dispose();
                                 }
@@ -551,7 +551,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions.FixFloPages
                                     ProcessPhoto(item.image, item.imgPath, item.takenDate);
                                 }
                                 isRefresh = false;
-                                GetIssueDraftMediaByDraftId(inventoryId, issueDraftId);
+                                GetIssueDraftMediaByDraftId(inventoryId, ItemId ?? 0);
                                 MessagingCenter.Unsubscribe<App, List<ImageDetails>>(this, "Photos");
                             }
                         });
@@ -570,7 +570,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions.FixFloPages
                                 ProcessPhoto(item.image, item.imgPath, item.takenDate);
                             }
                             isRefresh = false;
-                            GetIssueDraftMediaByDraftId(inventoryId, issueDraftId);
+                            GetIssueDraftMediaByDraftId(inventoryId, ItemId ?? 0);
                         }
                     }
                 }
