@@ -69,6 +69,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions.FixFloPages
                         x.totalPhotos = draftService.GetItemCountByInvData(inventoryId, x.Id);
                     });
                     lvDraftIssues.ItemsSource = issueDrafts;
+                    slNoRecords.IsVisible = false;
                 }
                 else
                 {
