@@ -433,7 +433,8 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                                 // Advancing total here, inside the filter above, means rows are
                                 // numbered only for items that were actually drawn.
                                 total++;
-                                stackLayoutItem.Children.Add(itemGridLayout);
+                                if (!stackLayoutItem.Children.Contains(itemGridLayout))
+                                    stackLayoutItem.Children.Add(itemGridLayout);
                             }
                         }
 
