@@ -298,10 +298,8 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
 
                             if (fieldItemName.Count() > 0)
                             {
-                                // Answers are placed from column 1 in the order the service
-                                // returns them. They sit under the matching header only when that
-                                // order follows the first-appearance order used for the header
-                                // columns.
+                                // Each answer is placed in the header column whose field name it
+                                // matches, whatever order the service returns them in.
                                 gridCol = 1;
                                 foreach (InspectionItem itemInfo in fieldItemName)
                                 {
@@ -329,6 +327,12 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                                         Color = Color.Black,
                                     };
 
+                                    int fieldCol = uniqueItems.FindIndex(g => g.Key == itemInfo.FieldName);
+                                    if (fieldCol >= 0)
+                                    {
+                                        gridCol = fieldCol + 1;
+                                    }
+
                                     if (itemInfo.FieldName == "Comments")
                                     {
                                         mainGrid.Children.Add(fieldItemLabel, gridCol, gridRow);
@@ -339,9 +343,9 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                                         mainGrid.Children.Add(fieldItemLabel, gridCol, gridRow);
                                         mainGrid.Children.Add(FielditemMidBox, gridCol, gridRow);
                                     }
-                                    // Each answer takes the next column, so an item with fewer
-                                    // fields leaves its trailing cells empty and without a right
-                                    // border.
+                                    // An answer with no matching header takes the next column. A
+                                    // field the item lacks leaves its cell empty and without a
+                                    // right border.
                                     gridCol += 1;
                                 }
                             }
