@@ -297,12 +297,13 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                             if (itemContents.Count() > 0)
                             {
                                 columnCount = 1;
-                                // Answers go into columns 1, 2, 3 in the order
-                                // GetInspItemsByItemId returns them, not matched by FieldName.
-                                // They line up under the headers only when each item's fields come
-                                // back in the same order as the grouped header keys.
+                                // Each answer goes into the column of the header whose key matches
+                                // its FieldName, so answers line up under their headers whatever
+                                // order GetInspItemsByItemId returns them in.
                                 foreach (var itemValues in itemContents)
                                 {
+                                    var fieldIndex = getDistinctInspItems.FindIndex(g => g.Key == itemValues.FieldName);
+                                    columnCount = fieldIndex >= 0 ? fieldIndex + 1 : columnCount;
                                     var itemValue = new Label()
                                     {
                                         FontFamily = fontMedium,
