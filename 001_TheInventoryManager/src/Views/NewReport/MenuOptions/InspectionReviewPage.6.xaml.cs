@@ -163,8 +163,8 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                         }
                         // GroupBy keeps the order in which each field name first appears, and that
                         // order sets the column order of the headers. Answers below are placed
-                        // purely by position, so they line up only if each item returns its fields
-                        // in that same order.
+                        // in the column whose header matches their field name, whatever order
+                        // each item returns its fields in.
                         var groupedins = listofins.GroupBy(x => x.FieldName).ToList();
                         if (groupedins.Count() > 0)
                         {
@@ -279,11 +279,13 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                             grid.Children.Add(enditembxv, col, row);
                             col++; if (liInDets.Count() > 0)
                             {
-                                // Answers always start in the first answer column, directly after
+                                // Answers default to the first answer column, directly after
                                 // the item name.
                                 col = 1;
                                 foreach (var det in liInDets)
                                 {
+                                    var fieldIndex = groupedins.FindIndex(g => g.Key == det.FieldName);
+                                    if (fieldIndex >= 0) col = fieldIndex + 1;
                                     // The answer text is top-aligned so that several answers in
                                     // one row start level, even when one of them wraps.
                                     var lblInsDet = new Label
