@@ -47,9 +47,12 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                 grd.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(100) });
 
                 List<InspectionItem> itemDetails = new List<InspectionItem>();
+                int startColumn = column;
                 foreach (InspectionItemHeader header in itemHeaders)
                 {
                  
+                    itemDetails.Clear();
+                    column = startColumn;
                     List<InspectionItem> getItems = sectionItemService.GetInspItemByItemId(inventoryId, header.ItemID);
 
                     // If a header has no items at all, it still gets a title row. If it has items
@@ -118,8 +121,8 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                     column = column + 1;
 
 
-                    // itemDetails is declared outside the header loop and is never cleared, so
-                    // titles added for earlier headers are drawn again for later ones.
+                    // itemDetails is cleared at the start of each header, so only this header's
+                    // titles are drawn here.
                     foreach (InspectionItem details in itemDetails)
                     {
                         if (details.FieldName == "Recommendations" || details.FieldName == "Risk")
