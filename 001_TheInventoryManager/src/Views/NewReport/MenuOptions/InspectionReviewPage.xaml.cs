@@ -435,11 +435,11 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
 
                                 Row++;
 
-                                // This runs once for every row-producing item, so the same
-                                // grdItems instance is added to the stack again each time. A view
-                                // can have only one parent, so later adds re-parent the same grid
-                                // rather than creating copies.
-                                stack.Children.Add(grdItems);
+                                // This runs once for every row-producing item, but grdItems is
+                                // added to the stack only the first time. A view can have only
+                                // one parent, so it is never added twice.
+                                if (!stack.Children.Contains(grdItems))
+                                    stack.Children.Add(grdItems);
                             }
                         }
                     }
