@@ -210,6 +210,13 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                     // PNG.
                     byte[] invByte = surface.Snapshot().Encode().ToArray();
                     SavePhotos(invByte);
+                    imgcanvasBackground = null;
+
+                    // The canvas is hidden again and the list is reloaded so the new photo appears
+                    // among the stored ones.
+                    CaptureimageCanvas.IsVisible = false;
+                    canvas.Clear();
+                    GetPhotosByInvId(inventoryId, "Key Exchange", sectionName, typeName, itemName, itemId);
 
                     var store_photo = settingsService.GetSettingByName(Utility.Settings.StorePhotos.ToString());
 
@@ -217,12 +224,6 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                     // "1". A missing setting or any other value skips it.
                     if (store_photo != null && store_photo.sValue == "1")
                     await DependencyService.Get<IMediaService>().SaveImageFile(DateTime.Now.ToString("yyyyMMddHHmmssfff"), "TimPhotos", invByte);
-
-                    // The canvas is hidden again and the list is reloaded so the new photo appears
-                    // among the stored ones.
-                    CaptureimageCanvas.IsVisible = false;
-                    canvas.Clear();
-                    GetPhotosByInvId(inventoryId, "Key Exchange", sectionName, typeName, itemName, itemId);
 
                 }
             }
@@ -664,7 +665,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                     foreach (invphoto photos in selectPhotos)
                     {
                         // Photos are deleted one by one. An exception stops the loop, leaves the
-                        // photos after it undeleted, and skips progress code 2.
+                        // photos after it undeleted, and progress code 2 is then reported from the catch.
                         sectionItemService.DeleteInspPhoto(inventoryId, photos.id);
                     }
 
@@ -673,7 +674,8 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
             }
             catch (Exception ex)
             {
-                Common.DisplayErrorMessage(ex.Message);
+                Device.BeginInvokeOnMainThread(() => Common.DisplayErrorMessage(ex.Message));
+                backgroundWorker.ReportProgress(2);
             }
         }
 
