@@ -25,6 +25,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                 // Fields are cleared first so values from the previously selected meter type do
                 // not remain when this type has no saved rows.
                 ClearControls();
+                originalCheckInId = null;
                 // Details, supplier and readings are separate rows keyed by section name; a
                 // missing row leaves its fields empty.
                 invdata data = meterService.GetMeterByInvId(inventoryId, "Meter Cupboard", "Meter Details", drpSelectedItems.SelectedItem.ToString());
@@ -89,6 +90,10 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                 {
                     btnInitialReportPhoto.ClassId = Convert.ToString(originalCheckInId);
                     btnInitialReportPhoto.IsVisible = true;
+                }
+                else
+                {
+                    btnInitialReportPhoto.IsVisible = false;
                 }
             }
             catch (Exception ex)
