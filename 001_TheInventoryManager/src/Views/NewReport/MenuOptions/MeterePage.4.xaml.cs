@@ -495,13 +495,22 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                     var imageByte = s1 as byte[];
                     if (imageByte != null)
                     {
-                        UserDialogs.Instance.ShowLoading("Loading..");
-                        // Dropbox images have no file path or taken date, so both are passed as
-                        // null.
-                        await ProcessPhoto(imageByte, null, null);
-                        isRefresh = false;
-                        GetPhotosByInvId(inventoryId, "Meter Cupboard", "Meter Details", drpSelectedItems.SelectedItem.ToString());
-                        UserDialogs.Instance.HideLoading();
+                        try
+                        {
+                            UserDialogs.Instance.ShowLoading("Loading..");
+                            // Dropbox images have no file path or taken date, so both are passed as
+                            // null.
+                            await ProcessPhoto(imageByte, null, null);
+                            isRefresh = false;
+                            GetPhotosByInvId(inventoryId, "Meter Cupboard", "Meter Details", drpSelectedItems.SelectedItem.ToString());
+                            UserDialogs.Instance.HideLoading();
+                        }
+                        catch (Exception ex)
+                        {
+                            UserDialogs.Instance.HideLoading();
+                            FileManager.SaveLog(Environment.NewLine + " [Error] " + ex.ToString());
+                            Common.DisplayErrorMessage(ex.Message);
+                        }
                     }
                 };
                 Rg.Plugins.Popup.Services.PopupNavigation.PushAsync(dropboxImagesPopup);
