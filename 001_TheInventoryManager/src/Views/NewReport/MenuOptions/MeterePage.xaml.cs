@@ -171,11 +171,11 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                     "Meter Details", drpSelectedItems.SelectedItem.ToString());
                         }
                     }
-                    else
+                    else if (drpSelectedItems.SelectedItem != null)
                     {
                         // A message without the gallery flag only reloads the grid for the
-                        // selected meter. It assumes drpSelectedItems has a selection, and
-                        // SelectedItem is null when no meters have been added yet.
+                        // selected meter. It is skipped when drpSelectedItems has no selection,
+                        // as SelectedItem is null when no meters have been added yet.
                         GetPhotosByInvId(inventoryId, "Meter Cupboard",
                     "Meter Details", drpSelectedItems.SelectedItem.ToString());
                     }
