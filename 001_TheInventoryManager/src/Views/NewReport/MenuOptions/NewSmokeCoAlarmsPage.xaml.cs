@@ -36,8 +36,8 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
             this.isExported = isExported;
             invPhotos = new List<invphoto>() { };
             sectionItemService = new SectionItemService();
-            // Only the title-bar button named btnAddItem is disabled; the second add button in
-            // grdNavigationBar also calls AddAlarm_Tapped and is not touched here.
+            // Only the title-bar button named btnAddItem is disabled here; the second add button in
+            // grdNavigationBar also calls AddAlarm_Tapped, which ignores taps on exported reports.
             if (this.isExported)
             {
                 btnAddItem.IsEnabled = false;
@@ -149,6 +149,10 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
 
         private void AddAlarm_Tapped(object sender, EventArgs e)
         {
+            if (isExported)
+            {
+                return;
+            }
             try
             {
                 List<string> menuArry = new List<string>() { "Smoke", "Carbon Monoxide", "Combined Smoke & Carbon Monoxide", "Combined Heat & Carbon Monoxide", "Heat" };
