@@ -413,14 +413,14 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                         var curGrd = stkitem.Children.Where(x => x.ClassId == Common.tempItemId).FirstOrDefault() as Grid;
                         // On iOS the scroll is queued on the main thread, so it runs after this
                         // method returns rather than in the middle of the build.
-                        if (Device.RuntimePlatform == Device.iOS)
+                        if (curGrd != null && Device.RuntimePlatform == Device.iOS)
                         {
                             Device.BeginInvokeOnMainThread(async () =>
                             {
                                 await scrollContent.ScrollToAsync(curGrd, ScrollToPosition.Center, false);
                             });
                         }
-                        else
+                        else if (curGrd != null)
                         {
                             // On other platforms the scroll is started directly and not awaited.
                             scrollContent.ScrollToAsync(curGrd, ScrollToPosition.Center, false);
