@@ -196,12 +196,10 @@ using BaseEntity = TheInventoryManager.Services.BaseEntity;
                         {
                             if (holder.Autoid != SelectedData.Autoid && holder.Isselectfile == true && holder.IsToDelete == false)
                             {
-                                // Indexing by Autoid - 1 requires Autoid to be the 1-based
-                                // position of the photo in FlowItemsSource. If it is not, the
-                                // wrong tile changes, or an ArgumentOutOfRangeException is raised
-                                // and shown in the alert.
+                                // The tile is found by its position in FlowItemsSource, not by
+                                // its Autoid.
                                 holder.Isselectfile = false;
-                                ((PhotoModel)(flvSA_Photos.FlowItemsSource)[Convert.ToInt32(holder.Autoid - 1)]).Isselectfile = false;
+                                ((PhotoModel)(flvSA_Photos.FlowItemsSource)[flvSA_Photos.FlowItemsSource.IndexOf(holder)]).Isselectfile = false;
                             }
                         }
 
@@ -216,7 +214,7 @@ using BaseEntity = TheInventoryManager.Services.BaseEntity;
                             SelectedData.Isselectfile = true;
                         }
 
-                        ((PhotoModel)(flvSA_Photos.FlowItemsSource)[Convert.ToInt32(SelectedData.Autoid - 1)]).IsToDelete = false;
+                        ((PhotoModel)(flvSA_Photos.FlowItemsSource)[flvSA_Photos.FlowItemsSource.IndexOf(SelectedData)]).IsToDelete = false;
 
                         if (SelectedData.Isselectfile == true)
                         {
@@ -458,14 +456,11 @@ using BaseEntity = TheInventoryManager.Services.BaseEntity;
                             }
 
                         // The next photo key is the largest KeyPhoto in the table plus one.
-                        // Convert.ToInt16 narrows the value to the short range, so a maximum above
-                        // 32767 throws OverflowException. The outer catch then only re-enables the
-                        // Get Photo button.
-                        int intkeyid = Convert.ToInt16(SQLiteHelper.SelectMaxValue(Constants.tblPhoto, DbColumnNames.KeyPhoto)) + 1;
+                        // Convert.ToInt32 reads the value in the int range.
+                        int intkeyid = Convert.ToInt32(SQLiteHelper.SelectMaxValue(Constants.tblPhoto, DbColumnNames.KeyPhoto)) + 1;
 
-                        // intPhotoCount is reset to 0 in OnAppearing and is not changed anywhere
-                        // else in this class, so each new photo gets auto id 1.
-                        int intAutoId = intPhotoCount;
+                        // The new auto id follows the largest auto id among the listed photos.
+                        int intAutoId = _Photo.Select(p => Convert.ToInt32(p.Autoid)).DefaultIfEmpty(0).Max();
 
                         // The first-photo branch wraps its work in try/finally, so the loader is
                         // hidden and the button is re-enabled even if building the photo or
@@ -706,9 +701,9 @@ using BaseEntity = TheInventoryManager.Services.BaseEntity;
                             }
                         }
 
-                        int intkeyid = Convert.ToInt16(SQLiteHelper.SelectMaxValue(Constants.tblPhoto, DbColumnNames.KeyPhoto)) + 1;
+                        int intkeyid = Convert.ToInt32(SQLiteHelper.SelectMaxValue(Constants.tblPhoto, DbColumnNames.KeyPhoto)) + 1;
 
-                        int intAutoId = intPhotoCount;
+                        int intAutoId = _Photo.Select(p => Convert.ToInt32(p.Autoid)).DefaultIfEmpty(0).Max();
 
                         if (flvSA_Photos.FlowItemsSource == null || flvSA_Photos.FlowItemsSource.Count == 0)
                         {
