@@ -300,7 +300,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                 if (radio3YES.Source.ToString().Replace("File: ", "") == Check)
                 {
                     radio3YES.Source = Check;
-                    SAP = string.Empty;
+                    SAP = "Battery";
                 }
                 else
                 {
@@ -330,7 +330,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                 if (radio3No.Source.ToString().Replace("File: ", "") == Check)
                 {
                     radio3YES.Source = UnCheck;
-                    SAP = string.Empty;
+                    SAP = "Mains";
                 }
                 else
                 {
@@ -595,7 +595,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                 if (radio6BO.Source.ToString().Replace("File: ", "") == Check)
                 {
                     radio6BO.Source = Check;
-                    CAP = string.Empty;
+                    CAP = "Battery";
                 }
                 else
                 {
@@ -626,7 +626,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                 if (radio6Mains.Source.ToString().Replace("File: ", "") == Check)
                 {
                     radio6BO.Source = UnCheck;
-                    CAP = string.Empty;
+                    CAP = "Mains";
 
                 }
                 else
