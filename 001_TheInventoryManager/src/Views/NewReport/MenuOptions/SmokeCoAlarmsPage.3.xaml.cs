@@ -582,19 +582,19 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
 
                 // In both branches the delete frame and the select-all bar are hidden, so any
                 // photo selection mode ends after a reload.
-                if (invPhotos.Count() > 0)
+                if (invPhotos != null && invPhotos.Count() > 0)
                 {
                     frmDeletePhoto.IsVisible = false;
                     stkSelectAll.IsVisible = false;
                 }
                 else
                 {
-                    this.invPhotos = invPhotos;
+                    this.invPhotos = invPhotos ?? new List<invphoto>();
                     frmDeletePhoto.IsVisible = false;
                     stkSelectAll.IsVisible = false;
-                    flvSA_Photos.FlowItemsSource = invPhotos;
-                    // Reached only when the list is empty, so the height request becomes 0.
-                    flvSA_Photos.HeightRequest = invPhotos.Count;
+                    flvSA_Photos.FlowItemsSource = this.invPhotos;
+                    // Reached only when the list is empty or missing, so the height request becomes 0.
+                    flvSA_Photos.HeightRequest = this.invPhotos.Count;
                 }
             }
             catch (Exception ex)
