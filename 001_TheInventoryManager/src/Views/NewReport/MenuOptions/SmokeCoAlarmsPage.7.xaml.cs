@@ -116,9 +116,10 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
             }
             catch (Exception ex)
             {
-                // Any exception is swallowed here; a loading dialog already shown is then not
-                // hidden by this method.
+                // Any exception hides the loading dialog and is reported to the user.
                 var exn = ex.Message;
+                UserDialogs.Instance.HideLoading();
+                await DisplayAlert("Alert", exn, "OK");
             }
         }
 
