@@ -487,8 +487,8 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
                 // Selection is read from IsCheckPhoto here, while the tap handlers set only
                 // _IsCheckPhoto; only select-all sets both.
                 var items = invPhotos.Where(p => p.IsCheckPhoto == true).ToList();
-                // With nothing selected, progress 2 is never reported, so the overlay from
-                // progress 1 stays up.
+                // Progress 2 is reported even with nothing selected, so the overlay from
+                // progress 1 is always taken down.
                 if (items.Count() > 0)
                 {
                     foreach (invphoto photo in items)
@@ -497,11 +497,12 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
                         reportService.DeleteDraftMedia(inventoryId, photo.id);
                         sectionItemService.DeleteInspItemPhoto(inventoryId, photo.id);
                     }
-                    backgroundWorker.ReportProgress(2);
                 }
+                backgroundWorker.ReportProgress(2);
             }
             catch (Exception ex)
             {
+                backgroundWorker.ReportProgress(2);
                 // This runs off the UI thread, so displaying the error from here depends on
                 // Common.DisplayErrorMessage handling cross-thread calls.
                 Common.DisplayErrorMessage(ex.Message);
