@@ -250,9 +250,10 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
                         stkMain.Children.Add(stkMain1);
                         stkMain.Children.Add(stkMain2);
                         control.Children.Add(stkMain, 0, count);
-                        // The same grid is added to slContaints once for every row that is built.
+                        // The grid is added to slContaints only once, when the first row is built.
                         // The grid is created once before the loop.
-                        slContaints.Children.Add(control);
+                        if (!slContaints.Children.Contains(control))
+                            slContaints.Children.Add(control);
                         count++;
                     }
                     else if (item.FieldType == 2)
@@ -419,7 +420,8 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
                         stkMain.Children.Add(lblcategory);
                         stkMain.Children.Add(imgstk);
                         control.Children.Add(stkMain, 0, count);
-                        slContaints.Children.Add(control);
+                        if (!slContaints.Children.Contains(control))
+                            slContaints.Children.Add(control);
                         count++;
                     }
                     else if (item.FieldType == 3)
@@ -488,7 +490,8 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
                         stkMain.Children.Add(chkFieldName);
                         stkMain.Children.Add(lblcategory);
                         control.Children.Add(stkMain, 0, count);
-                        slContaints.Children.Add(control);
+                        if (!slContaints.Children.Contains(control))
+                            slContaints.Children.Add(control);
                         count++;
 
                     }
@@ -558,9 +561,9 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
                                         HorizontalOptions = LayoutOptions.StartAndExpand
                                     };
                                     // Marks an option as selected by comparing it to the saved
-                                    // answer, ignoring case. A null FieldAnswer throws here, and
-                                    // the outer catch logs it and stops the rebuild.
-                                    if (item.FieldAnswer.ToLower() == option.ToLower())
+                                    // answer, ignoring case. A null FieldAnswer leaves every
+                                    // option unselected.
+                                    if (item.FieldAnswer != null && item.FieldAnswer.ToLower() == option.ToLower())
                                     {
                                         imgRadio.Source = "icon_Radio_Check.png";
                                     }
@@ -590,7 +593,8 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
                                     stkMain.Children.Add(mainstk);
                                 }
                                 control.Children.Add(stkMain, 0, count);
-                                slContaints.Children.Add(control);
+                                if (!slContaints.Children.Contains(control))
+                                    slContaints.Children.Add(control);
                                 count++;
                             }
                         }
@@ -719,7 +723,8 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
                         stkMain.Children.Add(stkMain1);
                         stkMain.Children.Add(stkMain2);
                         control.Children.Add(stkMain, 0, count);
-                        slContaints.Children.Add(control);
+                        if (!slContaints.Children.Contains(control))
+                            slContaints.Children.Add(control);
                         count++;
                     }
                     #endregion
