@@ -385,7 +385,7 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
                         {
                             // Upload needs a connection; without one the loading dialog is never
                             // shown.
-                            if (!Common.isInternetConnected(this))
+                            if (s1.ToString() == "Dropbox" && !Common.isInternetConnected(this))
                             {
                                 Common.DisplayInfoMessage(Resource.ResourceMessage.checkIntenet);
                                 return;
