@@ -190,7 +190,8 @@ namespace TheInventoryManager.Views.NewReport
 
                     CaptureimageCanvas.IsVisible = true;
 
-                    Common.MediaFileToByte(mediaFile);
+                    await DrawOnImage(Common.MediaFileToByte(mediaFile), mediaFile.Path);
+                    CaptureimageCanvas.InvalidateSurface();
 
                     isRefresh = false;
                     // The media file is disposed only after its bytes have been read.
@@ -242,9 +243,12 @@ namespace TheInventoryManager.Views.NewReport
                     }
                     // The stamp is right-aligned, so its right edge sits 50 px from the bitmap's
                     // right side and its baseline 20 px above the bottom.
-                    canvas.DrawText(Convert.ToString(takenDate.Value.ToString("dd MMM yyyy hh:mm")), _bitmap.Width - 50, _bitmap.Height - 20, brush);
+                    if (takenDate.HasValue)
+                    {
+                        canvas.DrawText(Convert.ToString(takenDate.Value.ToString("dd MMM yyyy hh:mm")), scaledbitmap.Width - 50, scaledbitmap.Height - 20, brush);
+                    }
 
-                    using (SKImage bitmap = SKImage.FromBitmap(_bitmap))
+                    using (SKImage bitmap = SKImage.FromBitmap(scaledbitmap))
                     {
                         using (SKData imgData = bitmap.Encode(SKEncodedImageFormat.Png, 100))
                         {
@@ -335,6 +339,7 @@ namespace TheInventoryManager.Views.NewReport
                 // The surface is cleared first so leftovers from an earlier pass don't end up in
                 // the snapshot.
                 canvas.Clear();
+                var albumImages = new List<byte[]>();
                 foreach (var item in sKImages)
                 {
                     SKImage background = item.Key;
@@ -355,7 +360,10 @@ namespace TheInventoryManager.Views.NewReport
                         {
                             takenDate = Common.GetTakenDateFromImage(item.Value);
                         }
-                        canvas.DrawText(Convert.ToString(takenDate.Value.ToString("dd MMM yyyy hh:mm")), background.Width - 50, background.Height - 20, brush);
+                        if (takenDate.HasValue)
+                        {
+                            canvas.DrawText(Convert.ToString(takenDate.Value.ToString("dd MMM yyyy hh:mm")), background.Width - 50, background.Height - 20, brush);
+                        }
 
                         // The snapshot covers the whole surface, not just this image. Every
                         // earlier image drawn in this loop stays underneath unless a later one
@@ -367,7 +375,7 @@ namespace TheInventoryManager.Views.NewReport
 
                         if (setting != null && setting.sValue == "1")
                         {
-                            await DependencyService.Get<IMediaService>().SaveImageFile(DateTime.Now.ToString("yyyyMMddHHmmssfff"), "TimPhotos", imgArray);
+                            albumImages.Add(imgArray);
                         }
                     }
                 }
@@ -375,6 +383,10 @@ namespace TheInventoryManager.Views.NewReport
                 // save the same images again.
                 sKImages.Clear();
                 canvas.Clear();
+                foreach (var albumImage in albumImages)
+                {
+                    await DependencyService.Get<IMediaService>().SaveImageFile(DateTime.Now.ToString("yyyyMMddHHmmssfff"), "TimPhotos", albumImage);
+                }
 
                 CaptureimageCanvas.IsVisible = false;
                 GetImageByItemId(inventroyId, photoType);
