@@ -296,7 +296,8 @@ namespace TheInventoryManager.Views.NewReport
             }
             catch (Exception ex)
             {
-                Common.DisplayErrorMessage(ex.Message);
+                Device.BeginInvokeOnMainThread(() => Common.DisplayErrorMessage(ex.Message));
+                backgroundWorker.ReportProgress(2);
             }
         }
 
