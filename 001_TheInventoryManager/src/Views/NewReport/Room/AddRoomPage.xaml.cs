@@ -330,6 +330,7 @@ namespace TheInventoryManager.Views.NewReport.Room
 					backgroundWorker.ReportProgress(1);
 				}
 
+				HashSet<string> usedPropRooms = new HashSet<string>();
 				foreach (var room in addRooms)
 				{
 					if (backgroundWorker.CancellationPending)
@@ -379,15 +380,11 @@ namespace TheInventoryManager.Views.NewReport.Room
 
 								i = i + 1;
 
-								// Single pass in stored order: a taken label that comes before a
-								// smaller one still free is not rechecked, so the result depends
-								// on row order.
-								foreach (var roomsingle in singleRooms)
+								// Steps on until no row holds the label, whatever the stored
+								// order of the rows.
+								while (singleRooms.Any(x => x.RoomLabel == (room.RoomName + " " + i.ToString())))
 								{
-									if (roomsingle.RoomLabel == (room.RoomName + " " + i.ToString()))
-									{
-										i = i + 1;
-									}
+									i = i + 1;
 								}
 
 								objinvRooms.RoomLabel = room.RoomName + " " + i.ToString();
@@ -413,10 +410,9 @@ namespace TheInventoryManager.Views.NewReport.Room
 							// discarded.
 							if (room.RoomName == "Front of Property" || room.RoomName == "Rear of Property" || room.RoomName == "Meter Cupboard")
 							{
-								// isUsedPropRoom is a page field and is never reset here, so once
-								// any one of the three areas is handled, the others are skipped
-								// for the rest of this page's life, even across saves.
-								if (isUsedPropRoom)
+								// Each of the three areas is handled once per save; a repeated
+								// entry for the same area is skipped.
+								if (!usedPropRooms.Add(room.RoomName))
 								{
 									break;
 								}
