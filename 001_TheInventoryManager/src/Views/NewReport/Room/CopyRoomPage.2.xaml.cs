@@ -123,8 +123,8 @@ namespace TheInventoryManager.Views.NewReport.Room
                 if (e.ProgressPercentage == 1)
                 {
                     grdContent.IsVisible = true;
-                    // Disabling the content blocks input while the copy runs; progress 3 enables
-                    // it again.
+                    // Disabling the content blocks input while the copy runs; progress 3 or 5
+                    // enables it again.
                     Content.IsEnabled = false;
                 }
                 else if (e.ProgressPercentage == 2)
@@ -140,6 +140,8 @@ namespace TheInventoryManager.Views.NewReport.Room
                 }
                 else if (e.ProgressPercentage == 5 && !string.IsNullOrEmpty(exceptionMessage))
                 {
+                    grdContent.IsVisible = false;
+                    Content.IsEnabled = true;
                     FileManager.SaveLog(Environment.NewLine + " [Error] " + exceptionResult);
                     Common.DisplayErrorMessage(exceptionMessage);
                     // The fields are cleared after showing, so a later progress 5 without a new
