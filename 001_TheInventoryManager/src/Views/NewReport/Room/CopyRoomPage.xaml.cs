@@ -426,7 +426,7 @@ namespace TheInventoryManager.Views.NewReport.Room
                     #region ItemRow
                     // Rows are collected by matching SectionName against the group key, so each
                     // item appears under exactly one header.
-                    foreach (var item in invDatas.Where(x => x.SectionName == invData.Key).ToList())
+                    foreach (var item in this.invDatas.Where(x => x.SectionName == invData.Key).ToList())
                     {
                         #region Canvas
 
