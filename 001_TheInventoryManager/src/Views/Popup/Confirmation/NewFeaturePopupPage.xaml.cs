@@ -15,7 +15,7 @@ namespace TheInventoryManager.Views.Popup.Confirmation
         public NewFeaturePopupPage()
         {
             InitializeComponent();
-            // The store page is fetched synchronously while the page is being constructed.
+            // The store page is fetched asynchronously, so construction does not wait on the network.
             LoadNewFeatures();
         }
 
@@ -33,7 +33,7 @@ namespace TheInventoryManager.Views.Popup.Confirmation
             PopupService.ClosePopup();
         }
 
-        public void LoadNewFeatures()
+        public async void LoadNewFeatures()
         {
             try
             {
@@ -59,7 +59,7 @@ namespace TheInventoryManager.Views.Popup.Confirmation
                 List<string> updateLines = new List<string>();
                 var uri = new Uri(pageURL);
                 var Web = new HtmlWeb();
-                var doc = Web.Load(uri);
+                var doc = await Web.LoadFromWebAsync(uri.AbsoluteUri);
 
                 // The matched node at offsetIndex holds the release notes: the second match on
                 // Android, the first on iOS. If nothing matches, SelectNodes returns null, and the
