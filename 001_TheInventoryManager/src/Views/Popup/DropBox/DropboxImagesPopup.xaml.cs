@@ -98,6 +98,11 @@ namespace TheInventoryManager.Views.Popup.DropBox
 					refresh.Invoke(imagebyte, null);
 					PopupService.ClosePopup();
 				}
+				else
+				{
+					img.CheckImage = "icon_Radio_UnCheck.png";
+					UserDialogs.Instance.HideLoading();
+				}
 			}
 			catch (Exception ex)
 			{
