@@ -203,11 +203,11 @@ namespace TheInventoryManager.Views.Popup.Fitness
                     {
                         isInspItemHeaderSaved = sectionItemService.SaveInspItemHeader(inspItemHeader);
                     }
-                    // The comments row is written in both the add and the edit branch, always
-                    // keyed to the newly computed id rather than to itemId. Success needs both the
+                    // The comments row is written only when adding, keyed to the newly computed
+                    // id; when editing, the update above carries the comments. Success needs both the
                     // header and the comments row saved; if either reports false the popup stays
                     // open with an error.
-                    bool isInspItemSaved = sectionItemService.SaveInspItem(inspItem);
+                    bool isInspItemSaved = (itemId > 0) || sectionItemService.SaveInspItem(inspItem);
 
                     if (isInspItemHeaderSaved && isInspItemSaved)
                     {
