@@ -486,26 +486,33 @@ namespace TheInventoryManager.Views.Popup.NewReport
 
         private async void CopyPhoto_Tapped(object sender, EventArgs e)
         {
-            var btnCopyPhoto = sender as Image;
-            await btnCopyPhoto.ScaleTo(1.1, 100, Easing.Linear);
-            await btnCopyPhoto.ScaleTo(1, 100, Easing.Linear);
-
-            // There is no try block here, so an index or service error escapes this async void
-            // handler.
-            var currentDisplayImage = invphotos[cvInnitialItemPhoto.Position];
-
-            if (currentDisplayImage != null)
+            try
             {
-                // The report's inventory id is set on the photo before copying so the copy is
-                // attached to this inventory.
-                currentDisplayImage.InventoryID = inventoryId;
-                if (reportService.CopyInitialPhoto(currentDisplayImage))
+                var btnCopyPhoto = sender as Image;
+                await btnCopyPhoto.ScaleTo(1.1, 100, Easing.Linear);
+                await btnCopyPhoto.ScaleTo(1, 100, Easing.Linear);
+
+                // An index or service error is caught and logged below.
+                var currentDisplayImage = invphotos[cvInnitialItemPhoto.Position];
+
+                if (currentDisplayImage != null)
                 {
-                    Common.DisplaySuccessTopMessage("Photo copied successfully.");
+                    // The report's inventory id is set on the photo before copying so the copy is
+                    // attached to this inventory.
+                    currentDisplayImage.InventoryID = inventoryId;
+                    if (reportService.CopyInitialPhoto(currentDisplayImage))
+                    {
+                        Common.DisplaySuccessTopMessage("Photo copied successfully.");
+                    }
                 }
+                // The popup closes whether or not the copy succeeded; a failed copy shows no message.
+                PopupService.ClosePopup();
             }
-            // The popup closes whether or not the copy succeeded; a failed copy shows no message.
-            PopupService.ClosePopup();
+            catch (Exception ex)
+            {
+                FileManager.SaveLog(Environment.NewLine + " [Error] " + ex.ToString());
+                Common.DisplayErrorMessage(ex.Message);
+            }
         }
         #endregion
     }
