@@ -305,7 +305,7 @@ namespace TheInventoryManager.Views.Popup.NewReport
             await btnMovePhoto.ScaleTo(1.1, 100, Easing.Linear);
             await btnMovePhoto.ScaleTo(1.0, 100, Easing.Linear);
             PopupService.ClosePopup();
-            var data = invphotos[cvReportPhotos.Position];
+            var data = invphotos?[cvReportPhotos.Position];
             if (data != null)
             {
                 // The sender is the photo id, not a string tag, so listeners can tell a move apart
