@@ -301,21 +301,29 @@ namespace TheInventoryManager.Views.Popup.NewReport
 
         private async void btnMovePhoto_Tapped(object sender, EventArgs e)
         {
-            var btnMovePhoto = sender as Image;
-            await btnMovePhoto.ScaleTo(1.1, 100);
-            await btnMovePhoto.ScaleTo(1, 100);
-            PopupService.ClosePopup();
-            // The popup is closed before the selected photo is read, so the carousel position is
-            // read after closing.
-            invphoto invphoto = invphotos[MainCarouselView.Position];
-            if (invphoto != null)
+            try
             {
-                if(isRefresh != null)
+                var btnMovePhoto = sender as Image;
+                await btnMovePhoto.ScaleTo(1.1, 100);
+                await btnMovePhoto.ScaleTo(1, 100);
+                PopupService.ClosePopup();
+                // The popup is closed before the selected photo is read, so the carousel position is
+                // read after closing.
+                invphoto invphoto = invphotos[MainCarouselView.Position];
+                if (invphoto != null)
                 {
-                    // For a move, the sender is the photo id and not a string, so the calling page
-                    // tells move apart from the other actions by the sender's type.
-                    isRefresh.Invoke(invphoto.id, null);
-                }   
+                    if(isRefresh != null)
+                    {
+                        // For a move, the sender is the photo id and not a string, so the calling page
+                        // tells move apart from the other actions by the sender's type.
+                        isRefresh.Invoke(invphoto.id, null);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                FileManager.SaveLog(Environment.NewLine + " [Error] " + ex.ToString());
+                Common.DisplayErrorMessage(ex.Message);
             }
         }
         #endregion
