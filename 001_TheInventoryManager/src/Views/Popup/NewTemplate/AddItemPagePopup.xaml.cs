@@ -216,9 +216,12 @@ namespace TheInventoryManager.Views.Popup.NewTemplate
                             // The category's last item header is the template for the new item's
                             // fields and placement.
                             var headerResult = sectionItemService.GetLastInspItemHeader(inventoryId, categoryName);
-                            // If the service returns no header list, 0 is passed as the template
-                            // item id.
-                            int? oldItemId = headerResult != null ? headerResult.FirstOrDefault().ItemID : 0;
+                            // Without a last header there is no template, so nothing is saved.
+                            if (headerResult == null || !headerResult.Any())
+                            {
+                                return;
+                            }
+                            int? oldItemId = headerResult.FirstOrDefault().ItemID;
                             var result = sectionItemService.GetInspectionItemByInvId(inventoryId, oldItemId);
                             // The new id is one above the value the service returns for the whole
                             // report, not per category. For example, 41 gives 42.
