@@ -195,7 +195,7 @@ namespace TheInventoryManager.Views.Popup.NewTemplate
                                 // rows has a non-blank ItemName. Otherwise every row of that
                                 // section is dropped, so no "Alarms" entry is created for an
                                 // unused alarm.
-                                if (invData.Where(x => x.SectionName.Equals(invDataNew.SectionName) && !string.IsNullOrEmpty(x.ItemName) && !string.IsNullOrWhiteSpace(x.ItemName)).Count() > 0)
+                                if (invData.Where(x => invDataNew.SectionName.Equals(x.SectionName) && !string.IsNullOrEmpty(x.ItemName) && !string.IsNullOrWhiteSpace(x.ItemName)).Count() > 0)
                                 {
                                     string alarmSection = string.Empty;
                                     if (invDataNew.SectionName.Equals("Smoke Alarm"))
@@ -655,6 +655,7 @@ namespace TheInventoryManager.Views.Popup.NewTemplate
                         // Order 0 is used for the fixed rooms, matching the room-order rule in
                         // ConvertInvRooms.
                         invro.RoomOrder = 0;
+                        convertReportService.SaveInvRooms(invro);
                     }
 
                     // Meter cupboard
@@ -666,6 +667,7 @@ namespace TheInventoryManager.Views.Popup.NewTemplate
                         invro.RoomName = "Meter Cupboard";
                         invro.RoomLabel = "Meter Cupboard";
                         invro.RoomOrder = 0;
+                        convertReportService.SaveInvRooms(invro);
                     }
                 }
 
