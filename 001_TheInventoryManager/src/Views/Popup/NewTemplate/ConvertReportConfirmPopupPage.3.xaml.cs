@@ -172,7 +172,7 @@ namespace TheInventoryManager.Views.Popup.NewTemplate
                 // counter row is updated to 42. With no counter row, numbering starts at 1.
                 int lastInvId = idTable != null ? idTable.CounterNumber + 1 : 1;
 
-                idTableService.SaveIdTable(new Domain.Local.IdTable() { CounterID = idTable.CounterID, CounterNumber = lastInvId });
+                idTableService.SaveIdTable(idTable != null ? new Domain.Local.IdTable() { CounterID = idTable.CounterID, CounterNumber = lastInvId } : new Domain.Local.IdTable() { CounterNumber = lastInvId });
                 newInvId = lastInvId;
 
                 // Audit entry format is "<source id> - <source job type> - dd/MM/yyyy | HH:mm:ss",
@@ -398,7 +398,7 @@ namespace TheInventoryManager.Views.Popup.NewTemplate
                                 // An alarm section is carried over only if at least one of its
                                 // rows has a non-blank ItemName. Otherwise every row of that
                                 // section is dropped.
-                                if (invDatas.Where(x => x.SectionName.Equals(invData.SectionName) && !String.IsNullOrEmpty(x.ItemName) && !String.IsNullOrWhiteSpace(x.ItemName)).Count() > 0)
+                                if (invDatas.Where(x => invData.SectionName.Equals(x.SectionName) && !String.IsNullOrEmpty(x.ItemName) && !String.IsNullOrWhiteSpace(x.ItemName)).Count() > 0)
                                 {
                                     string section = string.Empty;
                                     if (invData.SectionName.Equals("Smoke Alarm"))
