@@ -71,6 +71,7 @@ namespace TheInventoryManager.Views.Popup.NewTemplate
                         if (backgroundWorker.CancellationPending)
                         {
                             e.Cancel = true;
+                            App.RequestTimeOut = 20;
                             return true;
                         }
 
@@ -150,6 +151,7 @@ namespace TheInventoryManager.Views.Popup.NewTemplate
                         if (backgroundWorker.CancellationPending)
                         {
                             e.Cancel = true;
+                            App.RequestTimeOut = 20;
                             return true;
                         }
 
