@@ -559,8 +559,8 @@ namespace TheInventoryManager.Views.Popup.NewTemplate
         /// <summary>
         /// This runs the conversion steps in a fixed order. The address step comes first because it
         /// creates newInvId, and every later step copies data into that id. Each step overwrites
-        /// isConverted, so the value returned reflects only the last step that ran, and an earlier
-        /// step that fails does not stop the ones after it.
+        /// isConverted, so the value returned reflects only the last step that ran. If the address
+        /// step fails, nothing else runs; any later step that fails does not stop the ones after it.
         /// </summary>
         public async Task<bool> ConvertToLocalTable(DoWorkEventArgs e)
         {
@@ -569,6 +569,10 @@ namespace TheInventoryManager.Views.Popup.NewTemplate
             {
                 //1
                 isConverted = await ConvertAddress();
+                if (!isConverted)
+                {
+                    return false;
+                }
                 //2
                 isConverted = await ConvertPropertyInfo();
                 //3 
@@ -627,9 +631,13 @@ namespace TheInventoryManager.Views.Popup.NewTemplate
                 // exists. The id table is written before the new address is read or saved, so a
                 // failure later in the conversion still uses up that number.
                 counterNumber = lastIdTable != null ? lastIdTable.CounterNumber + 1 : 1;
-                // This reads lastIdTable.CounterID even in the branch where lastIdTable was found
-                // to be null.
-                idTableService.SaveIdTable(new IdTable { CounterID = lastIdTable.CounterID, CounterNumber = counterNumber });
+                // The existing counter row's id is kept when there is one.
+                IdTable newIdTable = new IdTable { CounterNumber = counterNumber };
+                if (lastIdTable != null)
+                {
+                    newIdTable.CounterID = lastIdTable.CounterID;
+                }
+                idTableService.SaveIdTable(newIdTable);
                 newInvId = counterNumber;
                 address mAddress = convertReportService.GetAddresByInvId(this.address.InventoryID);
                 // The audit entry names the original report's id and job type and the conversion
