@@ -438,7 +438,7 @@ namespace TheInventoryManager.Views.Popup.NewTemplate
 
                 IdTable idTbl = new IdTable
                 {
-                    CounterID = lastId.CounterID,
+                    CounterID = lastId != null ? lastId.CounterID : new IdTable().CounterID,
                     CounterNumber = newID
                 };
 
@@ -646,17 +646,17 @@ namespace TheInventoryManager.Views.Popup.NewTemplate
                     return true;
                 }
                 // Rooms are read for originInventoryId, then kept only where InventoryID equals
-                // this report's id. Unless the two ids match, this filter leaves no rooms.
+                // that id.
                 List<invrooms> invData = convertReportService.GetAllInvRoomsbyByInvId(originInventoryId);
                 if (invData.Count() > 0)
                 {
                     if (convertReport == "Mid Term" || convertReport == "Inventory")
                     {
-                        invData = invData.Where(x => x.InventoryID == this.address.InventoryID && x.RoomName != "Key Exchange").ToList();
+                        invData = invData.Where(x => x.InventoryID == this.originInventoryId && x.RoomName != "Key Exchange").ToList();
                     }
                     else
                     {
-                        invData = invData.Where(x => x.InventoryID == this.address.InventoryID).ToList();
+                        invData = invData.Where(x => x.InventoryID == this.originInventoryId).ToList();
                     }
                 }
                 else
@@ -994,7 +994,7 @@ namespace TheInventoryManager.Views.Popup.NewTemplate
                 int newID = lastId != null ? (lastId.CounterNumber + 1) : 1;
                 IdTable idTbl = new IdTable
                 {
-                    CounterID = lastId.CounterID,
+                    CounterID = lastId != null ? lastId.CounterID : new IdTable().CounterID,
                     CounterNumber = newID
                 };
                 idTableService.SaveIdTable(idTbl);
