@@ -439,7 +439,7 @@ namespace TheInventoryManager.Views.Popup.ProgressPopup
                 {
                     // ActionsList, InvDatas, InvRooms and the other collections are dereferenced
                     // without null checks. A null list from the server throws, and the outer catch
-                    // then only logs it, leaving the popup open.
+                    // then logs it and reports failure.
                     if (inventoryDownloadBase.ActionsList.Count > 0)
                     {
                         foreach (var action in inventoryDownloadBase.ActionsList)
@@ -699,12 +699,14 @@ namespace TheInventoryManager.Views.Popup.ProgressPopup
                             }
                             else
                             {
-                                // A failed photo reports code 5, which closes the popup, but the
-                                // loop goes on to the next photo unless cancellation is pending.
+                                // A failed photo reports code 5, which closes the popup, and the
+                                // download stops there.
                                 messageResult = imgData.ErrorMessage;
                                 state = 5;
                                 backgroundWorker.ReportProgress(state);
                                 GC.Collect(GC.MaxGeneration, GCCollectionMode.Forced);
+                                App.RequestTimeOut = 20;
+                                return false;
                             }
 
                             if (backgroundWorker.CancellationPending)
@@ -743,6 +745,8 @@ namespace TheInventoryManager.Views.Popup.ProgressPopup
                 FileManager.SaveLog(Environment.NewLine + " [Error] " + ex.ToString());
                 string message = ex.Message;
                 isDownloaded = false;
+                messageResult = message;
+                backgroundWorker.ReportProgress(5);
             }
             return isDownloaded;
         }
