@@ -338,6 +338,12 @@ namespace TheInventoryManager.Views.Popup.ProgressPopup
 
                 while (true)
                 {
+                    if (backgroundWorker.CancellationPending)
+                    {
+                        e.Cancel = true;
+                        return;
+                    }
+
                     // ExportReport is awaited with .Result, which blocks this worker thread rather
                     // than the UI. A positive return is taken as the server's new inventory id.
                     // Zero or less counts as a failure and goes to the retry branch.
@@ -476,6 +482,11 @@ namespace TheInventoryManager.Views.Popup.ProgressPopup
                         // automatically after a 2 s wait. The 4th asks the user, and "Retry"
                         // allows one more send, shown as the last attempt. A 5th failure ends the
                         // export, so data is sent at most 5 times.
+                        if (backgroundWorker.CancellationPending)
+                        {
+                            e.Cancel = true;
+                            return;
+                        }
                         PromptAttempt++;
                         if (PromptAttempt <= 3)
                         {
@@ -587,7 +598,7 @@ namespace TheInventoryManager.Views.Popup.ProgressPopup
                 {
                     lblProcess.Text = ResourceMessage.processing;
                 }
-                else if (e.ProgressPercentage == ProggressState.ResultUplodMessage.GetHashCode())
+                else if (e.ProgressPercentage == ProggressState.ResultUplodMessage.GetHashCode() || e.ProgressPercentage == ProggressState.connectionError.GetHashCode())
                 {
                     // This shows whatever is in messageResult, then cancels the worker and closes
                     // the popup. The message must be set by the code that reports this state.
