@@ -10,6 +10,8 @@ namespace TheInventoryManager.Views.Popup.Speak {
     public partial class SpeakPopupPage : PopupPage, IDisposable {
         public event EventHandler isRefresh;
 
+        private int timerGeneration;
+
         #region Constructor
 
         public SpeakPopupPage() {
@@ -25,8 +27,12 @@ namespace TheInventoryManager.Views.Popup.Speak {
 				base.OnAppearing();
 
 				// Each pulse takes 500 ms up and 500 ms back, so a one-second interval keeps the
-				// icon pulsing without gaps; returning true keeps the timer repeating.
+				// icon pulsing without gaps; the timer repeats until the page disappears or appears again.
+				int generation = ++timerGeneration;
 				Device.StartTimer(TimeSpan.FromSeconds(1.0), () => {
+					if (generation != timerGeneration) {
+						return false;
+					}
 					Annimate();
 
 					return true;
@@ -48,6 +54,11 @@ namespace TheInventoryManager.Views.Popup.Speak {
                 Common.DisplayErrorMessage(e.Message);
 			}
 		}
+
+        protected override void OnDisappearing() {
+            timerGeneration++;
+            base.OnDisappearing();
+        }
 
         public async void Annimate() {
             try {
