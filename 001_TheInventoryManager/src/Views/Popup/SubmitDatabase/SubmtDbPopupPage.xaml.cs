@@ -355,6 +355,8 @@ namespace TheInventoryManager.Views.Popup.SubmitDatabase
             catch (Exception ex)
             {
                 FileManager.SaveLog(Environment.NewLine + " [Error] " + ex.ToString());
+                messageResult = ResourceMessage.notBackUpDb;
+                backgroundWorker.ReportProgress(6);
                 return;
             }
             finally
