@@ -243,6 +243,8 @@ namespace TheInventoryManager.Views.Popup.Sync
             catch (Exception ex)
             {
                 FileManager.SaveLog(Environment.NewLine + " [Error] " + ex.ToString());
+                this.errorMessge = ex.Message;
+                backgroundWorker.ReportProgress(7);
                 backgroundWorker.CancelAsync();
             }
             finally
@@ -396,11 +398,15 @@ namespace TheInventoryManager.Views.Popup.Sync
         {
             try
             {
-                // Cancelling needs the same connection and account checks as uploading, since the
-                // server is told to drop the partial upload.
+                // Telling the server to drop the partial upload needs the same connection and
+                // account checks as uploading. Without a connection the popup closes without it.
                 if (!Common.isInternetConnected(this))
                 {
                     Common.DisplayInfoMessage(ResourceMessage.checkIntenet);
+                    backgroundWorker.CancelAsync();
+                    this.UpdateSynchOption("False");
+                    PopupService.ClosePopup();
+                    this.isRefresh(false, EventArgs.Empty);
                     return;
                 }
                 if (Common.AccountNumber <= 0)
