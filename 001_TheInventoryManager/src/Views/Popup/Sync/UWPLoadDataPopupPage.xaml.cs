@@ -43,11 +43,16 @@ namespace TheInventoryManager.Views.Popup.Sync
 
                 bool isNativeDBinserted = await DependencyService.Get<ISQLite>().InserTemplateDb(templateDb);
                 // The completion panel, and with it the OK button, appears only when both copies
-                // report success; on false the spinner stays with no way out.
+                // report success; otherwise an error is shown and the popup is closed.
                 if (isInserted && isNativeDBinserted)
                 {
                     slMainContent.IsVisible = false;
                     slComplete.IsVisible = true;
+                }
+                else
+                {
+                    Common.DisplayErrorMessage("The data could not be loaded.");
+                    PopupService.ClosePopup();
                 }
             }
             catch(Exception ex)
