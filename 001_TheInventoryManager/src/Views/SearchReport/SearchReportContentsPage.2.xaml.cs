@@ -364,17 +364,17 @@ namespace TheInventoryManager.Views.SearchReport
         {
             try
             {
-                // The new state is the opposite of IsChecked as it is on entry. Writing IsChecked
-                // here raises CheckedChanged again, which flips the state once more.
+                // The new state is IsChecked as it is on entry. IsChecked is not written here,
+                // since that would raise CheckedChanged again.
                 CheckBox checkBox = (CheckBox)sender;
                 bool getSelected = false;
                 if (checkBox.IsChecked)
                 {
-                    getSelected = checkBox.IsChecked = false;
+                    getSelected = true;
                 }
                 else
                 {
-                    getSelected = checkBox.IsChecked = true;
+                    getSelected = false;
                 }
                 // Selection is tracked only for local reports; in online mode only the box itself
                 // changes.
