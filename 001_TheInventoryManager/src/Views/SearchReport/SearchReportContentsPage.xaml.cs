@@ -384,8 +384,8 @@ namespace TheInventoryManager.Views.SearchReport
                 if (substringRadioImagesource == unSelectAll)
                 {
                     selectedRadioButton.Source = selectAll;
-                    // A single checkbox also sets the header checkbox to match, so both show the
-                    // same icon.
+                    // This handler is wired to the header image imgChkAll (Select All), so the
+                    // sender and imgChkAll are the same image.
                     imgChkAll.Source = selectAll;
                     Isselect = false;
                     btnDelete.IsVisible = false;
@@ -499,6 +499,7 @@ namespace TheInventoryManager.Views.SearchReport
                                     // The popup passes back the IDs to keep. If it sends something
                                     // that is not a List<int>, "as" yields null.
                                     noCheckIds = se1 as List<int>;
+                                    nonExportedReportOnDelete = true;
                                     backgroundWorker.RunWorkerAsync();
                                 };
                             }
