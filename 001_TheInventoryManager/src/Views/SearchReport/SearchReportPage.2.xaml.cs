@@ -158,8 +158,8 @@
                             // opened, and are reset after the popup closes so a later navigation
                             // does not reuse them.
                             InspectionTranId = InventoryId  ;
-                            InspectionTranLayout = addressData.ReportTitle;
-                            InspectionTranType = addressData.JobType;
+                            InspectionTranLayout = addressData?.ReportTitle ?? address?.ReportTitle;
+                            InspectionTranType = addressData?.JobType ?? address?.JobType;
                             NavigateTo(new Views.Inspection.InspectionReportMainPage());
                             MasterPage.IsPresented = false;
                             if (page != null)
@@ -177,7 +177,7 @@
                             break;
                         case "Convert to Legionella Risk Assessment":
                             LegionellaTranId = InventoryId;
-                            LegionellaTranLayout = addressData.ReportTitle;
+                            LegionellaTranLayout = addressData?.ReportTitle ?? address?.ReportTitle;
                             NavigateTo(new Views.NewInspection.LegionellaReport.ReportPage.LegionellaReportPage());
                             MasterPage.IsPresented = false;
                             if (page != null)
@@ -226,7 +226,7 @@
                                 var endFirstInv = selectedIndex.IndexOf("+");
                                 if (endFirstInv > 0)
                                 {
-                                    InventoryTranLayout = addressData.Layout;
+                                    InventoryTranLayout = addressData?.Layout ?? layout;
                                     InventoryTranType = InventoryNew;
                                     InventoryTranFirstId = InventoryId;
                                     InventoryTranSecondOldId = InventoryId;
@@ -253,27 +253,27 @@
                                     // as a mid-term, including SOC.
                                     if (last == Inventory)
                                     {
-                                        InventoryTranLayout = addressData.Layout;
+                                        InventoryTranLayout = addressData?.Layout ?? layout;
                                         InventoryTranType = "Inventory";
                                         NavigateTo(new Views.NewInspection.MainPage.InspectionMainPage());
                                     }
                                     else if (last == Checkin)
                                     {
-                                        InventoryTranLayout = addressData.Layout;
+                                        InventoryTranLayout = addressData?.Layout ?? layout;
                                         InventoryTranType = "CheckIn";
                                         InventoryTranFirstId = InventoryId;
                                         NavigateTo(new Views.NewInspection.MainPage.InspectionMainPage());
                                     }
                                     else if (last == Checkout)
                                     {
-                                        InventoryTranLayout = addressData.Layout;
+                                        InventoryTranLayout = addressData?.Layout ?? layout;
                                         InventoryTranType = checkOut;
                                         InventoryTranFirstOldId = InventoryId;
                                         NavigateTo(new Views.NewInspection.MainPage.InspectionMainPage());
                                     }
                                     else
                                     {
-                                        InventoryTranLayout = addressData.Layout;
+                                        InventoryTranLayout = addressData?.Layout ?? layout;
                                         InventoryTranType = "MidTerm";
                                         InventoryTranFirstId = InventoryId;
                                         NavigateTo(new Views.NewInspection.MainPage.InspectionMainPage());
