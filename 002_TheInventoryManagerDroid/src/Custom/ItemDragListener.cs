@@ -92,9 +92,8 @@ namespace TheInventoryManager.Droid.Custom
                                     {
                                         saveList.Remove(i);
                                         // currPos - 1 offsets a header row; with no header a drop
-                                        // on the first row gives -1 and Insert throws, which the
-                                        // catch reports.
-                                        currList.Insert(currPos - 1, i);
+                                        // on the first row is kept at index 0.
+                                        currList.Insert(Math.Max(0, currPos - 1), i);
                                     }
                                     // Both adapters are refreshed even if the move was skipped.
                                     toAdapter.NotifyDataSetChanged();
