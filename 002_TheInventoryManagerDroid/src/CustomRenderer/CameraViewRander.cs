@@ -304,8 +304,9 @@ namespace TheInventoryManager.Droid.CustomRenderer
 
                 }
 
-                // Focus goes back to continuous after every slider zoom change.
-                parameters.FocusMode = "continuous-picture";
+                // Focus goes back to continuous, where supported, after every slider zoom change.
+                if (parameters.SupportedFocusModes != null && parameters.SupportedFocusModes.Any(x => x == "continuous-picture"))
+                    parameters.FocusMode = "continuous-picture";
                 camera.SetParameters(parameters);
             }
             catch (Exception ex)
@@ -323,6 +324,8 @@ namespace TheInventoryManager.Droid.CustomRenderer
         /// </summary>
         private void Page_FlashChange(object sender, EventArgs e)
         {
+            try
+            {
             if (camera == null)
                 return;
             int position = (int)sender;
@@ -381,6 +384,12 @@ namespace TheInventoryManager.Droid.CustomRenderer
             {
                 Element.SetFlashResult(false);
                 Common.DisplayInfoTopMessage(ResourceMessage.strNoFlash);
+            }
+            }
+            catch (Exception ex)
+            {
+                FileManager.SaveLog(Environment.NewLine + " [Error] " + ex.ToString());
+                var exMessage = ex.Message;
             }
         }
         private void SetupUserInterface()
@@ -460,11 +469,7 @@ namespace TheInventoryManager.Droid.CustomRenderer
         {
             try
             {
-                if (camera != null)
-                {
-                    camera.StopPreview();
-                    camera.Release();
-                }
+                CloseCamera();
             }
             catch (Exception ex)
             {
@@ -568,10 +573,10 @@ namespace TheInventoryManager.Droid.CustomRenderer
                     case SurfaceOrientation.Rotation180: rotationAngle = 180; break;
                     case SurfaceOrientation.Rotation270: rotationAngle = 270; break;
                 }
-                // Adds the sensor mount angle to the screen rotation and takes it modulo 180, so
-                // for angles that are multiples of 90 the result is always 0 or 90. A sensor at 90
-                // with the screen at 0 gives 90, and at screen 90 gives 180 % 180 = 0.
-                var displayOrientation = (_cameraHardwareRotation + rotationAngle) % 180;
+                // Subtracts the screen rotation from the sensor mount angle and takes it modulo
+                // 360, so the result is 0, 90, 180 or 270. A sensor at 90 with the screen at 0
+                // gives 90, and at screen 90 gives 0.
+                var displayOrientation = (_cameraHardwareRotation - rotationAngle + 360) % 360;
                 var parameters = camera.GetParameters();
                 var portSettings = parameters.SupportedFocusModes;
 
@@ -601,12 +606,12 @@ namespace TheInventoryManager.Droid.CustomRenderer
                 if ((int)(_h * (ratio)) < _w)
                 {
                     _h = (int)(_w * ratio);
-                    _w = (int)(_h * ratio);
+                    _w = (int)(_h / ratio);
                 }
-                // When the orientation is 0, the height is recomputed from the width. At 90 the
-                // width is recomputed from the height. Either way, the side that was overwritten
-                // is grown back afterwards.
-                if (displayOrientation == 0)
+                // When the orientation is 0 or 180, the height is recomputed from the width. At 90
+                // or 270 the width is recomputed from the height. Either way, the side that was
+                // overwritten is grown back afterwards.
+                if (displayOrientation % 180 == 0)
                 {
                     var height = _h;
                     _h = (int)(_w * ratio);
@@ -708,7 +713,8 @@ namespace TheInventoryManager.Droid.CustomRenderer
         {
             try
             {
-                // Creates a new player for every shot, and the previous reference is overwritten.
+                // Creates a new player for every shot, after releasing the previous one.
+                _mediaPlayer?.Release();
                 _mediaPlayer = MediaPlayer.Create(Android.App.Application.Context, Resource.Raw.capture_sound);
                 _mediaPlayer.Start();
             }
