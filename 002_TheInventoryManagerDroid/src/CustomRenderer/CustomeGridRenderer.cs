@@ -24,6 +24,7 @@ namespace TheInventoryManager.Droid.CustomRenderer
         readonly GestureDetector _detector;
 
         ExtGrid grd;
+        bool _handlersAttached;
 
         public CustomeGridRenderer()
         {
@@ -46,6 +47,9 @@ namespace TheInventoryManager.Droid.CustomRenderer
         void UpdateEventHandlers()
         {
             _listener.myGrd = grd;
+            if (_handlersAttached)
+                return;
+            _handlersAttached = true;
             // Generic motion and touch events go to the same detector.
             GenericMotion += (s, a) =>
             {
