@@ -46,9 +46,9 @@ namespace TheInventoryManager.Droid.Dependencies
                 if (inputMethodManager != null && context is Activity)
                 {
                     var activity = context as Activity;
-                    IBinder token = activity.CurrentFocus?.WindowToken;
+                    var view = activity.CurrentFocus;
                     // Forced asks the input method to stay open until it is explicitly hidden.
-                    inputMethodManager.ShowSoftInputFromInputMethod(token, Android.Views.InputMethods.ShowFlags.Forced);
+                    if (view != null) inputMethodManager.ShowSoftInput(view, Android.Views.InputMethods.ShowFlags.Forced);
                 }
             }
             catch (Exception ex)
