@@ -203,13 +203,11 @@ namespace TheInventoryManager.Droid.Dependencies
 
                 var dbPath = global::System.IO.Path.Combine(path, fileName);
 
-                // A whole-file restore is only written when the database already exists; otherwise
-                // the connection below opens or creates a file without the bytes.
-                if (System.IO.File.Exists(dbPath))
+                // A whole-file restore is written whether or not the database already exists.
                 {
-                    // Truncate empties the file first, so the new bytes fully replace the old
-                    // database.
-                    using (BinaryWriter writer = new BinaryWriter(new FileStream(dbPath, FileMode.Truncate, FileAccess.ReadWrite)))
+                    // Create makes the file or empties an existing one first, so the new bytes
+                    // fully replace the old database.
+                    using (BinaryWriter writer = new BinaryWriter(new FileStream(dbPath, FileMode.Create, FileAccess.ReadWrite)))
                     {
                         writer.Seek(0, SeekOrigin.Begin);
                         writer.Write(bytes);
