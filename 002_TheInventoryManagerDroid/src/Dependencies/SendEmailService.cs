@@ -34,9 +34,9 @@ namespace TheInventoryManager.Droid.Dependencies
 
                 using (Stream readStream = new MemoryStream(image))
                 {
-                    // OpenOrCreate does not truncate; a shorter new image leaves trailing bytes
-                    // from a longer earlier one.
-                    FileStream writeStream = new FileStream(destinationPath, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+                    // Create truncates an existing file, so no trailing bytes from a longer
+                    // earlier image remain.
+                    FileStream writeStream = new FileStream(destinationPath, FileMode.Create, FileAccess.ReadWrite);
                     ReadWriteStream(readStream, writeStream);
                 }
 
