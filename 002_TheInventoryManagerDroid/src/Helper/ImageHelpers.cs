@@ -130,7 +130,7 @@ namespace TheInventoryManager.Droid.Helper
 
             using (MemoryStream stream = new MemoryStream())
             {
-                srcBitmap.Compress(Bitmap.CompressFormat.Jpeg, Common.Image_Quality, stream);
+                bitmap.Compress(Bitmap.CompressFormat.Jpeg, Common.Image_Quality, stream);
                 byteArray = stream.ToArray();
             }
             // Recycling frees native pixel memory now instead of waiting for finalisation, before
