@@ -17,6 +17,7 @@ namespace TheInventoryManager.Droid
             // Holds the splash for 500 ms before MainActivity starts.
             await System.Threading.Tasks.Task.Delay(500);
             this.StartActivity(typeof(MainActivity));
+            this.Finish();
         }
     }
 }
