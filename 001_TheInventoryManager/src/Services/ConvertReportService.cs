@@ -91,7 +91,7 @@ namespace TheInventoryManager.Services
         }
 
         /// <summary>
-        /// Inserts an address and returns the highest InventoryID afterwards, or 0 if nothing was
+        /// Inserts an address and returns the InventoryID of the inserted row, or 0 if nothing was
         /// inserted. The insert itself is not inside the try, so a failed insert throws to the
         /// caller, while a failed read-back is only logged.
         /// </summary>
@@ -102,10 +102,8 @@ namespace TheInventoryManager.Services
             {
                 try
                 {
-                    // This takes the largest InventoryID in the table, not necessarily the row
-                    // just inserted. The two match only when the inserted InventoryID is the
-                    // largest one present.
-                    isUpdated = dbConn.Query<address>("select* from[address] Order By InventoryID desc").FirstOrDefault().InventoryID;
+                    // Reads back the row with the InventoryID just written.
+                    isUpdated = dbConn.Query<address>("select* from[address] where InventoryID = ?", address.InventoryID).FirstOrDefault().InventoryID;
                 }
                 catch (Exception ex)
                 {
