@@ -105,6 +105,7 @@ namespace TheInventoryManager.Tests
             var service = new ConvertReportService();
             Assert.True(HostApp.WaitUntil(() => service.GetAllInvPhotoByInvId(ServerId).Count == 1, 20000));
             Assert.Equal("7 Oak Road", service.GetAddresByInvId(ServerId).Addr1);
+            Assert.Equal(0, App.dbConn.ExecuteScalar<int>("select Invoiced from address where InventoryID = ?", ServerId)); // the report is not invoiced
             Assert.Equal("Sink", service.GetAllInvDataByInventoryId(ServerId).Single().ItemName);
             Assert.Equal(new byte[] { 1, 2, 3 }, service.GetAllInvPhotoByInvId(ServerId).Single().itemPhoto);
         }
@@ -123,7 +124,7 @@ namespace TheInventoryManager.Tests
             Assert.Equal(0, copy.origCheckinID); // never exported: not linked, the clerk is told
             Assert.Contains(ResourceMessage.convertLocalMessage, HostApp.Messages);
             var service = new ConvertReportService();
-            Assert.Equal("Lounge", service.GetAllInvRoomsbyByInvId(copy.InventoryID).Single().RoomName);
+            Assert.Equal(new[] { "Lounge", "Key Exchange", "Meter Cupboard" }, service.GetAllInvRoomsbyByInvId(copy.InventoryID).Select(r => r.RoomName)); // a check-out has the fixed rooms
             Assert.Equal("Door", service.GetAllInvDataByInventoryId(copy.InventoryID).Single().ItemName);
         }
 

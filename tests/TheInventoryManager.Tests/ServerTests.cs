@@ -47,6 +47,7 @@ namespace TheInventoryManager.Tests
             Assert.False(string.IsNullOrEmpty(Utility.Common.Token));
             Assert.Equal(Utility.Common.Token, new SettingsService().GetSettingByName("Token").sValue);
             Assert.Equal(1001, Utility.Common.AccountNumber);
+            Assert.Null(new SettingsService().GetSettingByName("Password")); // "remember me" was left unticked
         }
 
         [Theory]
