@@ -398,15 +398,15 @@ namespace TheInventoryManager.Views.Camera
                     imgcanvasBackground = null;
 
                     SavePhotos(itemPhoto);
-                    var settings = settingsService.GetSettingByName(Settings.StorePhotos.ToString());
-                    if (settings != null && settings.sValue == "1")
-                    {
-                        await DependencyService.Get<IMediaService>().SaveImageFile(DateTime.Now.ToString("yyyyMMddHHmmssfff"), "TimPhotos", itemPhoto);
-                    }
                     // Clears the canvas so the stamped photo is not shown again on the next paint.
                     if (Device.OS == TargetPlatform.iOS || Device.OS == TargetPlatform.Android)
                     {
                         canvas.Clear();
+                    }
+                    var settings = settingsService.GetSettingByName(Settings.StorePhotos.ToString());
+                    if (settings != null && settings.sValue == "1")
+                    {
+                        await DependencyService.Get<IMediaService>().SaveImageFile(DateTime.Now.ToString("yyyyMMddHHmmssfff"), "TimPhotos", itemPhoto);
                     }
                 }
             }
@@ -504,6 +504,11 @@ namespace TheInventoryManager.Views.Camera
                     frmFlash.IsVisible = false;
                     // Re-enables the button that Camera_OnCaptureProcess turned off, so a second
                     // capture cannot start mid-process.
+                    btnTakePhoto.IsEnabled = true;
+                }
+                else
+                {
+                    frmFlash.IsVisible = false;
                     btnTakePhoto.IsEnabled = true;
                 }
             }
