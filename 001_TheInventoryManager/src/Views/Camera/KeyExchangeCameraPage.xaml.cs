@@ -377,6 +377,10 @@ namespace TheInventoryManager.Views.Camera
                     savedcanvasBackground = imgcanvasBackground;
                     if (isNewPhoto)
                         SavePhotos(itemPhoto);
+                    if (Device.OS == TargetPlatform.Android || Device.OS == TargetPlatform.iOS)
+                    {
+                        canvas.Clear();
+                    }
                     settings settings = settingsService.GetSettingByName(Utility.Settings.StorePhotos.ToString());
                     if (settings != null && isNewPhoto)
                     {
@@ -389,10 +393,6 @@ namespace TheInventoryManager.Views.Camera
                             var fileName = DateTime.Now.ToString("yyyyMMddHHmmssfff");
                             await DependencyService.Get<IMediaService>().SaveImageFile(fileName, "TimPhotos", itemPhoto);
                         }
-                    }
-                    if (Device.OS == TargetPlatform.Android || Device.OS == TargetPlatform.iOS)
-                    {
-                        canvas.Clear();
                     }
                 }
 
