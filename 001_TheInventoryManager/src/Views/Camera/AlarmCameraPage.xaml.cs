@@ -363,8 +363,8 @@ namespace TheInventoryManager.Views.Camera
         }
         /// <summary>
         /// Stamps the date in yellow at the bottom right of the drawn image, snapshots the surface,
-        /// saves it, and optionally copies it to the device gallery. Each repaint with a background
-        /// image saves another photo.
+        /// saves it once, and optionally copies it to the device gallery. The background is then
+        /// dropped, so a repaint saves nothing again.
         /// </summary>
         private async void CaptureimageCanvas_PaintSurface1(object sender, SKPaintSurfaceEventArgs e)
         {
@@ -388,6 +388,11 @@ namespace TheInventoryManager.Views.Camera
                     canvas.DrawText(Convert.ToString(DateTime.Now.ToString("dd MMM yyyy hh:mm")), imgcanvasBackground.Width - 50, imgcanvasBackground.Height - 20, textPaint3);
                     var img = e.Surface.Snapshot().Encode().ToArray();
                     this.SavePhotos(img);
+                    imgcanvasBackground = null;
+                    if (Device.OS == TargetPlatform.Android || Device.OS == TargetPlatform.iOS)
+                    {
+                        canvas.Clear();
+                    }
                     // The gallery copy happens only when the StorePhotos setting exists and its
                     // value is "1".
                     var isEnable = this.settingsService.GetSettingByName(Utility.Settings.StorePhotos.ToString());
@@ -399,10 +404,6 @@ namespace TheInventoryManager.Views.Camera
                             // the same millisecond share a name.
                             await DependencyService.Get<IMediaService>().SaveImageFile(DateTime.Now.ToString("yyyyMMddHHmmssfff"), "TimPhotos", img);
                         }
-                    }
-                    if (Device.OS == TargetPlatform.Android || Device.OS == TargetPlatform.iOS)
-                    {
-                        canvas.Clear();
                     }
                     this.CaptureimageCanvas.IsVisible = false;
 
