@@ -400,8 +400,8 @@ namespace TheInventoryManager.Views.Camera
 
         /// <summary>
         /// The canvas snapshot is taken after drawing, so the saved bytes are the screen-sized
-        /// image with the timestamp baked in. Each paint with a background image set saves another
-        /// photo.
+        /// image with the timestamp baked in. The background is then dropped, so a later paint
+        /// saves no other photo.
         /// </summary>
         async private void CaptureimageCanvas_PaintSurface1(object sender, SKPaintSurfaceEventArgs e)
         {
@@ -436,6 +436,13 @@ namespace TheInventoryManager.Views.Camera
                     var ImageTaken = data.ToArray();
 
                     SavePhotos(ImageTaken);
+                    imgcanvasBackground = null;
+                    if (Device.OS == TargetPlatform.Android || Device.OS == TargetPlatform.iOS)
+                    {
+                        // On phones the canvas is cleared after saving, so the stamped frame does
+                        // not stay drawn under the live preview.
+                        canvas.Clear();
+                    }
 
                     // Gallery copies are written only when the StorePhotos setting holds exactly
                     // "1". A missing setting means the photo is stored in the app only.
@@ -445,12 +452,6 @@ namespace TheInventoryManager.Views.Camera
                         // The file name is the local time down to milliseconds, so two captures in
                         // the same millisecond would get the same name.
                         await DependencyService.Get<IMediaService>().SaveImageFile(DateTime.Now.ToString("yyyyMMddHHmmssfff"), "TimPhotos", ImageTaken);
-                    }
-                    if (Device.OS == TargetPlatform.Android || Device.OS == TargetPlatform.iOS)
-                    {
-                        // On phones the canvas is cleared after saving, so the stamped frame does
-                        // not stay drawn under the live preview.
-                        canvas.Clear();
                     }
                     CaptureimageCanvas.IsVisible = false;
 
