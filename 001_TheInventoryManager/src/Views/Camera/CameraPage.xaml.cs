@@ -361,6 +361,9 @@ namespace TheInventoryManager.Views.Camera
                     // what was drawn.
                     byte[] itemByte = e.Surface.Snapshot().Encode().ToArray();
                     SavePhotos(itemByte);
+                    imgcanvasBackground = null;
+                    if(Device.OS == TargetPlatform.iOS || Device.OS == TargetPlatform.Android)
+                        canvas.Clear();
                     var settings = settingsService.GetSettingByName(Settings.StorePhotos.ToString());
                     // An extra copy goes to device storage only when the StorePhotos setting is
                     // exactly "1". The file name is the time down to milliseconds, so two captures
@@ -369,8 +372,6 @@ namespace TheInventoryManager.Views.Camera
                     {
                         await DependencyService.Get<IMediaService>().SaveImageFile(DateTime.Now.ToString("yyyyMMddHHmmssfff"), "TimPhotos", itemByte);
                     }
-                    if(Device.OS == TargetPlatform.iOS || Device.OS == TargetPlatform.Android)
-                        canvas.Clear();
                 }
             }
             catch (Exception ex)
