@@ -355,17 +355,17 @@ namespace TheInventoryManager.Views.Camera
                 canvas.DrawText(Convert.ToString(DateTime.Now.ToString("dd MMM yyyy hh:mm")), imgcanvasBackground.Width - 50, imgcanvasBackground.Height - 20, skPaint);
                     var photo = e.Surface.Snapshot().Encode().ToArray();
                     SavePhotos(photo);
+                    imgcanvasBackground = null;
+                    if (Device.OS == TargetPlatform.iOS || Device.OS == TargetPlatform.Android)
+                    {
+                        canvas.Clear();
+                    }
                     settings settings = settingsService.GetSettingByName(Settings.StorePhotos.ToString());
                     // Gallery copies are written only when the StorePhotos setting is exactly "1";
                     // a missing setting skips them. The file name uses milliseconds so quick
                     // repeated shots do not clash.
                     if (settings != null && settings.sValue == "1")
                         await DependencyService.Get<IMediaService>().SaveImageFile(DateTime.Now.ToString("yyyyMMddHHmmssfff"), "TimPhotos", photo);
-
-                    if (Device.OS == TargetPlatform.iOS || Device.OS == TargetPlatform.Android)
-                    {
-                        canvas.Clear();
-                    }
                 }
             }
             catch (Exception ex)
