@@ -690,6 +690,8 @@ namespace TheInventoryManager.Droid.CustomRenderer
             {
                 FileManager.SaveLog(Environment.NewLine + " [Error] " + ex.ToString());
                 var exMessage = ex.Message;
+                // Reports the failed capture, so the page gives the capture button back.
+                Element.Cancel();
             }
         }
 
