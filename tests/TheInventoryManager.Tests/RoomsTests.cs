@@ -191,6 +191,10 @@ namespace TheInventoryManager.Tests
             HostApp.Answers.Enqueue("Camera");
             ((IMenuItemController)Top<AddItemPhotoPage>().FindByName<ToolbarItem>("btnGetPoto")).Activate();
             var camera = Top<AddItemCamera>();
+            // A capture that ends without a photo gives the shutter back.
+            camera.FindByName<ExtCameraView>("Camera").SetCaptureProcess(false);
+            camera.FindByName<ExtCameraView>("Camera").Cancel();
+            Assert.True(camera.FindByName<Image>("btnTakePhoto").IsEnabled);
             using (var bitmap = new SKBitmap(40, 30))
                 camera.FindByName<ExtCameraView>("Camera").SetPhotoResult(SKImage.FromBitmap(bitmap).Encode(SKEncodedImageFormat.Jpeg, 80).ToArray());
             var saved = Items("Bedroom").Single();
