@@ -631,9 +631,10 @@ namespace TheInventoryManager.Views.NewReport
             catch (Exception ex)
             {
                 FileManager.SaveLog(Environment.NewLine + " [Error] " + ex.ToString());
-                // This runs on the worker thread, so the error message is shown from off the UI
-                // thread.
-                Common.DisplayErrorMessage(ex.Message);
+                // This runs on the worker thread, so the overlay is ended through progress 2 and
+                // the error message is shown on the UI thread.
+                FOP_backgroundWorker.ReportProgress(2);
+                Device.BeginInvokeOnMainThread(() => Common.DisplayErrorMessage(ex.Message));
             }
         }
     }
