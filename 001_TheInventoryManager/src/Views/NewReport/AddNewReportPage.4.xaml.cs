@@ -544,7 +544,8 @@ namespace TheInventoryManager.Views.NewReport
             catch (Exception ex)
             {
                 FileManager.SaveLog(Environment.NewLine + " [Error] " + ex.ToString());
-                Common.DisplayErrorMessage(ex.Message);
+                ROP_backgroundWorker.ReportProgress(2);
+                Device.BeginInvokeOnMainThread(() => Common.DisplayErrorMessage(ex.Message));
             }
         }
 
