@@ -135,6 +135,8 @@ namespace TheInventoryManager.Views.NewReport.AddReportView
 
                 cfg.Add("Gallery", async () =>
                 {
+                    try
+                    {
                     MediaFile photo = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions()
                     {
                         PhotoSize = Plugin.Media.Abstractions.PhotoSize.Small,
@@ -143,6 +145,11 @@ namespace TheInventoryManager.Views.NewReport.AddReportView
 
                     file = photo;
                     isActive = true;
+                    }
+                    catch (Exception ex)
+                    {
+                        Common.DisplayErrorMessage(ex.Message);
+                    }
 
                 }, "2130837809");
                 // The sheet shows without waiting. The Camera and Gallery actions run after this
