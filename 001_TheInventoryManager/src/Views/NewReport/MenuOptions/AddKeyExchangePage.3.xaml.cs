@@ -324,6 +324,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                     var croppedBitmap = surface.Snapshot().Encode();
                     var imageByteArray = croppedBitmap.ToArray();
 
+                    canvas.Clear();
                     settings sPhotoSaveOption = settingsService.GetSettingByName(TheInventoryManager.Utility.Settings.StorePhotos.ToString());
                     if (sPhotoSaveOption != null)
                     {
@@ -341,7 +342,6 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                     // The canvas is hidden once the stamped image has been handled so that it is
                     // not painted again.
                     CaptureimageCanvas.IsVisible = false;
-                    canvas.Clear();
                     GetPhotosByInvId(inventoryId, "Key Exchange", "Key Exchange", typeName, "Key Exchange", itemId);
                 }
 
