@@ -596,6 +596,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                     canvas.DrawText(Convert.ToString(DateTime.Now.ToString("dd MMM yyyy hh:mm")), imgcanvasBackground.Width - 50, 20, skPaint);
                     var data = e.Surface.Snapshot().Encode().ToArray();
                     SavePhotos(data);
+                    canvas.Clear();
                     var getSettingValue = settingsService.GetSettingByName(Settings.StorePhotos.ToString());
                     // A device copy is written to the gallery only when the StorePhotos setting is
                     // "1".
@@ -604,7 +605,6 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                         await DependencyService.Get<IMediaService>().SaveImageFile(DateTime.Now.ToString("yyyyMMddHHmmssfff"), "TimPhotos", data);
                     }
                     CaptureimageCanvas.IsVisible = false;
-                    canvas.Clear();
                     GetPhotosByInvId(inventoryId, "Meter Cupboard", "Meter Details", drpSelectedItems.SelectedItem.ToString());
                 }
             }
