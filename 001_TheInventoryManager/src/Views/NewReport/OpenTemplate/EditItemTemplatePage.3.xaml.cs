@@ -581,6 +581,7 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
                     // well.
                     var result = surface.Snapshot().Encode().ToArray();
                     SavePhotos(result, InspItemId);
+                    canvas.Clear();
                     var storPhotos = settingsService.GetSettingByName(Settings.StorePhotos.ToString());
                     if (storPhotos != null)
                     {
@@ -595,7 +596,6 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
                     // Hiding the canvas and rebinding the grid follow the save, so the new photo
                     // appears in the list.
                     CaptureimageCanvas.IsVisible = false;
-                    canvas.Clear();
                     GetImageByItemId(inventoryId, InspItemId);
                 }
             }
