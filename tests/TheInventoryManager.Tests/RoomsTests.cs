@@ -109,6 +109,23 @@ namespace TheInventoryManager.Tests
         }
 
         [Fact]
+        public async Task AddRoomSkipsEveryLabelAlreadyTaken()
+        {
+            HostApp.Start(ShellTests.NewDataDir());
+            reportId = new ReportService().InsertAddress(new address { InventoryID = 7, Addr1 = "1 High Street", JobType = "Inventory" });
+            new RoomService().SaveInvRooms(new invrooms { InventoryID = reportId, RoomName = "Bedroom", RoomLabel = "Bedroom 4", RoomOrder = 1 });
+            new RoomService().SaveInvRooms(new invrooms { InventoryID = reportId, RoomName = "Bedroom", RoomLabel = "Bedroom 3", RoomOrder = 2 });
+            var report = ShowReport();
+            await HostApp.Tap(report, "grdAddRoom");
+            var addRoom = Top<AddRoomPage>();
+            var list = addRoom.FindByName<ListView>("flvRooms");
+            int bedroom = list.ItemsSource.Cast<rooms>().ToList().FindIndex(r => r.RoomName == "Bedroom");
+            await HostApp.Tap(list.TemplatedItems[bedroom].FindByName<Button>("btnPlus"));
+            await HostApp.Tap(addRoom, "btnSaveRooms");
+            Assert.True(HostApp.WaitUntil(() => Rooms() == "Bedroom 4:1,Bedroom 3:2,Bedroom 5:3"), Rooms());
+        }
+
+        [Fact]
         public async Task ReviewWithNoRoomIsRefused()
         {
             var report = OpenReport();
