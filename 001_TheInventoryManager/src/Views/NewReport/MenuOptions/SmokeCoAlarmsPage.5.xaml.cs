@@ -441,8 +441,10 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
             catch (Exception ex)
             {
                 // Errors in this handler are caught so the async void method cannot crash the app.
-                // The message is only read into a local and is neither logged nor shown.
-                var message = ex.Message;
+                // The loading dialog is hidden and the error is shown.
+                UserDialogs.Instance.HideLoading();
+                FileManager.SaveLog(Environment.NewLine + " [Error] " + ex.ToString());
+                Common.DisplayErrorMessage(ex.Message);
             }
 
 
