@@ -180,6 +180,14 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                     // which means every paint with a background set stores another photo.
                     byte[] dataWithDate = e.Surface.Snapshot().Encode().ToArray();
                     SavePhotos(dataWithDate);
+                    imgcanvasBackground = null;
+
+                    // Hiding the canvas ends the capture flow. It has to be made visible again, as
+                    // OpenCamera does, before the next InvalidateSurface can lead to another save.
+                    CaptureimageCanvas.IsVisible = false;
+                    canvas.Clear();
+
+                    GetPhotosByInvId(inventoryId, "Meter Cupboard", sectionName, typeName);
                     settings settingData = settingsService.GetSettingByName(Settings.StorePhotos.ToString());
                     if (settingData != null)
                     {
@@ -193,13 +201,6 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                             await DependencyService.Get<IMediaService>().SaveImageFile(DateTime.Now.ToString("yyyyMMddHHmmssfff"), "TimPhotos", dataWithDate);
                         }
                     }
-
-                    // Hiding the canvas ends the capture flow. It has to be made visible again, as
-                    // OpenCamera does, before the next InvalidateSurface can lead to another save.
-                    CaptureimageCanvas.IsVisible = false;
-                    canvas.Clear();
-
-                    GetPhotosByInvId(inventoryId, "Meter Cupboard", sectionName, typeName);
                 }
             }
             catch (Exception exp)
