@@ -283,6 +283,14 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                     // Every paint with a background set saves a new photo, so any extra
                     // InvalidateSurface before the canvas is hidden would store a duplicate.
                     SavePhotos(ScreenCaptureImgbytes);
+                    imgcanvasBackground = null;
+
+                    // Hiding the canvas after saving keeps the same background from being painted
+                    // and saved again.
+                    CaptureimageCanvas.IsVisible = false;
+                    ///immediately releasing canvas
+                    canvas.Clear();
+                    GetPhotosByInvId(inventoryId, sectionName, typeName);
                     var savePhotooSettings = settingsService.GetSettingByName(Settings.StorePhotos.ToString());
 
                     if (savePhotooSettings != null && savePhotooSettings.sValue == "1")
@@ -291,13 +299,6 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                         // two saves in the same second still get different file names.
                         await DependencyService.Get<IMediaService>().SaveImageFile(DateTime.Now.ToString("yyyyMMddHHmmssfff"), "TimPhotos", ScreenCaptureImgbytes);
                     }
-
-                    // Hiding the canvas after saving keeps the same background from being painted
-                    // and saved again.
-                    CaptureimageCanvas.IsVisible = false;
-                    ///immediately releasing canvas
-                    canvas.Clear();
-                    GetPhotosByInvId(inventoryId, sectionName, typeName);
                 }
             }
             catch (Exception ex)
