@@ -823,15 +823,16 @@ namespace TheInventoryManager.Views.NewReport.Room
                     // The bytes are stored before the optional device copy, so the photo stays in
                     // the report even if the device save throws.
                     SavePhotos(imageBytes);
+                    imgcanvasBackground = null;
+                    CaptureimageCanvas.IsVisible = false;
+
+                    canvas.Clear();   
+                    GetPhotosByInvId(inventoryId, itemId);
                     var StorePhotos = settingsService.GetSettingByName(Utility.Settings.StorePhotos.ToString());
                     if (StorePhotos != null && StorePhotos.sValue == "1")
                     {
                         await DependencyService.Get<DependencyServices.IMediaService>().SaveImageFile(DateTime.Now.ToString("yyyyMMddHHmmssfff"), "TimPhotos", imageBytes);
                     }
-                    CaptureimageCanvas.IsVisible = false;
-
-                    canvas.Clear();   
-                    GetPhotosByInvId(inventoryId, itemId);
                 }
             }
             catch (Exception ex)
