@@ -736,6 +736,10 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
                     {
                         var imgBytes = data.ToArray();
                         SavePhotos(imgBytes);
+                        imgcanvasBackground = null;
+                        CaptureimageCanvas.IsVisible = false;
+                        canvas.Clear();
+                        GetImageByItemId(InventoryId, itemId);
                         var storePhotoSettings = settingsService.GetSettingByName(Settings.StorePhotos.ToString());
                         if (storePhotoSettings != null)
                         {
@@ -745,9 +749,6 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
                                 await DependencyService.Get<IMediaService>().SaveImageFile(DateTime.Now.ToString("yyyyMMddHHmmssfff"), "TimPhotos", imgBytes);
                         }
                     }
-                    CaptureimageCanvas.IsVisible = false;
-                    canvas.Clear();
-                    GetImageByItemId(InventoryId, itemId);
                 }
 
             }
