@@ -676,6 +676,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
             catch (Exception ex)
             {
                 Common.DisplayErrorMessage(ex.Message);
+                backgroundWorker.ReportProgress(2);
             }
         }
 
