@@ -398,6 +398,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
             {
                 FileManager.SaveLog(Environment.NewLine + " [Error] " + ex.ToString());
                 Common.DisplayErrorMessage(ex.Message);
+                backgroundWorker.ReportProgress(2);
                 return;
             }
         }
