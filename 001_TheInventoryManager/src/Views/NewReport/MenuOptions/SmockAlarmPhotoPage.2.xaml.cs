@@ -48,6 +48,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
             catch (Exception ex)
             {
                 Common.DisplayErrorMessage(ex.Message);
+                backgroundWorker.ReportProgress(2);
             }
         }
 
