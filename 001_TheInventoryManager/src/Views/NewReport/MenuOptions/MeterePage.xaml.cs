@@ -346,9 +346,8 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                     flvMeteter_Photos.FlowItemsSource = invPhotos.ToList();
                 }
 
-                // This check runs even when the service returned null, so a null list throws here
-                // and the exception is logged by the catch below.
-                if (lstdispalyphoto.Count() > 0)
+                // A null list from the service is handled as an empty one.
+                if (lstdispalyphoto != null && lstdispalyphoto.Count() > 0)
                 {
                     grdFooter.IsVisible = true;
                     frmDeletePhoto.IsVisible = false;
@@ -356,11 +355,11 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                 }
                 else
                 {
-                    invPhotos = lstdispalyphoto;
+                    invPhotos = lstdispalyphoto ?? new List<invphoto>();
                     flvMeteter_Photos.FlowItemsSource = invPhotos;
                     // An empty list gives a count of 0, which collapses the grid's height to
                     // nothing.
-                    flvMeteter_Photos.HeightRequest = lstdispalyphoto.Count;
+                    flvMeteter_Photos.HeightRequest = invPhotos.Count;
                     grdFooter.IsVisible = false;
                     frmDeletePhoto.IsVisible = false;
                     stkSelectAll.IsVisible = false;
