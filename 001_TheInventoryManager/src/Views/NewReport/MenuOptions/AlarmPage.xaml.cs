@@ -111,6 +111,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
             // Photos arrive through MessagingCenter. The App.currPhotoPage check makes sure only
             // the page that is currently showing handles them. Gallery photos are processed one by
             // one and then the list is refreshed once; any other message only refreshes the list.
+            MessagingCenter.Unsubscribe<App, List<ImageDetails>>(this, "Photos");
             MessagingCenter.Subscribe<App, List<ImageDetails>>(this, "Photos", (s1, arg) =>
             {
                 if (App.currPhotoPage != this)
