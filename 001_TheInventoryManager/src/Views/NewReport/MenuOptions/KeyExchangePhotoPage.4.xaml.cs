@@ -67,6 +67,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
             {
                 GetPhotosByInvId(inventoryId, "Key Exchange", sectionName, typeName, itemName, itemId);
             }
+            MessagingCenter.Unsubscribe<App, List<ImageDetails>>(this, "Photos");
             MessagingCenter.Subscribe<App, List<ImageDetails>>(this, "Photos", (s1, arg) =>
             {
                 if (App.currPhotoPage != this) return;
