@@ -68,6 +68,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
             {
                 GetPhotosByInvId(inventoryId, "Meter Cupboard", sectionName, typeName);
             }
+            MessagingCenter.Unsubscribe<App, List<ImageDetails>>(this, "Photos");
             MessagingCenter.Subscribe<App, List<ImageDetails>>(this, "Photos", async (s1, arg) =>
             {
                 if (App.currPhotoPage != this) return;
