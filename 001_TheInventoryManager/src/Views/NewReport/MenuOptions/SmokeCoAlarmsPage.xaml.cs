@@ -114,6 +114,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
 
             List<ImageDetails> imgBytes = new List<ImageDetails>();
 
+            MessagingCenter.Unsubscribe<App, List<ImageDetails>>(this, "Photos");
             MessagingCenter.Subscribe<App, List<ImageDetails>>(this, "Photos", (s1, arg) =>
             {
                 // Messages on the "Photos" channel reach every subscribed page, so only the page
