@@ -120,12 +120,17 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                 App.currPhotoPage = this;
                 lblTitle.Text = "Meter";
                 // Keyboards and Focused handlers are assigned on every appearance. Handlers are
-                // added again each time, so a focus event can run its handler more than once.
+                // removed before they are added, so a focus event runs its handler once.
                 txtIMA.Keyboard = Keyboard.Create(KeyboardFlags.CapitalizeSentence | KeyboardFlags.Suggestions);
                 txtSupplier.Keyboard = Keyboard.Create(KeyboardFlags.CapitalizeSentence | KeyboardFlags.Suggestions);
                 txtReading.Keyboard = Keyboard.Create(KeyboardFlags.CapitalizeSentence | KeyboardFlags.Suggestions);
                 txtSrNo.Keyboard = Keyboard.Create(KeyboardFlags.CapitalizeSentence | KeyboardFlags.Suggestions);
                 txtLocation.Keyboard = Keyboard.Create(KeyboardFlags.CapitalizeSentence | KeyboardFlags.Suggestions);
+                txtIMA.Focused -= TxtIMA_Focused;
+                txtSupplier.Focused -= TxtSupplier_Focused;
+                txtReading.Focused -= TxtReading_Focused;
+                txtSrNo.Focused -= TxtSrNo_Focused;
+                txtLocation.Focused -= TxtLocation_Focused;
                 txtIMA.Focused += TxtIMA_Focused;
                 txtSupplier.Focused += TxtSupplier_Focused;
                 txtReading.Focused += TxtReading_Focused;
@@ -140,8 +145,9 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                  "Meter Details", drpSelectedItems.SelectedItem.ToString());
                 }
                 var imgBytes = new List<ImageDetails>();
-                // A subscription is added on every OnAppearing and is never removed in this class.
-                // Returning to the page can therefore run the handler more than once per message.
+                // The subscription is renewed on every OnAppearing, so the handler runs once per
+                // message.
+                MessagingCenter.Unsubscribe<App, List<ImageDetails>>(this, "Photos");
                 MessagingCenter.Subscribe<App, List<ImageDetails>>(this, "Photos", (s1, arg) =>
                 {
                     // Every open photo page listens on the same "Photos" message, so only the page
