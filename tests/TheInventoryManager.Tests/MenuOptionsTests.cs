@@ -167,6 +167,23 @@ namespace TheInventoryManager.Tests
         }
 
         [Fact]
+        public async Task AlarmAddedAfterTenStoredOnesGetsTheNextNumber()
+        {
+            OpenReport();
+            var service = new AlarmsService();
+            for (int i = 1; i <= 10; i++)
+                service.SaveInvData(new invdata { InventoryID = reportId, item_id = i, RoomName = "Alarms", RoomLabel = "Alarms", SectionName = "Alarm " + i, TypeName = "Location", ItemName = "Room " + i });
+            var alarms = await Menu<NewSmokeCoAlarmsPage>("Smoke/CO Alarms");
+            await HostApp.Tap(alarms, "btnAddItem");
+            await HostApp.Tap(Tappable(Top<Views.Popup.ActionSheetMenu.DictionaryMenuListPopupPage>(), "Smoke"));
+            var alarm = Top<AlarmPage>();
+            alarm.FindByName<Entry>("txtLocation").Text = "Landing";
+            await HostApp.Tap(alarm, "btnSave");
+            Assert.True(HostApp.WaitUntil(() => service.GetAlarmsByName(reportId, "Location", "Alarm 11")?.ItemName == "Landing"));
+            Assert.Equal("Room 10", service.GetAlarmsByName(reportId, "Location", "Alarm 10").ItemName);
+        }
+
+        [Fact]
         public async Task LegacyAlarmsPageShowsTheOldAnswersAndSavesOne()
         {
             OpenReport();
@@ -174,6 +191,7 @@ namespace TheInventoryManager.Tests
             service.SaveInvData(new invdata { InventoryID = reportId, item_id = 1, RoomName = "Alarms", RoomLabel = "Alarms", SectionName = "Smoke Alarm", TypeName = "Exists", ItemName = "Yes" });
             var alarms = await Menu<SmokeCoAlarmsPage>("Smoke/CO Alarms");
             Assert.Equal("icon_Radio_Check.png", alarms.FindByName<Image>("img1Radio1").Source.ToString().Replace("File: ", ""));
+            await HostApp.Tap(alarms, "radio3No");
             await HostApp.Tap(alarms, "radio3No");
             await HostApp.Tap(alarms, "btnSave");
             Assert.True(HostApp.WaitUntil(() => service.GetInvDataByInvId(reportId, "Smoke Alarm", "PowerType")?.ItemName == "Mains"));
