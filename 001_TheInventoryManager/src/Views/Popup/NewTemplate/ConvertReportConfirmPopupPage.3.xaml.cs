@@ -46,7 +46,10 @@ namespace TheInventoryManager.Views.Popup.NewTemplate
                         // ConvertAddress must run first because it allocates newInvId, and every
                         // later step stamps its rows with that id.
                         isSucess = ConvertAddress(downloadResult.AddressData, isUnlocked).Result;
-
+                        if (!isSucess)
+                        {
+                            return false;
+                        }
 
                         isSucess = ConvertPropertyInfo(downloadResult.PropertyInfo).Result;
 
