@@ -202,6 +202,7 @@ namespace TheInventoryManager.Views.Popup.ProgressPopup
                 // Cancelling here has no effect because the work has already finished. The screen
                 // is allowed to sleep again however the work ended.
                 backgroundWorker.CancelAsync();
+                App.RequestTimeOut = 20;
                 GC.Collect(GC.MaxGeneration, GCCollectionMode.Forced);
             }
             catch (Exception ex)
@@ -652,8 +653,8 @@ namespace TheInventoryManager.Views.Popup.ProgressPopup
 
                         int loadedPhotoCount = 1;
                         // The request timeout is lowered for photo calls and set back to 20
-                        // afterwards or in the catch. A return on cancel or lost connection leaves
-                        // it at 1.
+                        // afterwards, in the catch, or when the worker completes after a return on
+                        // cancel or lost connection.
                         App.RequestTimeOut = 1;
                         foreach (var invPhoto in inventoryDownloadBase.InvPhotos.ToList())
                         {
