@@ -92,6 +92,21 @@ namespace TheInventoryManager.Tests
         }
 
         [Fact]
+        public void SelectAllTicksEveryLocalReport()
+        {
+            ShellTests.StartLoggedIn();
+            MakeLocalReport();
+            new ConvertReportService().SaveAddress(new address { InventoryID = LocalId + 1, Addr1 = "3 Elm Close", TownCity = "Leeds", Postcode = "LS2 1AA", JobType = "Inventory", LocalCreatedDateTime = "2024-05-02 10:00:00" });
+            var results = Search("Local", "Leeds", "Town / City");
+            // The check image in the "Select All" header ticks every listed report.
+            HostApp.Tap(results, "imgChkAll");
+            var rows = results.FindByName<ListView>("flvSearchReports").ItemsSource.Cast<address>().ToList();
+            Assert.Equal(2, rows.Count);
+            Assert.All(rows, a => Assert.True(a.IsSelect));
+            Assert.True(results.FindByName<View>("btnDelete").IsVisible);
+        }
+
+        [Fact]
         public async Task ServerReportIsFoundOnlineAndDownloadedWithPhotos()
         {
             string store = ShellTests.NewDataDir();
