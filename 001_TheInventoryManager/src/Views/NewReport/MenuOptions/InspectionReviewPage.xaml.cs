@@ -194,9 +194,8 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                         }
 
                         // GroupBy keeps first-seen order, so the headings follow the order in
-                        // which field names first appear. Answers in each row are placed in the
-                        // order that item's own list returns them, so the two line up only when
-                        // every item lists the same fields in the same order.
+                        // which field names first appear. Answers in each row are placed under
+                        // the heading of their field name, whatever order the item lists them in.
                         var results = lstAllItems.GroupBy(x => x.FieldName).ToList();
 
                         if (results.Count() > 0)
@@ -338,6 +337,8 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                                     {
                                         if (insItems.FieldName != "Recommendations" && insItems.FieldName != "Risk")
                                         {
+                                            int fieldCol = results.Where(g => g.Key != "Recommendations" && g.Key != "Risk").ToList().FindIndex(g => g.Key == insItems.FieldName);
+                                            if (fieldCol >= 0) Column = fieldCol + 1;
                                             if (!string.IsNullOrEmpty(insItems.FieldAnswer))
                                             {
                                                 // A condition rating (Excellent, Good, Fair or Poor)
