@@ -176,10 +176,9 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                         }
 
                         // Grouping by field name gives one header column per distinct field, in
-                        // order of its first appearance across all items. Item rows later fill
-                        // columns in each item's own field order from column 1, so the cells line
-                        // up with these headers only when every item lists its fields in the same
-                        // order.
+                        // order of its first appearance across all items. Item rows later place
+                        // each field under the header of its name, whatever order the item lists
+                        // its fields in.
                         var list = newInpList.GroupBy(x => x.FieldName).ToList();
                         if (list.Count() > 0)
                         {
@@ -321,6 +320,8 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                                     {
                                         if (itemAns.FieldName != "Recommendations" && itemAns.FieldName != "Risk")
                                         {
+                                            int fieldCol = list.Where(g => g.Key != "Recommendations" && g.Key != "Risk").ToList().FindIndex(g => g.Key == itemAns.FieldName);
+                                            if (fieldCol >= 0) column = fieldCol + 1;
                                             // The four ratings are shown as disabled checkboxes,
                                             // so the review cannot change them.
                                             if (itemAns.FieldName.Trim() == "Excellent" || itemAns.FieldName.Trim() == "Good" || itemAns.FieldName.Trim() == "Fair" || itemAns.FieldName.Trim() == "Poor")
