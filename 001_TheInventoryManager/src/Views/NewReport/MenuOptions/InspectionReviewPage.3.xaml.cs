@@ -271,9 +271,8 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                             {
                                 // This call is GetInspItemsByItemId, a different method from
                                 // GetInspItemByItemId used for the columns. Each answer is placed
-                                // by its position in this list and not by FieldName, so cells line
-                                // up under the headers only if this list follows the same field
-                                // order.
+                                // in the column of the header that matches its FieldName, whatever
+                                // order this list follows.
                                 List<InspectionItem> lstInspItem = sectionItemService.GetInspItemsByItemId(inventoryId, arrItem.ItemID);
 
                                 cIndex = 0;
@@ -325,6 +324,8 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                                         cIndex = 1;
                                         foreach (InspectionItem insItem in lstInspItem)
                                         {
+                                            int fieldIndex = groupedInspItems.FindIndex(g => g.Key == insItem.FieldName);
+                                            if (fieldIndex >= 0) cIndex = fieldIndex + 1;
                                             // The four comparisons are the same test, so only an
                                             // exact trimmed "true" takes the checkmark path. Any
                                             // other text, including "True", is shown as a label. A
