@@ -498,6 +498,8 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions {
                                     col = 1;
 
                                     foreach (var hItem in inspItems) {
+                                        var fieldIndex = groupHeaders.FindIndex(g => g.Key == hItem.FieldName);
+                                        if (fieldIndex >= 0) col = fieldIndex + 1;
 
                                         // Only the four condition ratings, compared after
                                         // trimming, count as checked. Any other answer, including
@@ -553,8 +555,9 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions {
                                                 gridTable.Children.Add(uncheck, col, row); gridTable.Children.Add(vDivider_3, col, row);
                                             }
                                         }
-                                        // Each answer takes the next column. With more than four
-                                        // answers, col runs past the four defined answer columns.
+                                        // An answer with no matching title takes the next column.
+                                        // With more than four titles, col runs past the four defined
+                                        // answer columns.
                                         col++;
                                     }
                                 }
