@@ -343,14 +343,14 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                             // On iOS the scroll is queued for a later main-thread pass. Other
                             // platforms scroll immediately, within the same pass that added the
                             // children.
-                            if (Device.OS == TargetPlatform.iOS)
+                            if (curGrd != null && Device.OS == TargetPlatform.iOS)
                             {
                                 Device.BeginInvokeOnMainThread(async () =>
                                 {
                                     await scrollContent.ScrollToAsync(curGrd, ScrollToPosition.End, false);
                                 });
                             }
-                            else
+                            else if (curGrd != null)
                             {
                                 scrollContent.ScrollToAsync(curGrd, ScrollToPosition.End, false);
                             }
