@@ -172,11 +172,14 @@ namespace TheInventoryManager.Tests
         {
             var report = OpenInspection();
             items.UpdateInspItems(reportId, 2, "Cracked render", 1, items.GetAllInspItemsByInvId(reportId, 2)[0].InspectionItemID);
+            App.dbConn.Execute("delete from InspectionItem where ReportID=? and ItemID=2 and FieldName='Gutters'", reportId); // Walls lacks a field Roof has
             await HostApp.Tap(report, "grdReview");
             var review = Top<InspectionReviewPage>();
             var view = Field<StackLayout>(review, "slInspView");
             Assert.True(HostApp.WaitUntil(() => Descendants(view).OfType<Label>().Any(l => l.Text == "Cracked render")));
             Assert.Contains(Descendants(view).OfType<Label>(), l => l.Text == "Walls");
+            var labels = Descendants(view).OfType<Label>().ToList();
+            Assert.Equal(Grid.GetColumn(labels.Single(l => l.Text == "Comments")), Grid.GetColumn(labels.Single(l => l.Text == "Cracked render")));
         }
 
         [Fact]

@@ -251,6 +251,15 @@ namespace TheInventoryManager.Tests
             Assert.True(HostApp.WaitUntil(() => !new SectionItemService().GetInspItemHeader(reportId, "Fitness for Human Habitation").Any(h => h.ItemName == "Is there damp?")));
         }
 
+        [Fact]
+        public async Task FitnessChecklistWithoutTemplateQuestionsShowsNoRecords()
+        {
+            OpenReport();
+            App.dbConnTemplate.Execute("delete from InspectionItemHeader where InspectionCategoryName=?", "Fitness for Human Habitation");
+            var fhh = await Menu<FhhPage>("Fitness for Human Habitation");
+            Assert.True(HostApp.WaitUntil(() => fhh.FindByName<StackLayout>("slNoRecords").IsVisible));
+        }
+
         /// <summary>The grid of a list row that takes the presses (the phone's renderer calls its handlers).</summary>
         static ExtGrid Pressed(ListView list, int row) => Descendants(((ViewCell)list.TemplatedItems[row]).View).OfType<ExtGrid>().Single();
 
