@@ -554,7 +554,7 @@ namespace TheInventoryManager.Views.NewReport
 
                 RoomOptionMenuPopupPage objRoomOptionMenuPopupPage = new RoomOptionMenuPopupPage(new string[] { "Add Items", "Copy Room", "Delete Room", "Rename Room", "Review" }, ResourceMessage.roomOption + invRooms.RoomLabel);                
                 PopupNavigation.PushAsync(objRoomOptionMenuPopupPage, true);
-                // The room options are handled by GetRoomMenuHandler (InventoryReportPage.5).
+                // The room options are handled by GetRoomMenuHandler (InventoryReportPage.RoomMenuHandlers).
                 objRoomOptionMenuPopupPage.isRefresh += GetRoomMenuHandler(invRooms);
             }
             catch (Exception ex)
