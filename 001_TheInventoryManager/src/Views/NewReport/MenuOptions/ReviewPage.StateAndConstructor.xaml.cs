@@ -8,7 +8,7 @@ using Xamarin.Forms;
 namespace TheInventoryManager.Views.NewReport.MenuOptions
 {
     /// <summary>
-    /// The page's state and constructor; its elements are built in code by ReviewPage.3.
+    /// The page's state and constructor; its elements are built in code by ReviewPage.PageElements.
     /// </summary>
     public partial class ReviewPage : ContentPage, IDisposable
     {
