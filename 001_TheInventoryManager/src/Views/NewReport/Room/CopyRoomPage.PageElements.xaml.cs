@@ -5,7 +5,7 @@ using Xamarin.Forms;
 namespace TheInventoryManager.Views.NewReport.Room
 {
     /// <summary>
-    /// The page's elements, built in code (moved from GalmeVo/Views/NewReport/Room/CopyRoomPage.xaml.cs, lines 204-834).
+    /// The page's elements, built in code (moved from the other app's CopyRoomPage, CopyRoomPage.ForeignVersion.xaml.cs).
     /// </summary>
     public partial class CopyRoomPage : ContentPage
     {
