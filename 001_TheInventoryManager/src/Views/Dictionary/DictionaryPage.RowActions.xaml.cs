@@ -21,7 +21,7 @@ namespace TheInventoryManager.Views.Dictionary
         /// text of the selected item, so renaming an entry in the category list needs the same
         /// change here. Text that matches nothing loads nothing.
         /// </summary>
-        private void gxd(object s1, EventArgs e1)
+        private void ReloadSelectedCategory(object sender, EventArgs e)
         {
             // A picker dismissed with no category chosen has no list to reload.
             if (drpSelectCategory.SelectedItem == null)
@@ -133,9 +133,9 @@ namespace TheInventoryManager.Views.Dictionary
                     popup = new AddDictionaryPopupPage(category, dictionary.Id);
 
                 PopupNavigation.PushAsync(popup, true);
-                // The popup raises isRefresh to have gxd reload the list with the current picker
-                // values.
-                popup.isRefresh += gxd;
+                // The popup raises isRefresh to have ReloadSelectedCategory reload the list with the
+                // current picker values.
+                popup.isRefresh += ReloadSelectedCategory;
             }
             else if (option == "Delete")
             {
@@ -185,7 +185,7 @@ namespace TheInventoryManager.Views.Dictionary
                 Common.DisplaySuccessMessage(ResourceMessage.deleteItem, 2);
                 // Reuses the category handler so the refreshed list keeps the current room,
                 // section and type filters.
-                gxd(this, EventArgs.Empty);
+                ReloadSelectedCategory(this, EventArgs.Empty);
             }
         }
     }
