@@ -50,17 +50,17 @@ namespace TheInventoryManager.Views.Popup.NewTemplate
         {
             try
             {
-                var sdds = sectionItemService.GetAllItemPhotoByItemId(InventoryId, itemId);
+                var itemPhotos = sectionItemService.GetAllItemPhotoByItemId(InventoryId, itemId);
 
-                if (sdds.Count > 0)
+                if (itemPhotos.Count > 0)
                 {
-                    this.CvItemPhotos.ItemsSource = sdds.ToList();
+                    this.CvItemPhotos.ItemsSource = itemPhotos.ToList();
                     // indexNo is 1-based and Position is 0-based, so indexNo 3 opens at position
                     // 2.
                     this.CvItemPhotos.Position = this.indexNo - 1;
                     // totalItems holds the last valid position, not the count. For 4 photos it is
                     // 3, the upper bound BtnNext checks.
-                    this.totalItems = sdds.Count - 1;
+                    this.totalItems = itemPhotos.Count - 1;
                 }
             }
             catch (Exception ex)
