@@ -389,10 +389,10 @@ namespace TheInventoryManager.Views.NewReport
                     };
 
                     byte[] bytes1 = invPhotos[i].itemPhoto;
-                    var byte4 = DecompressImage(bytes1);
+                    var decompressedBytes = DecompressImage(bytes1);
                     // The stream factory may be called more than once, so it wraps a new
                     // MemoryStream over the same decompressed bytes each time.
-                    var image = ImageSource.FromStream(() => new MemoryStream(byte4));
+                    var image = ImageSource.FromStream(() => new MemoryStream(decompressedBytes));
                     imgPhoto.Source = image;
 
                     var aggTapGridFrame = new TapGestureRecognizer();
