@@ -203,13 +203,13 @@ namespace TheInventoryManager.Views.MasterPage
                     // and IsSyncData is still "False"; once set to "True" it is not offered again.
                     if (DbBackupLists.Contains("TIMDATA.sqlite"))
                     {
-                        var sysn = this.settingsService.GetSettingByName(TheInventoryManager.Utility.Settings.IsSyncData.ToString());
+                        var isSyncDataSetting = this.settingsService.GetSettingByName(TheInventoryManager.Utility.Settings.IsSyncData.ToString());
                         // A missing IsSyncData setting is treated like a finished import and goes
                         // straight to the user check. On iOS OnAppearing inserts it with "False"
                         // before this runs, so the first launch after upgrading offers the import.
-                        if (sysn != null)
+                        if (isSyncDataSetting != null)
                         {
-                            if (sysn.sValue == "False")
+                            if (isSyncDataSetting.sValue == "False")
                             {
                                 // SychData only opens the popup and returns, so no page is chosen
                                 // here; the page is chosen when the popup raises isRefresh.
