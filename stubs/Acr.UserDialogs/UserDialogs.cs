@@ -13,7 +13,6 @@ namespace Acr.UserDialogs
     public interface IUserDialogs
     {
         void ShowLoading(string title = null, MaskType? maskType = null);
-        Task ShowLoadingAsync(string title = null);
         void HideLoading();
         Task AlertAsync(string message, string title = null, string okText = null, CancellationToken? cancelToken = null);
         Task<bool> ConfirmAsync(string message, string title = null, string okText = null, string cancelText = null, CancellationToken? cancelToken = null);
@@ -63,12 +62,6 @@ namespace Acr.UserDialogs
         {
             UserDialogs.LoadingTitle = title;
             UserDialogs.IsLoading = true;
-        }
-
-        public Task ShowLoadingAsync(string title = null)
-        {
-            ShowLoading(title);
-            return Task.CompletedTask;
         }
 
         public void HideLoading() => UserDialogs.IsLoading = false;

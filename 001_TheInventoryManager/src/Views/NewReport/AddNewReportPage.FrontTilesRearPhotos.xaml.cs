@@ -404,7 +404,7 @@ namespace TheInventoryManager.Views.NewReport
         {
             this.photoType = photoType;
             this.isFCPhoto = isFCPhoto;
-            await UserDialogs.Instance.ShowLoadingAsync();
+            UserDialogs.Instance.ShowLoading();
             await Task.Delay(200);
             InsertROPInvPhoto(InventoryId);
 
