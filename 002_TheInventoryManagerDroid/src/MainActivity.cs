@@ -64,8 +64,8 @@ namespace TheInventoryManager.Droid
                     App.isGallaryPhoto = data.ClipData != null || data.Data != null;
                     MessagingCenter.Send((App)Xamarin.Forms.Application.Current, "Photos", photos);
                 }
-                // 10: SpeechRecognitionService waits on autoEvent; a cancel leaves SpeechText empty.
-                else if (requestCode == 10)
+                // SpeechRecognitionService waits on autoEvent; a cancel leaves SpeechText empty.
+                else if (requestCode == SpeechRecognitionService.VOICE)
                 {
                     if (resultCode == Result.Ok)
                         SpeechRecognitionService.SpeechText = data?.GetStringArrayListExtra(RecognizerIntent.ExtraResults)?.FirstOrDefault() ?? "";

@@ -32,7 +32,7 @@ namespace TheInventoryManager.Droid.Dependencies
         /// <summary>
         /// Voice Command
         /// </summary>
-        private const int VOICE = 10;
+        internal const int VOICE = 10;
 
         /// <summary>
         /// Records speech input from the microphone or other audio source
