@@ -53,7 +53,7 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
                         {
                             // FieldType 1 is a text box. The editor is the first child of the
                             // row's second child (index 1).
-                            if (inspectionItem.FieldType == 1) // textbox
+                            if (inspectionItem.FieldType == AppConstants.FieldType.qaTextArea) // textbox
                             {
                                 var inResult = grdSection.Children.Where(x => x.ClassId == "stk" + inspectionItem.InspectionItemID.ToString()).FirstOrDefault() as StackLayout;
                                 for (int i = 0; i < inResult.Children.Count; i++)
@@ -67,7 +67,7 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
                                     }
                                 }
                             }
-                            else if (inspectionItem.FieldType == 2)  // Numeric
+                            else if (inspectionItem.FieldType == AppConstants.FieldType.qaSelectList)  // Numeric
                             {
                                 var inResult = grdSection.Children.Where(x => x.ClassId == "stk" + inspectionItem.InspectionItemID.ToString()).FirstOrDefault() as StackLayout;
 
@@ -80,7 +80,7 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
                                     }
                                 }
                             }
-                            else if (inspectionItem.FieldType == 3) // checkbox
+                            else if (inspectionItem.FieldType == AppConstants.FieldType.qaSelectedListCheck) // checkbox
                             {
                                 var inResult = grdSection.Children.Where(x => x.ClassId == "stk" + inspectionItem.InspectionItemID.ToString()).FirstOrDefault() as StackLayout;
                                 foreach (var inChild in inResult.Children)
