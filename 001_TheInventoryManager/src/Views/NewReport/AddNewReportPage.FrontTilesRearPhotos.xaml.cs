@@ -450,9 +450,8 @@ namespace TheInventoryManager.Views.NewReport
                     grdROPPhotos.RowDefinitions.Add(new RowDefinition { Height = 250 });
                     j += 1;
                 }
-                DataTemplate template = ropselectedTemplate;
 
-                ExtGrid grd = (ExtGrid)template.CreateContent();
+                ExtGrid grd = (ExtGrid)ropselectedTemplate.CreateContent();
 
                 grd.BindingContext = invROPPhotos[i];
 
