@@ -46,7 +46,7 @@ namespace TheInventoryManager.Views.NewReport
                             Style = SKPaintStyle.StrokeAndFill,
                             Color = new SKColor(255, 255, 0),
                             StrokeWidth = 0.6f,
-                            TextSize = (float)15,
+                            TextSize = 15,
                             IsAntialias = true,
                             TextAlign = SKTextAlign.Right
                         };
