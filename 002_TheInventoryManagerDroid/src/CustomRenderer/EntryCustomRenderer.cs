@@ -45,7 +45,7 @@ namespace TheInventoryManager.Droid.CustomRenderer
                 Drawable drawable = Context.Resources.GetDrawable(Resource.Drawable.edittextlogin);
                 View.SetBackgroundDrawable(drawable);
                     // Padding is in raw pixels: 0 on the left and 10 on the right.
-                    this.Control.SetPadding((int)0,0,10,0);
+                    this.Control.SetPadding(0,0,10,0);
             }
             catch (Exception ex)
             {

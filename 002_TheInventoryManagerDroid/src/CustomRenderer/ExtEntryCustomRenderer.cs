@@ -44,7 +44,7 @@ namespace TheInventoryManager.Droid.CustomRenderer
                 // later background stays on the view.
                 Drawable drawable = Context.Resources.GetDrawable(Resource.Drawable.edittextlogin);
                 View.SetBackgroundDrawable(drawable);
-                this.Control.SetPadding((int)20, 0, 10, 0);
+                this.Control.SetPadding(20, 0, 10, 0);
                 // The height is in raw pixels, so 50 looks smaller on denser screens.
                 this.Control.SetHeight(50);
 

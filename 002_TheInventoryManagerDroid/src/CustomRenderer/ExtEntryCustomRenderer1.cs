@@ -44,7 +44,7 @@ namespace TheInventoryManager.Droid.CustomRenderer
                 Drawable drawable = Context.Resources.GetDrawable(Resource.Drawable.edittextlogin);
                 View.SetBackgroundDrawable(drawable);
                 // Padding is in pixels: 20 on the left, 10 on the right, none at top or bottom.
-                this.Control.SetPadding((int)20, 0, 10, 0);
+                this.Control.SetPadding(20, 0, 10, 0);
                 this.Control.SetHeight(50);
 
                 GradientDrawable gradientDrawable = new GradientDrawable();

@@ -48,7 +48,7 @@ namespace TheInventoryManager.Droid.CustomRenderer
                 // out fully rounded.
                 gradientDrawable.SetCornerRadius(85);
                 gradientDrawable.SetStroke(1, Android.Graphics.Color.White);
-                LabelView.SetPadding((int)20, 0, 20, 0);
+                LabelView.SetPadding(20, 0, 20, 0);
                 LabelView.Background = gradientDrawable;
                 Control.Gravity = GravityFlags.Center;
 
