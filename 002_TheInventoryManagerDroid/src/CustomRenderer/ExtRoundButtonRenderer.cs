@@ -53,7 +53,6 @@ namespace TheInventoryManager.Droid.CustomRenderer
             catch (System.Exception ex)
             {
                 FileManager.SaveLog(Environment.NewLine + " [Error] " + ex.ToString());
-                string e6 =ex.Message;
             }
         }
     }

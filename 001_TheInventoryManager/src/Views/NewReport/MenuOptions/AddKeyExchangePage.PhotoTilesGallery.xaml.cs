@@ -579,7 +579,6 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
             }
             catch (Exception ex)
             {
-                var tst = ex.Message;
             }
         }
     }

@@ -989,7 +989,6 @@ namespace TheInventoryManager.Views.NewReport.Room
             }
             catch (Exception ex)
             { 
-              var exm=  ex.Message;
             }
         }
         public void Dispose()
