@@ -80,7 +80,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
             var alarms = alarmsService.GetAlarmsOnInventoryId(_inventoryId);
             if (alarms != null && alarms.Count > 0)
             {
-                var bb = new ObservableCollection<Grouping<string, invdata>>(
+                var groupedAlarms = new ObservableCollection<Grouping<string, invdata>>(
                              from al in alarms
                              orderby GetCounter(al.SectionName), al.SectionName
                              group al by al.SectionName into sectiongroup
@@ -88,7 +88,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                              );
 
                 int i = 1;
-                foreach (var n in bb)
+                foreach (var n in groupedAlarms)
                 {
                     foreach (var r in n)
                     {
