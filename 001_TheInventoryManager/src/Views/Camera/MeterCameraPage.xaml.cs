@@ -327,10 +327,10 @@ namespace TheInventoryManager.Views.Camera
                     // The saved photo keeps the camera's own bytes.
                     if (Device.OS == TargetPlatform.iOS)
                     {
-                        var ray = DependencyService.Get<IRotedImage>().RotedImage(imagedata);
+                        var rotatedImage = DependencyService.Get<IRotedImage>().RotedImage(imagedata);
                         // The lambda makes a new MemoryStream each time the image source loads, so
                         // a reload never reads a stream that was already consumed.
-                        imgStore.Source = ImageSource.FromStream(() => new MemoryStream(ray));
+                        imgStore.Source = ImageSource.FromStream(() => new MemoryStream(rotatedImage));
                     }
                     else
                     {
@@ -585,8 +585,8 @@ namespace TheInventoryManager.Views.Camera
 
                     if (Device.OS == TargetPlatform.iOS)
                     {
-                        var ray = DependencyService.Get<IRotedImage>().RotedImage(imagedata);
-                        imgStore.Source = ImageSource.FromStream(() => new MemoryStream(ray));
+                        var rotatedImage = DependencyService.Get<IRotedImage>().RotedImage(imagedata);
+                        imgStore.Source = ImageSource.FromStream(() => new MemoryStream(rotatedImage));
                     }
                     else
                     {
