@@ -54,7 +54,7 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
                     Grid grdAnswer = stack as Grid;
                     foreach (var item in inspectionItems)
                     {
-                        if (item.FieldType == 1)
+                        if (item.FieldType == AppConstants.FieldType.qaTextArea)
                         {
                             //entry
                             StackLayout stkInspectionType = grdAnswer.Children.Where(x => x.ClassId == "stk" + item.InspectionItemID.ToString()).FirstOrDefault() as StackLayout;
@@ -79,7 +79,7 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
                                 index++;
                             }
                         }
-                        else if (item.FieldType == 2)
+                        else if (item.FieldType == AppConstants.FieldType.qaSelectList)
                         {
                             //picker
                             StackLayout stkInspectionType = grdAnswer.Children.Where(x => x.ClassId == "stk" + item.InspectionItemID.ToString()).FirstOrDefault() as StackLayout;
@@ -102,7 +102,7 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
                                 index++;
                             }
                         }
-                        else if (item.FieldType == 3)
+                        else if (item.FieldType == AppConstants.FieldType.qaSelectedListCheck)
                         {
                             //checkbox
                             StackLayout stkInspectionType = grdAnswer.Children.Where(x => x.ClassId == "stk" + item.InspectionItemID.ToString()).FirstOrDefault() as StackLayout;

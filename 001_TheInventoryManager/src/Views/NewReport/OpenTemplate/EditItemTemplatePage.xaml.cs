@@ -65,7 +65,7 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
                 // its own copy, so every tap handler acts on the item of its own row.
                 foreach (var item in inspectionItems)
                 {
-                    if (item.FieldType == 1)
+                    if (item.FieldType == AppConstants.FieldType.qaTextArea)
                     {
                         var stkMain = new StackLayout
                         {
@@ -256,7 +256,7 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
                             slContaints.Children.Add(control);
                         count++;
                     }
-                    else if (item.FieldType == 2)
+                    else if (item.FieldType == AppConstants.FieldType.qaSelectList)
                     {
                         var stkMain = new StackLayout
                         {
@@ -424,7 +424,7 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
                             slContaints.Children.Add(control);
                         count++;
                     }
-                    else if (item.FieldType == 3)
+                    else if (item.FieldType == AppConstants.FieldType.qaSelectedListCheck)
                     {
                         var stkMain = new StackLayout
                         {
@@ -599,7 +599,7 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
                             }
                         }
                     }
-                    else if (item.FieldType == 5)
+                    else if (item.FieldType == AppConstants.FieldType.qaSignatureControl)
                     {
                         var stkMain = new StackLayout
                         {
