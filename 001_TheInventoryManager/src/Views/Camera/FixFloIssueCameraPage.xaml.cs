@@ -318,7 +318,6 @@ namespace TheInventoryManager.Views.Camera
             catch (Exception ex)
             {
                 FileManager.SaveLog(Environment.NewLine + " [Error] " + ex.ToString());
-                var dsfs = ex.Message;
             }
             finally
             {

@@ -390,7 +390,6 @@ namespace TheInventoryManager.Views.Camera
             catch (Exception ex)
             {
                 FileManager.SaveLog(Environment.NewLine + " [Error] " + ex.ToString());
-                var pros = ex.Message;
             }
             finally
             {
