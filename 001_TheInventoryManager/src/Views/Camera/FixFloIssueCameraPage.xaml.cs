@@ -21,7 +21,6 @@ namespace TheInventoryManager.Views.Camera
     public partial class FixFloIssueCameraPage : ContentPage, IDisposable
     {
         SKImage imgcanvasBackground;
-        bool isCanvasBackgroundSaved = true;
         int inventoryId, IssueDrafId;
         public int totalClick;
         public bool isUpdateUI = true;
@@ -311,7 +310,6 @@ namespace TheInventoryManager.Views.Camera
                         newImageInfo.Height = Convert.ToInt32(DeviceDisplay.MainDisplayInfo.Height);
                         finalBitmap = original.Resize(newImageInfo, SKBitmapResizeMethod.Box);
                         imgcanvasBackground = SKImage.FromBitmap(finalBitmap);
-                        isCanvasBackgroundSaved = false;
                     }
                 }
             }
@@ -346,14 +344,11 @@ namespace TheInventoryManager.Views.Camera
                     // up from the bottom of the background image. The text is drawn in yellow
                     // outline, not filled.
                     canvas.DrawText(Convert.ToString(DateTime.Now.ToString("dd MMM yyyy hh:mm")), imgcanvasBackground.Width - 50, imgcanvasBackground.Height - 20, textPaint);
-                    // The first paint with a new background image encodes the whole surface and
-                    // saves it as a new draft photo; later repaints of the same image add nothing.
-                    if (!isCanvasBackgroundSaved)
-                    {
-                        byte[] itemPhoto = e.Surface.Snapshot().Encode().ToArray();
-                        SavePhotos(itemPhoto);
-                        isCanvasBackgroundSaved = true;
-                    }
+                    // The paint with a background image encodes the whole surface and saves it as
+                    // a new draft photo; the background is then dropped, so a repaint adds nothing.
+                    byte[] itemPhoto = e.Surface.Snapshot().Encode().ToArray();
+                    SavePhotos(itemPhoto);
+                    imgcanvasBackground = null;
                     if (Device.OS == TargetPlatform.Android || Device.OS == TargetPlatform.iOS)
                     {
                         canvas.Clear();

@@ -26,7 +26,6 @@ namespace TheInventoryManager.Views.Camera
         private string typeName;
         private string itemName;
         private SKImage imgcanvasBackground;
-        private SKImage savedcanvasBackground;
         public int totalClick;
         private bool isFirstVisit;
         private int? itemId;
@@ -373,16 +372,14 @@ namespace TheInventoryManager.Views.Camera
                     // The whole surface is encoded, timestamp included, so the stored photo
                     // matches what was drawn.
                     byte[] itemPhoto = e.Surface.Snapshot().Encode().ToArray();
-                    bool isNewPhoto = imgcanvasBackground != savedcanvasBackground;
-                    savedcanvasBackground = imgcanvasBackground;
-                    if (isNewPhoto)
-                        SavePhotos(itemPhoto);
+                    SavePhotos(itemPhoto);
+                    imgcanvasBackground = null;
                     if (Device.OS == TargetPlatform.Android || Device.OS == TargetPlatform.iOS)
                     {
                         canvas.Clear();
                     }
                     settings settings = settingsService.GetSettingByName(Utility.Settings.StorePhotos.ToString());
-                    if (settings != null && isNewPhoto)
+                    if (settings != null)
                     {
                         // The setting value "1" means every photo is also copied to the device
                         // gallery, under the folder name "TimPhotos".
