@@ -320,8 +320,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                                     {
                                         if (itemAns.FieldName != "Recommendations" && itemAns.FieldName != "Risk")
                                         {
-                                            int fieldCol = list.Where(g => g.Key != "Recommendations" && g.Key != "Risk").ToList().FindIndex(g => g.Key == itemAns.FieldName);
-                                            if (fieldCol >= 0) column = fieldCol + 1;
+                                            column = HeaderColumn(list.Where(g => g.Key != "Recommendations" && g.Key != "Risk").ToList(), itemAns.FieldName, column);
                                             // The four ratings are shown as disabled checkboxes,
                                             // so the review cannot change them.
                                             if (itemAns.FieldName.Trim() == "Excellent" || itemAns.FieldName.Trim() == "Good" || itemAns.FieldName.Trim() == "Fair" || itemAns.FieldName.Trim() == "Poor")

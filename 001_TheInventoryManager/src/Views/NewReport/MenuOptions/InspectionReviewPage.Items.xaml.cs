@@ -315,6 +315,16 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
         }
 
         /// <summary>
+        /// The answer column of a field: one past the index of the header with the field's name,
+        /// or the given column when no header has that name.
+        /// </summary>
+        static int HeaderColumn(List<IGrouping<string, InspectionItem>> headers, string fieldName, int column)
+        {
+            int index = headers.FindIndex(g => g.Key == fieldName);
+            return index >= 0 ? index + 1 : column;
+        }
+
+        /// <summary>
         /// Method for clicking button back.
         /// </summary>
         private void btnBack_Clicked(object sender, EventArgs e)

@@ -324,8 +324,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                                         cIndex = 1;
                                         foreach (InspectionItem insItem in lstInspItem)
                                         {
-                                            int fieldIndex = groupedInspItems.FindIndex(g => g.Key == insItem.FieldName);
-                                            if (fieldIndex >= 0) cIndex = fieldIndex + 1;
+                                            cIndex = HeaderColumn(groupedInspItems, insItem.FieldName, cIndex);
                                             // The four comparisons are the same test, so only an
                                             // exact trimmed "true" takes the checkmark path. Any
                                             // other text, including "True", is shown as a label. A

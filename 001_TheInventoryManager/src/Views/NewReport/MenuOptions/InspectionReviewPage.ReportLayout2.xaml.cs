@@ -327,11 +327,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                                         Color = Color.Black,
                                     };
 
-                                    int fieldCol = uniqueItems.FindIndex(g => g.Key == itemInfo.FieldName);
-                                    if (fieldCol >= 0)
-                                    {
-                                        gridCol = fieldCol + 1;
-                                    }
+                                    gridCol = HeaderColumn(uniqueItems, itemInfo.FieldName, gridCol);
 
                                     if (itemInfo.FieldName == "Comments")
                                     {

@@ -302,8 +302,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                                 // order GetInspItemsByItemId returns them in.
                                 foreach (var itemValues in itemContents)
                                 {
-                                    var fieldIndex = getDistinctInspItems.FindIndex(g => g.Key == itemValues.FieldName);
-                                    columnCount = fieldIndex >= 0 ? fieldIndex + 1 : columnCount;
+                                    columnCount = HeaderColumn(getDistinctInspItems, itemValues.FieldName, columnCount);
                                     var itemValue = new Label()
                                     {
                                         FontFamily = fontMedium,

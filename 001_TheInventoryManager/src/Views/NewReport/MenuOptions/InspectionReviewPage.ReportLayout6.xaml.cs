@@ -284,8 +284,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                                 col = 1;
                                 foreach (var det in liInDets)
                                 {
-                                    var fieldIndex = groupedins.FindIndex(g => g.Key == det.FieldName);
-                                    if (fieldIndex >= 0) col = fieldIndex + 1;
+                                    col = HeaderColumn(groupedins, det.FieldName, col);
                                     // The answer text is top-aligned so that several answers in
                                     // one row start level, even when one of them wraps.
                                     var lblInsDet = new Label

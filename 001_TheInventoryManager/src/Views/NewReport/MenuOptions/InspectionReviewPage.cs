@@ -498,8 +498,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions {
                                     col = 1;
 
                                     foreach (var hItem in inspItems) {
-                                        var fieldIndex = groupHeaders.FindIndex(g => g.Key == hItem.FieldName);
-                                        if (fieldIndex >= 0) col = fieldIndex + 1;
+                                        col = HeaderColumn(groupHeaders, hItem.FieldName, col);
 
                                         // Only the four condition ratings, compared after
                                         // trimming, count as checked. Any other answer, including

@@ -337,8 +337,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                                     {
                                         if (insItems.FieldName != "Recommendations" && insItems.FieldName != "Risk")
                                         {
-                                            int fieldCol = results.Where(g => g.Key != "Recommendations" && g.Key != "Risk").ToList().FindIndex(g => g.Key == insItems.FieldName);
-                                            if (fieldCol >= 0) Column = fieldCol + 1;
+                                            Column = HeaderColumn(results.Where(g => g.Key != "Recommendations" && g.Key != "Risk").ToList(), insItems.FieldName, Column);
                                             if (!string.IsNullOrEmpty(insItems.FieldAnswer))
                                             {
                                                 // A condition rating (Excellent, Good, Fair or Poor)
