@@ -389,7 +389,6 @@ namespace TheInventoryManager.Droid.CustomRenderer
             catch (Exception ex)
             {
                 FileManager.SaveLog(Environment.NewLine + " [Error] " + ex.ToString());
-                var exMessage = ex.Message;
             }
         }
         private void SetupUserInterface()

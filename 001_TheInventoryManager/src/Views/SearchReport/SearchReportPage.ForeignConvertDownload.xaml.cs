@@ -196,7 +196,7 @@ namespace TheInventoryManager.Views.SearchReport
                         {
                             // Contains("P") matches any layout with a capital P anywhere in it,
                             // alongside the two named layouts.
-                            if (string.Format($"{mAddress.Layout}").Contains("P") || mAddress.Layout == "Empty Pool Drain" || mAddress.Layout == "Crawl Space Encapsulation")
+                            if ((mAddress.Layout ?? string.Empty).Contains("P") || mAddress.Layout == "Empty Pool Drain" || mAddress.Layout == "Crawl Space Encapsulation")
                             {
                                 Task task = Task.Run(async () => layout = await SharedService.GetLayoutType(Common.InventoryId));
                                 task.Wait();

@@ -438,7 +438,7 @@ namespace TheInventoryManager.Views.Popup.NewTemplate
 
                 IdTable idTbl = new IdTable
                 {
-                    CounterID = lastId != null ? lastId.CounterID : new IdTable().CounterID,
+                    CounterID = lastId?.CounterID ?? 0,
                     CounterNumber = newID
                 };
 
@@ -994,7 +994,7 @@ namespace TheInventoryManager.Views.Popup.NewTemplate
                 int newID = lastId != null ? (lastId.CounterNumber + 1) : 1;
                 IdTable idTbl = new IdTable
                 {
-                    CounterID = lastId != null ? lastId.CounterID : new IdTable().CounterID,
+                    CounterID = lastId?.CounterID ?? 0,
                     CounterNumber = newID
                 };
                 idTableService.SaveIdTable(idTbl);
