@@ -310,9 +310,9 @@ namespace TheInventoryManager.Services
             // column list exactly: 22 columns, 22 markers, 22 arguments. Execute returns the
             // number of rows changed, so a single insert gives true. Unlike most save methods
             // here, errors are not caught and reach the caller.
-            bool result = dbConn.Execute("insert into address (InventoryID,Addr1,Addr2,TownCity,County,Postcode,TenantName,PreparedBy,JobType,ReportTitle,LocalCreatedDateTime,Client,ReportTitle,ExportedDateTime,CompletedDateTime,Completed,Exported,Lock,origCheckinID,AuditTrail,LocalRecord,Invoiced) values (?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?)" +
+            bool result = dbConn.Execute("insert into address (InventoryID,Addr1,Addr2,TownCity,County,Postcode,TenantName,PreparedBy,JobType,ReportTitle,LocalCreatedDateTime,Client,id,ExportedDateTime,CompletedDateTime,Completed,Exported,Lock,origCheckinID,AuditTrail,LocalRecord,Invoiced) values (?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?)" +
                 "", address.InventoryID, address.Addr1, address.Addr2, address.TownCity, address.County, address.Postcode, address.TenantName, address.PreparedBy, address.JobType,
-                                                                         address.ReportTitle, address.LocalCreatedDateTime, address.Client, address.ReportTitle, address.ExportedDateTime,
+                                                                         address.ReportTitle, address.LocalCreatedDateTime, address.Client, address.id, address.ExportedDateTime,
                                                                          address.CompletedDateTime, address.Completed, address.Exported, address.Lock, address.origCheckinID, address.AuditTrail, address.LocalRecord, address.Invoiced) > 0;
 
             return result;
