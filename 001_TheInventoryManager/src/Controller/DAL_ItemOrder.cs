@@ -63,21 +63,18 @@ namespace TheInventoryManager.Controller
             {
                 var lstItems = dbConn.Query<InspectionItem>("Select * from InspectionItem where RoomId = ?", RMInventoryID);
                 int order = 0;
-                // The outer loop runs four times, so each item appears four times, numbered 1
-                // upward with no gaps: three items give order numbers 1 to 12.
-                for (int i = 0; i < 4; i++)
+                // Each item appears once, numbered 1 upward with no gaps: three items give order
+                // numbers 1 to 3.
+                foreach (var _item in lstItems)
                 {
-                    foreach (var _item in lstItems)
-                    {
 
-                        _model = new ItemOrderModel();
-                        _model.InvID = _item.ROID;
-                        _model.RoomId = _item.RoomId;
-                        _model.OrderNo = ++order;
-                        _model.Name = _item.Item;
-                        _lst_itemModel.Add(_model);
+                    _model = new ItemOrderModel();
+                    _model.InvID = _item.ROID;
+                    _model.RoomId = _item.RoomId;
+                    _model.OrderNo = ++order;
+                    _model.Name = _item.Item;
+                    _lst_itemModel.Add(_model);
 
-                    }
                 }
 
                 return _lst_itemModel;
