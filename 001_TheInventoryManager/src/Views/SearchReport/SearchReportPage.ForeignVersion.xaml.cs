@@ -134,7 +134,7 @@
             try
             {
                 string SearchText = AppSettings.SearchText;
-                string filterKey = arrSearchBy[drpOption.SelectedIndex];
+                string filterKey = drpOption.SelectedIndex > -1 ? arrSearchBy[drpOption.SelectedIndex] : "";
 
                 string bindingContextProperty = "";
                 switch (filterKey)
@@ -189,7 +189,7 @@
 				{
 					arrSearchReportList.Clear();
 					arrSearchReportList = objSearchReportList;
-					if (txtSearch.Text != "" || !String.IsNullOrEmpty(txtSearch.Text) || !String.IsNullOrWhiteSpace(txtSearch.Text))
+					if (txtSearch.Text != "" && !String.IsNullOrEmpty(txtSearch.Text) && !String.IsNullOrWhiteSpace(txtSearch.Text))
 					{
 						// Options 0, 3 and 4 show matches newest first. Other options keep the
 						// order the list arrived in.
