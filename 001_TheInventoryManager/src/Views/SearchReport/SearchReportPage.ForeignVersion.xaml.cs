@@ -182,12 +182,12 @@
 				// in this branch.
 				if (objSearchReportList.Count == 1)
 				{
-					arrSearchReportList.Clear();
+					arrSearchReportList = new List<SearchReportList>();
 					arrSearchReportList = objSearchReportList;
 				}
 				else
 				{
-					arrSearchReportList.Clear();
+					arrSearchReportList = new List<SearchReportList>();
 					arrSearchReportList = objSearchReportList;
 					if (txtSearch.Text != "" && !String.IsNullOrEmpty(txtSearch.Text) && !String.IsNullOrWhiteSpace(txtSearch.Text))
 					{
@@ -207,7 +207,7 @@
 							{
 								slNoRecords.IsVisible = false;
 								flvSearchReports.IsVisible = true;
-								arrSearchReportList.Clear();
+								arrSearchReportList = new List<SearchReportList>();
 								// If the property is missing, an empty string is used. An empty
 								// string only matches an empty search text.
 								arrSearchReportList = (List<SearchReportList>)objSearchReportList.Where(s => Convert.ToString(s.GetType().GetProperty(bindingContextProperty) != null ? s.GetType().GetProperty(bindingContextProperty).GetValue(s, null) : "").ToLower().Contains(SearchText.ToLower())).OrderByDescending(s => s.InspectionDate).ToList();
@@ -225,7 +225,7 @@
 							{
 								slNoRecords.IsVisible = false;
 								flvSearchReports.IsVisible = true;
-								arrSearchReportList.Clear();
+								arrSearchReportList = new List<SearchReportList>();
 								arrSearchReportList = (List<SearchReportList>)objSearchReportList.Where(s => Convert.ToString(s.GetType().GetProperty(bindingContextProperty) != null ? s.GetType().GetProperty(bindingContextProperty).GetValue(s, null) : "").ToLower().Contains(SearchText.ToLower())).ToList();
 								flvSearchReports.ItemsSource = arrSearchReportList;
 							}
@@ -247,7 +247,7 @@
 						{
 							slNoRecords.IsVisible = false;
 							flvSearchReports.IsVisible = true;
-							arrSearchReportList.Clear();
+							arrSearchReportList = new List<SearchReportList>();
 							arrSearchReportList = (List<SearchReportList>)objSearchReportList.OrderByDescending(s => s.InspectionDate).ToList();
 							flvSearchReports.ItemsSource = arrSearchReportList;
 						}
