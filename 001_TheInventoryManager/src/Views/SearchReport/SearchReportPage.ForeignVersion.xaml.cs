@@ -536,7 +536,7 @@
                     {
                         slNoRecords.IsVisible = false;
                         flvSearchReports.IsVisible = true;
-                        arrSearchReportList.Clear();
+                        arrSearchReportList = new List<SearchReportList>();
                         arrSearchReportList = objSearchReportList.Where(s => Convert.ToString(s.GetType().GetProperty(bindingContextProperty).GetValue(s, null)).ToLower().Contains((AppSettings.SearchText).ToLower().TrimEnd().TrimStart())).OrderByDescending(s => s.InspectionDate).ToList();
                         flvSearchReports.ItemsSource = arrSearchReportList;
                     }
@@ -557,7 +557,7 @@
                     {
                         slNoRecords.IsVisible = false;
                         flvSearchReports.IsVisible = true;
-                        arrSearchReportList.Clear();
+                        arrSearchReportList = new List<SearchReportList>();
                         arrSearchReportList = (List<SearchReportList>)objSearchReportList.OrderByDescending(s => s.InspectionDate).ToList();
                         flvSearchReports.ItemsSource = arrSearchReportList;
                     }
