@@ -951,7 +951,7 @@
                             {
                                 if (!String.IsNullOrEmpty(txtSearch.Text) && !String.IsNullOrWhiteSpace(txtSearch.Text))
                                 {
-                                    string filterKey = arrSearchBy[drpOption.SelectedIndex];
+                                    string filterKey = drpOption.SelectedIndex > -1 ? arrSearchBy[drpOption.SelectedIndex] : "";
                                     switch (filterKey)
                                     {
                                         case "InspectionDate":
@@ -984,7 +984,7 @@
                             {
                                 if (!String.IsNullOrEmpty(txtSearch.Text) && !String.IsNullOrWhiteSpace(txtSearch.Text))
                                 {
-                                    string filterKey = arrSearchBy[drpOption.SelectedIndex];
+                                    string filterKey = drpOption.SelectedIndex > -1 ? arrSearchBy[drpOption.SelectedIndex] : "";
                                     switch (filterKey)
                                     {
                                         case "InspectionDate":
@@ -1017,7 +1017,7 @@
                             {
                                 if (!String.IsNullOrEmpty(txtSearch.Text) && !String.IsNullOrWhiteSpace(txtSearch.Text))
                                 {
-                                    string filterKey = arrSearchBy[drpOption.SelectedIndex];
+                                    string filterKey = drpOption.SelectedIndex > -1 ? arrSearchBy[drpOption.SelectedIndex] : "";
                                     switch (filterKey)
                                     {
                                         case "InspectionDate":
