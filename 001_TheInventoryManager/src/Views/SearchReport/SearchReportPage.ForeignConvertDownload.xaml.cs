@@ -241,7 +241,7 @@ namespace TheInventoryManager.Views.SearchReport
 
                 }
                 #endregion
-                else
+                else if (isOverWrite == true)
                 {
                     // For Field rows with a layout that have already been exported, only the
                     // confirmation page is shown.
