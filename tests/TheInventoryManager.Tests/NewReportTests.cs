@@ -7,6 +7,7 @@ using TheInventoryManager.Host;
 using TheInventoryManager.Resource;
 using TheInventoryManager.Services;
 using TheInventoryManager.Views.NewReport;
+using TheInventoryManager.Views.Popup.Confirmation;
 using Xamarin.Forms;
 using Xunit;
 
@@ -126,6 +127,32 @@ namespace TheInventoryManager.Tests
             int id = new IdTableService().GetLastIdTable().CounterNumber;
             Assert.True(HostApp.WaitUntil(() => new ReportService().GetAllPhotoByItemId(id, "Front of Property").Count == 1));
             Assert.Equal(1, new ReportService().GetInvRoomsCount(id, "Front of Property"));
+
+            // The front grid is rebuilt on each reload: a second photo shows two images with their
+            // checkboxes, and deleting the checked one leaves one.
+            var grid = page.FindByName<Grid>("grdFOPPhotos");
+            HostApp.Photos.Enqueue(photo);
+            await HostApp.Tap(page, "btnFOPCamera");
+            Assert.True(HostApp.WaitUntil(() => new ReportService().GetAllPhotoByItemId(id, "Front of Property").Count == 2));
+            Assert.True(HostApp.WaitUntil(() => grid.Children.Count == 4), grid.Children.Count.ToString());
+            grid.Children.OfType<CheckBox>().First().IsChecked = true;
+            await HostApp.Tap(page, "frmDeletePhoto");
+            Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage is DeleteConfirmationPopupPage));
+            await HostApp.Tap(HostApp.CurrentPage, "btnYes");
+            Assert.True(HostApp.WaitUntil(() => new ReportService().GetAllPhotoByItemId(id, "Front of Property").Count == 1));
+            Assert.True(HostApp.WaitUntil(() => grid.Children.Count == 2), grid.Children.Count.ToString());
+
+            // Deleting every rear photo leaves its grid empty.
+            var rear = page.FindByName<Grid>("grdROPPhotos");
+            HostApp.Photos.Enqueue(photo);
+            await HostApp.Tap(page, "btnROPCamera");
+            Assert.True(HostApp.WaitUntil(() => rear.Children.Count == 1), rear.Children.Count.ToString());
+            await HostApp.Tap(page, "stkROPSelectAll");
+            await HostApp.Tap(page, "frmROPDeletePhoto");
+            Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage is DeleteConfirmationPopupPage));
+            await HostApp.Tap(HostApp.CurrentPage, "btnYes");
+            Assert.True(HostApp.WaitUntil(() => new ReportService().GetAllPhotoByItemId(id, "Rear of Property").Count == 0));
+            Assert.True(HostApp.WaitUntil(() => rear.Children.Count == 0), rear.Children.Count.ToString());
 
             // A front cover photo is listed in the front cover list only.
             HostApp.Photos.Enqueue(photo);

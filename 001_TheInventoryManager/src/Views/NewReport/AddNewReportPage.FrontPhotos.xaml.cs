@@ -353,13 +353,15 @@ namespace TheInventoryManager.Views.NewReport
         public async void GetImageByItemId(int InventoryId, string photoType, bool isFCPhoto)
         {
             invPhotos = reportService.GetAllPhotoByItemId(InventoryId, photoType, isFCPhoto ? 0 : -1);
+            grdFOPPhotos.Children.Clear();
+            grdFOPPhotos.RowDefinitions.Clear();
             if (invPhotos.Count > 0)
             {
                 int rowCont = invPhotos.Count / 5;
                 rowCont = rowCont + 5;
                 // Builds rowCont - 1 rows of 170 units, which is more than the photos need: 7
-                // photos give 7 / 5 = 1, plus 5 is 6, so 5 rows are added. Rows are added on every
-                // call and never cleared, so each refresh grows RowDefinitions further.
+                // photos give 7 / 5 = 1, plus 5 is 6, so 5 rows are added. The old rows, images
+                // and checkboxes were cleared above, so a refresh shows only the stored photos.
                 for (int i = 0; i < rowCont - 1; i++) //i means Grid row
                 {
                     RowDefinition rowDef = new RowDefinition();
