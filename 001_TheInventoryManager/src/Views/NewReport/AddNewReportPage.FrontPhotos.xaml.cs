@@ -57,15 +57,16 @@ namespace TheInventoryManager.Views.NewReport
                             dateTaken = Common.GetTakenDateFromImage(imagePath);
                         }
                         // The platform check runs after the file lookup, so on Windows the passed
-                        // takenDate replaces any date read from the file. On iOS the stamp becomes
-                        // default(DateTime), and on other platforms the file date stays.
+                        // takenDate replaces any date read from the file. On iOS the passed takenDate,
+                        // or the current time when none is passed, is stamped, and on other platforms
+                        // the file date stays.
                         if (Device.OS == TargetPlatform.Windows || Device.OS == TargetPlatform.WinPhone)
                         {
                             dateTaken = takenDate;
                         }
                         else if (Device.OS == TargetPlatform.iOS)
                         {
-                            dateTaken = new DateTime();
+                            dateTaken = takenDate ?? DateTime.Now;
                         }
 
                         if (dateTaken.HasValue)
