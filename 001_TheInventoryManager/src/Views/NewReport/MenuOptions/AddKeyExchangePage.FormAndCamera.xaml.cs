@@ -544,7 +544,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
 
 
                     // The photo's own taken date is preferred, but Windows uses the passed-in
-                    // time, and iOS uses the default DateTime, which prints as 01 Jan 0001 12:00.
+                    // time, and iOS the passed-in time or, when none is passed, the current time.
                     DateTime? takenDateCheckIn = null;
                     if (!string.IsNullOrEmpty(imagePath))
                     {
@@ -557,7 +557,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                     }
                     else if (Device.OS == TargetPlatform.iOS)
                     {
-                        takenDateCheckIn = new DateTime();
+                        takenDateCheckIn = takenDate ?? DateTime.Now;
                     }
 
                     if (takenDateCheckIn != null)
