@@ -80,19 +80,24 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                                         invdata data = this.alarmsService.GetAlarmsByName(this._inventoryId, "Photos", movedSection);
                                         if (data!=null && data.item_id > 0)
                                         {
-                                            // Moves the photo identified by photoId, not the
-                                            // checked list built above.
-                                            this.sectionItemService.UpdateInvPhotoItemIDById(data.item_id, this.photoId, this._inventoryId);
+                                            // Moves every photo of the checked list built above.
+                                            foreach (invphoto item in selectPhotos)
+                                            {
+                                                this.sectionItemService.UpdateInvPhotoItemIDById(data.item_id, item.id, this._inventoryId);
+                                            }
                                         }
                                         else
                                         {
                                             // No usable item exists, so GetItemIdOnAlarmPhotos
                                             // supplies the id. A result of 0 or less leaves the
-                                            // photo where it is.
+                                            // photos where they are.
                                             int itemId = this.GetItemIdOnAlarmPhotos(movedSection);
                                             if (itemId > 0)
                                             {
-                                                this.sectionItemService.UpdateInvPhotoItemIDById(itemId, this.photoId, this._inventoryId);
+                                                foreach (invphoto item in selectPhotos)
+                                                {
+                                                    this.sectionItemService.UpdateInvPhotoItemIDById(itemId, item.id, this._inventoryId);
+                                                }
                                             }
                                         }
                                         // Calls OnAppearing directly so the photo list reloads
@@ -119,10 +124,19 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                     else
                     {
                         MoveItemPhotosPopup PPage = new MoveItemPhotosPopup(this._inventoryId, false);
-                        // The Refresh handler is empty, so this page does not reload when that
-                        // popup finishes.
+                        // The Refresh handler moves every checked photo to the item the user
+                        // picks, then reloads this page.
                         PPage.Refresh += (s, ap) =>
                         {
+                            invdata itemObj = s as invdata;
+                            if (itemObj != null && itemObj.item_id > 0)
+                            {
+                                foreach (invphoto item in selectPhotos)
+                                {
+                                    this.sectionItemService.UpdateInvPhotoItemIDById(itemObj.item_id, item.id, this._inventoryId);
+                                }
+                            }
+                            this.OnAppearing();
                         };
                         PopupNavigation.PushAsync(PPage, true);
                     }
