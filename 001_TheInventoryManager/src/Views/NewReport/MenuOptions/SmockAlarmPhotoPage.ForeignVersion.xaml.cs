@@ -498,6 +498,8 @@ using BaseEntity = TheInventoryManager.Services.BaseEntity;
                                     photopathclass.strReportingMemberId = photopathclass.Location;
 
                                     _Photo.Add(photopathclass);
+                                    // The photo is stored in the photo table too, which the reload below reads.
+                                    SQLiteHelper.Insert(Constants.tblPhoto, photopathclass);
 
                                     var strMsg = App.stkResources.FirstOrDefault(p => p.strKeyword == Constants.lblMsgDlt).strTranslationText1;
                                     var strNoBtn = App.stkResources.FirstOrDefault(p => p.strKeyword == Constants.btnNo).strTranslationText1;
@@ -594,6 +596,7 @@ using BaseEntity = TheInventoryManager.Services.BaseEntity;
                             photopathclass.strReportingMemberId = photopathclass.Location;
 
                             _Photo.Add(photopathclass);
+                            SQLiteHelper.Insert(Constants.tblPhoto, photopathclass);
 
 
                             string strMsg = App.stkResources.FirstOrDefault(p => p.strKeyword == Constants.lblMsgDlt).strTranslationText1;
