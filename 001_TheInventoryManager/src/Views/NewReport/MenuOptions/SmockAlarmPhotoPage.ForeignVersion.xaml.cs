@@ -735,6 +735,7 @@ using BaseEntity = TheInventoryManager.Services.BaseEntity;
                                     photopathclass.strReportingMemberId = photopathclass.Location;
 
                                     _Photo.Add(photopathclass);
+                                    SQLiteHelper.Insert(Constants.tblPhoto, photopathclass);
 
 
                                     var strMsg = App.stkResources.FirstOrDefault(p => p.strKeyword == Constants.lblMsgDlt).strTranslationText1;
@@ -816,6 +817,7 @@ using BaseEntity = TheInventoryManager.Services.BaseEntity;
                             photopathclass.strReportingMemberId = photopathclass.Location;
 
                             _Photo.Add(photopathclass);
+                            SQLiteHelper.Insert(Constants.tblPhoto, photopathclass);
 
 
                             string strMsg = App.stkResources.FirstOrDefault(p => p.strKeyword == Constants.lblMsgDlt).strTranslationText1;
