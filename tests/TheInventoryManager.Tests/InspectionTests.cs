@@ -146,6 +146,26 @@ namespace TheInventoryManager.Tests
         }
 
         [Fact]
+        public async Task ItemPhotoPopupDeletesThePhotoSwipedTo()
+        {
+            var report = OpenInspection();
+            items.InsertInspItemPhoto(new invphoto { InventoryID = reportId, item_id = 1, itemPhoto = new byte[] { 1 } });
+            items.InsertInspItemPhoto(new invphoto { InventoryID = reportId, item_id = 1, itemPhoto = new byte[] { 2 } });
+            var page = await OpenItem(report, 1);
+            var list = page.FindByName<DLToolkit.Forms.Controls.FlowListView>("flvItemPhotos");
+            Assert.True(HostApp.WaitUntil(() => list.FlowItemsSource?.Count == 2));
+            var tile = (View)list.FlowColumnTemplate.CreateContent();
+            tile.BindingContext = list.FlowItemsSource[0];
+            await HostApp.Tap(tile);
+            var carousel = Top<Views.Popup.NewTemplate.AddItemPhotoPopupPage>().FindByName<CarouselView.FormsPlugin.Abstractions.CarouselViewControl>("CvItemPhotos");
+            carousel.Position = 1; // swiped to the second photo
+            HostApp.Answers.Enqueue("Yes");
+            await HostApp.Tap(((View)carousel.ItemTemplate.CreateContent()).FindByName<Image>("btnDelete"));
+            Assert.True(HostApp.WaitUntil(() => items.GetAllItemPhotoByItemId(reportId, 1).Count == 1));
+            Assert.Equal(new byte[] { 1 }, items.GetAllItemPhotoByItemId(reportId, 1).Single().itemPhoto);
+        }
+
+        [Fact]
         public async Task ItemIsAddedWithTheSectionsFieldsAndDeletedWithItsPhotos()
         {
             var report = OpenInspection();

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 
 using Rg.Plugins.Popup.Pages;
+using TheInventoryManager.Domain.Local;
 using TheInventoryManager.Utility;
 using TheInventoryManager.Services;
 
@@ -264,8 +265,12 @@ namespace TheInventoryManager.Views.Popup.NewTemplate
             try
             {
                 var carouselView = sender as CarouselView.FormsPlugin.Abstractions.CarouselViewControl;
-                // Swipes don't go through the buttons, so indexNo is resynced from Position here.
+                // Swipes don't go through the buttons, so indexNo, and the photo the actions work
+                // on, are resynced from Position here.
                 this.indexNo = carouselView.Position + 1;
+                invphoto shownPhoto = carouselView.ItemsSource.Cast<invphoto>().ElementAt(carouselView.Position);
+                this.InvPhotoId = shownPhoto.id;
+                this.photo = shownPhoto.itemPhoto;
             }
             catch (Exception ex)
             {
