@@ -229,6 +229,7 @@ namespace TheInventoryManager.Tests
             Assert.True(HostApp.WaitUntil(() => !(HostApp.CurrentPage is AddIssueDraftPage)));
             Assert.Equal("Roof leak", drafts.GetAllIssuesByInventoryId(reportId)[0].IssueTitle);
             Assert.Equal(2, drafts.GetAllIssuesDraftMediaByDraftId(reportId, saved.Id).Count); // the ticked photo and the draft's own shot
+            Assert.Contains(drafts.GetAllIssuesDraftMediaByDraftId(reportId, saved.Id), m => m.EncodedByte?.Length > 0); // the shot holds its photo
 
             var list = new IssueDraftListPage(reportId);
             await report.Navigation.PushAsync(list);
