@@ -427,16 +427,11 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                                     gridContent.Children.Add(top7, 0, rIndex);
                                     Grid.SetColumnSpan(top7, 2);
                                     rIndex = rIndex + 1;
-
-                                    // This runs once per item row and adds the same gridContent
-                                    // again each time. With two or more items the grid is added to
-                                    // a layout that already holds it, and what Xamarin.Forms does
-                                    // then is not settled by this code.
-                                    stackLayout.Children.Add(gridContent);
                                 }
 
                             }
                         }
+                        stackLayout.Children.Add(gridContent);
                     }
 
                     // The layout is assembled innermost first and attached last, so each category
