@@ -202,6 +202,21 @@ namespace TheInventoryManager.Tests
             Assert.Equal(Grid.GetColumn(labels.Single(l => l.Text == "Comments")), Grid.GetColumn(labels.Single(l => l.Text == "Cracked render")));
         }
 
+        [Theory]
+        [InlineData("Template", 1, 1)] // the item table
+        [InlineData("Template", 5, 2)] // the item table and the Recommendations/Risk table
+        [InlineData("Inventory", 0, 2)]
+        public async Task ReviewShowsTheItemTableOfACategoryWithNoAnswers(string type, int layout, int tables)
+        {
+            var report = OpenInspection();
+            App.dbConn.Execute("update InspectionItemHeader set TemplateTypeNumber=? where ReportID=?", layout, reportId);
+            App.dbConn.Execute("delete from InspectionItem where ReportID=?", reportId); // neither Roof nor Walls has a field
+            await report.Navigation.PushAsync(new InspectionReviewPage(reportId, type, "Layout1"));
+            var view = Field<StackLayout>(Top<InspectionReviewPage>(), "slInspView");
+            Assert.True(HostApp.WaitUntil(() => Descendants(view).OfType<Label>().Any(l => l.Text == "Exterior")));
+            Assert.Equal(tables, Descendants(view).OfType<Grid>().Count(g => g.Children.OfType<Label>().Any(l => l.Text == "Item Name")));
+        }
+
         [Fact]
         public async Task IssueDraftWithAPhotoIsSavedListedAndDeletedAndNeedsATitle()
         {

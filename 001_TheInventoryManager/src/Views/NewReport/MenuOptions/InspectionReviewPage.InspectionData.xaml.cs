@@ -433,10 +433,9 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                                 // Advancing total here, inside the filter above, means rows are
                                 // numbered only for items that were actually drawn.
                                 total++;
-                                if (!stackLayoutItem.Children.Contains(itemGridLayout))
-                                    stackLayoutItem.Children.Add(itemGridLayout);
                             }
                         }
+                        stackLayoutItem.Children.Add(itemGridLayout);
 
 
                         #endregion

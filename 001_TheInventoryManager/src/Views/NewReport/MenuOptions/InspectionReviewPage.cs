@@ -575,12 +575,9 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions {
                                 Grid.SetColumnSpan(hDivider2, 5);
 
                                 row++;
-
-                                // This runs inside the item loop, so it executes once for each
-                                // item that has answers.
-                                stackLayout.Children.Add(gridTable);
                             }
                         }
+                        stackLayout.Children.Add(gridTable);
                     }
                     #endregion
 

@@ -434,14 +434,9 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                                 Grid.SetColumnSpan(boxViewBottom1, 3);
 
                                 Row++;
-
-                                // This runs once for every row-producing item, but grdItems is
-                                // added to the stack only the first time. A view can have only
-                                // one parent, so it is never added twice.
-                                if (!stack.Children.Contains(grdItems))
-                                    stack.Children.Add(grdItems);
                             }
                         }
+                        stack.Children.Add(grdItems);
                     }
 
                     if (items.Count() > 0)
