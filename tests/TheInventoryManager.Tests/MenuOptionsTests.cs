@@ -236,7 +236,13 @@ namespace TheInventoryManager.Tests
         {
             OpenReport();
             TemplateQuestion("Fitness for Human Habitation", 0);
+            App.dbConnTemplate.Insert(new InspectionItem { ReportID = 0, ItemID = 1, FieldName = "Risk", FieldType = 1, FieldAnswer = "" }); // a second field of question 1
+            string question = new TemplateDbService().GetInspHeaderByCateName("Fitness for Human Habitation").Single(h => h.ItemID == 1).ItemName;
             var fhh = await Menu<FhhPage>("Fitness for Human Habitation");
+            var seeded = fhh.FindByName<ListView>("flvFhhData");
+            Assert.True(HostApp.WaitUntil(() => Count(seeded.ItemsSource) > 0));
+            int copy = seeded.ItemsSource.Cast<InspectionItemHeader>().Single(h => h.ItemName == question).ItemID.Value;
+            Assert.Equal(new[] { "Comments", "Risk" }, new SectionItemService().GetAllInspItemsByInvId(reportId, copy).Select(i => i.FieldName));
             await HostApp.Tap(ByHandler(fhh, "btnAdd_Tapped"));
             var add = Top<Views.Popup.Fitness.AddFitnessHabitationPopupPage>();
             await HostApp.Tap(add, "btnSave");

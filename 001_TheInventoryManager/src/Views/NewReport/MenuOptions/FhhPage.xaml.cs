@@ -408,8 +408,8 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                 // is 10 and the template has 3 headers, the copies get 11, 12 and 13.
                 int itemId = reportService.GetLastItemHeaderItemId(inventoryId).Value;
                 // This keeps the starting value (10 in that example) so SaveInspItem can number
-                // its rows from the same base. Item j then gets updateItemId + j + 1, the same ID
-                // as header j.
+                // its rows from the same base. An item of header j then gets updateItemId + j + 1,
+                // the same ID as the copy of header j.
                 int updateItemId = itemId;
                 if (categoryResource.Count() > 0)
                 {
@@ -433,7 +433,7 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                     }
                     // Items are copied only when at least one header was copied. If the template
                     // has no headers for this category, nothing is written.
-                    await SaveInspItem(inventoryId, updateItemId);
+                    await SaveInspItem(inventoryId, updateItemId, categoryResource);
                 }
             }
             catch (Exception ex)
@@ -447,28 +447,29 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
         /// </summary>
         /// <param name="inventoryId"></param>
         /// <param name="itemId"></param>
-        public async Task SaveInspItem(int inventoryId, int itemId)
+        /// <param name="headers"></param>
+        public async Task SaveInspItem(int inventoryId, int itemId, List<InspectionItemHeader> headers)
         {
             try
             {
-                // Every row this call returns is copied into the report, and each gets the next ID
-                // after itemId. Headers and items line up by position only, so the two template
-                // lists must be in matching order.
+                // Each template item is copied under the copy of the template header it belongs
+                // to, whose ID is itemId + 1 + that header's position. Items of other headers are
+                // not copied.
                 List<InspectionItem> categoryResource = templateDbService.GetAllInspItems(0);
                 if (categoryResource.Count() > 0)
                 {
                     for (int j = 0; j < categoryResource.Count(); j++)
                     {
-                        // Increment before use, so the first item gets itemId + 1, not the base
-                        // value passed in.
-                        itemId++;
+                        int header = headers.FindIndex(h => h.ItemID == categoryResource[j].ItemID);
+                        if (header < 0)
+                            continue;
                         InspectionItem inspItem = new InspectionItem
                         {
                             ReportID = inventoryId,
                             FieldAnswer = categoryResource[j].FieldAnswer,
                             FieldName = categoryResource[j].FieldName,
                             FieldType = categoryResource[j].FieldType,
-                            ItemID = itemId,
+                            ItemID = itemId + 1 + header,
                             GuidanceNotes = categoryResource[j].GuidanceNotes,
                             FieldOptions = categoryResource[j].FieldOptions
                         };
