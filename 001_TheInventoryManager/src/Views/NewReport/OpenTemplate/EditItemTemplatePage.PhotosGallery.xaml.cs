@@ -87,14 +87,13 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
                                 {
                                     if (inChild.ClassId == "chk" + inspectionItem.InspectionItemID.ToString())
                                     {
-                                        var lblcheckBox = inResult.Children.LastOrDefault() as Label;
                                         if ((inChild as CheckBox).IsChecked)
                                         {
-                                            inspectionItem.FieldAnswer = lblcheckBox.Text;
+                                            inspectionItem.FieldAnswer = "true";
                                         }
                                         else
                                         {
-                                            inspectionItem.FieldAnswer = string.Empty;
+                                            inspectionItem.FieldAnswer = "false";
                                         }
                                     }
                                 }

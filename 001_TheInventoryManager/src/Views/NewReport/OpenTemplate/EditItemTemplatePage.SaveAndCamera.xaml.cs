@@ -218,19 +218,15 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
                                 {
                                     if (ctrls.ClassId == "chk" + inspectionItem.InspectionItemID.ToString())
                                     {
-                                        // The answer text for a check item comes from the last
-                                        // child of the block, which must be a Label.
-                                        Label item = (stkmain.Children.LastOrDefault()) as Label;
-
-                                        // A checked box stores the label text and an unchecked
-                                        // one stores an empty string.
+                                        // A checked box stores "true" and an unchecked one
+                                        // "false", as SaveInspItem does.
                                         if ((ctrls as CheckBox).IsChecked)
                                         {
-                                            inspectionItem.FieldAnswer = item.Text;
+                                            inspectionItem.FieldAnswer = "true";
                                         }
                                         else
                                         {
-                                            inspectionItem.FieldAnswer = string.Empty;
+                                            inspectionItem.FieldAnswer = "false";
                                         }
 
                                     }
@@ -368,9 +364,8 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
                                 {
                                     Label item = (stkmain.Children.LastOrDefault()) as Label;
 
-                                    // The check state is stored as the literal "true" or "false"
-                                    // here. The photo and camera paths store the label text or an
-                                    // empty string instead.
+                                    // The check state is stored as the literal "true" or "false",
+                                    // here and on the photo, camera and gallery paths alike.
                                     if ((ctrls as CheckBox).IsChecked)
                                     {
                                         inspectionItem.FieldAnswer = "true";
@@ -515,15 +510,13 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
                                 {
                                     if (ctrls.ClassId == "chk" + inspectionItem.InspectionItemID.ToString())
                                     {
-                                        Label item = (stkmain.Children.LastOrDefault()) as Label;
-
                                         if ((ctrls as CheckBox).IsChecked)
                                         {
-                                            inspectionItem.FieldAnswer = item.Text;
+                                            inspectionItem.FieldAnswer = "true";
                                         }
                                         else
                                         {
-                                            inspectionItem.FieldAnswer = string.Empty;
+                                            inspectionItem.FieldAnswer = "false";
                                         }
                                     }
                                 }
