@@ -145,6 +145,17 @@ namespace TheInventoryManager.Tests
             HostApp.Tap(page, "btnRestore");
             Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage is DatabaseCompletedPopupPage, 30000));
             Assert.Equal("3 Mill Lane", new SearchReportService().GetAllSearchReports().Single().Addr1);
+            HostApp.Tap(HostApp.CurrentPage, "btnClose");
+
+            // A restore cancelled midway keeps the database as it was, with a report added since the backup.
+            new ConvertReportService().SaveAddress(new address { InventoryID = LocalId + 1, Addr1 = "5 Dock Street", TownCity = "Hull", Postcode = "HU1 2BB", JobType = "Check In", LocalCreatedDateTime = "2024-05-02 10:00:00" });
+            using (var backup = new SQLite.SQLiteConnection(Path.Combine(store, "databases", "clerk@example.com.db")))
+                backup.Insert(new invphoto { InventoryID = LocalId, itemPhoto = new byte[20 * 1024 * 1024] });
+            HostApp.Tap(page, "btnRestore");
+            Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage.FindByName<Label>("lblUploading")?.Text == "Restoring...", 30000));
+            HostApp.Tap(HostApp.CurrentPage, "btnCancel");
+            Assert.True(HostApp.WaitUntil(() => PopupNavigation.PopupStack.Count == 0));
+            Assert.Equal(new[] { "3 Mill Lane", "5 Dock Street" }, new SearchReportService().GetAllSearchReports().Select(r => r.Addr1).OrderBy(a => a));
         }
 
         [Fact]

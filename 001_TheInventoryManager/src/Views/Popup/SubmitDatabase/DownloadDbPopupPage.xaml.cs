@@ -223,13 +223,14 @@ namespace TheInventoryManager.Views.Popup.SubmitDatabase
                 //...Start Backgroung Worker Process...
                 if (Device.OS == TargetPlatform.Android || Device.OS == TargetPlatform.Windows || Device.OS == TargetPlatform.WinPhone)
                 {
-                    // The live database file is emptied before the first chunk is written, so a
-                    // restore cut short leaves that database incomplete.
-                    DependencyService.Get<ISQLite>().EmptyDbFile("TIMDATA.db");
+                    // The chunks go to a fresh ".restore" file beside the live database, which it
+                    // replaces only once the whole file is written, so a restore cut short leaves the
+                    // live database as it was.
+                    DependencyService.Get<ISQLite>().EmptyDbFile("TIMDATA.db.restore");
                 }
                 else if (Device.OS == TargetPlatform.iOS)
                 {
-                    DependencyService.Get<ISQLite>().EmptyDbFile("TimDB.db");
+                    DependencyService.Get<ISQLite>().EmptyDbFile("TimDB.db.restore");
                 }
 
                 // Handlers are added each time BindData runs, so a second call would attach them
@@ -293,11 +294,11 @@ namespace TheInventoryManager.Views.Popup.SubmitDatabase
                                     // Convert.ToInt32 throws on a backup over int.MaxValue bytes
                                     // (about 2 GB); the catch below only logs it and no progress
                                     // code is reported.
-                                    isFinalCallBack = DependencyService.Get<ISQLite>().RestoreConnection("TIMDATA.db", data, Convert.ToInt32(dataStartPosition), Convert.ToInt32(dbSize), data.Length).Result;
+                                    isFinalCallBack = DependencyService.Get<ISQLite>().RestoreConnection("TIMDATA.db.restore", data, Convert.ToInt32(dataStartPosition), Convert.ToInt32(dbSize), data.Length).Result;
                                 }
                                 else if (Device.OS == TargetPlatform.iOS)
                                 {
-                                    isFinalCallBack = DependencyService.Get<ISQLite>().RestoreConnection("TimDB.db", data, Convert.ToInt32(dataStartPosition), Convert.ToInt32(dbSize), data.Length).Result;
+                                    isFinalCallBack = DependencyService.Get<ISQLite>().RestoreConnection("TimDB.db.restore", data, Convert.ToInt32(dataStartPosition), Convert.ToInt32(dbSize), data.Length).Result;
                                 }
                                 if (!string.IsNullOrEmpty(isFinalCallBack))
                                 {
@@ -326,6 +327,8 @@ namespace TheInventoryManager.Views.Popup.SubmitDatabase
                                     //..Check File is restored or not...
                                     if (isFinalCallBack.Equals("FileSaved"))
                                     {
+                                        string dbPath = DependencyService.Get<ISQLite>().GetDatabasePath(Device.OS == TargetPlatform.iOS ? "TimDB.db" : "TIMDATA.db");
+                                        System.IO.File.Replace(dbPath + ".restore", dbPath, null);
                                         messageResult = "FileSaved";
                                         backgroundWorker.ReportProgress(2);
                                         continue;
