@@ -292,8 +292,8 @@ namespace TheInventoryManager.Views.Popup.SubmitDatabase
                                 {
                                     // Offset and total size are narrowed to int, so
                                     // Convert.ToInt32 throws on a backup over int.MaxValue bytes
-                                    // (about 2 GB); the catch below only logs it and no progress
-                                    // code is reported.
+                                    // (about 2 GB); the catch below ends the restore through code 6
+                                    // with that message.
                                     isFinalCallBack = DependencyService.Get<ISQLite>().RestoreConnection("TIMDATA.db.restore", data, Convert.ToInt32(dataStartPosition), Convert.ToInt32(dbSize), data.Length).Result;
                                 }
                                 else if (Device.OS == TargetPlatform.iOS)
@@ -365,7 +365,8 @@ namespace TheInventoryManager.Views.Popup.SubmitDatabase
             catch (Exception ex1)
             {
                 FileManager.SaveLog(Environment.NewLine + " [Error] " + ex1.ToString());
-                var x1 = ex1.Message;
+                messageResult = ex1.Message;
+                backgroundWorker.ReportProgress(6);
             }
         }
 
