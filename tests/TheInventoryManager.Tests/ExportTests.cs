@@ -199,6 +199,26 @@ namespace TheInventoryManager.Tests
             string old = Path.Combine(App.existingDBPath, "TIMDATA.sqlite");
             File.Copy(App.dbConn.DatabasePath, old);
             long size = new FileInfo(old).Length;
+
+            // Offline the upload stops at once; cancel then closes the popup and keeps the old database.
+            object cancelled = null;
+            var offline = new SyncDataPopupPage(new List<string> { "TIMDATA.sqlite" });
+            offline.isRefresh += (s, e) => cancelled = s;
+            Plugin.Connectivity.CrossConnectivity.Connected = false;
+            try
+            {
+                await PopupNavigation.PushAsync(offline);
+                Assert.True(HostApp.WaitUntil(() => HostApp.Messages.Contains(ResourceMessage.checkIntenet)));
+                HostApp.Tap(offline, "btnCancel");
+                Assert.True(HostApp.WaitUntil(() => PopupNavigation.PopupStack.Count == 0));
+            }
+            finally
+            {
+                Plugin.Connectivity.CrossConnectivity.Connected = true;
+            }
+            Assert.Equal(false, cancelled);
+            Assert.True(File.Exists(old));
+
             object synced = null;
             var popup = new SyncDataPopupPage(new List<string> { "TIMDATA.sqlite" });
             popup.isRefresh += (s, e) => synced = s;
