@@ -194,31 +194,36 @@ namespace TheInventoryManager.Tests
         public async Task OldDatabaseIsSyncedToTheServerAndRemoved()
         {
             await using var server = await StartOnline();
-            Assert.True(await LoginProcessing.Authenticate(Common.UserName, Common.Password));
             App.existingDBPath = Path.Combine(HostApp.DataDir, "databases");
             string old = Path.Combine(App.existingDBPath, "TIMDATA.sqlite");
             File.Copy(App.dbConn.DatabasePath, old);
             long size = new FileInfo(old).Length;
 
-            // Offline the upload stops at once; cancel then closes the popup and keeps the old database.
-            object cancelled = null;
-            var offline = new SyncDataPopupPage(new List<string> { "TIMDATA.sqlite" });
-            offline.isRefresh += (s, e) => cancelled = s;
+            // Offline, or before a sign-in, the upload stops at once; cancel then closes the popup and keeps the old database.
+            async Task<object> Cancelled(string shown)
+            {
+                object result = null;
+                var sync = new SyncDataPopupPage(new List<string> { "TIMDATA.sqlite" });
+                sync.isRefresh += (s, e) => result = s;
+                await PopupNavigation.PushAsync(sync);
+                Assert.True(HostApp.WaitUntil(() => HostApp.Messages.Contains(shown)));
+                HostApp.Tap(sync, "btnCancel");
+                Assert.True(HostApp.WaitUntil(() => PopupNavigation.PopupStack.Count == 0));
+                return result;
+            }
             Plugin.Connectivity.CrossConnectivity.Connected = false;
             try
             {
-                await PopupNavigation.PushAsync(offline);
-                Assert.True(HostApp.WaitUntil(() => HostApp.Messages.Contains(ResourceMessage.checkIntenet)));
-                HostApp.Tap(offline, "btnCancel");
-                Assert.True(HostApp.WaitUntil(() => PopupNavigation.PopupStack.Count == 0));
+                Assert.Equal(false, await Cancelled(ResourceMessage.checkIntenet));
             }
             finally
             {
                 Plugin.Connectivity.CrossConnectivity.Connected = true;
             }
-            Assert.Equal(false, cancelled);
+            Assert.Equal(false, await Cancelled(ResourceMessage.CredeNotFound));
             Assert.True(File.Exists(old));
 
+            Assert.True(await LoginProcessing.Authenticate(Common.UserName, Common.Password));
             object synced = null;
             var popup = new SyncDataPopupPage(new List<string> { "TIMDATA.sqlite" });
             popup.isRefresh += (s, e) => synced = s;

@@ -399,7 +399,7 @@ namespace TheInventoryManager.Views.Popup.Sync
             try
             {
                 // Telling the server to drop the partial upload needs the same connection and
-                // account checks as uploading. Without a connection the popup closes without it.
+                // account checks as uploading. Without either the popup closes without it.
                 if (!Common.isInternetConnected(this))
                 {
                     Common.DisplayInfoMessage(ResourceMessage.checkIntenet);
@@ -412,6 +412,10 @@ namespace TheInventoryManager.Views.Popup.Sync
                 if (Common.AccountNumber <= 0)
                 {
                     Common.DisplayErrorMessage(ResourceMessage.CredeNotFound);
+                    backgroundWorker.CancelAsync();
+                    this.UpdateSynchOption("False");
+                    PopupService.ClosePopup();
+                    this.isRefresh(false, EventArgs.Empty);
                     return;
                 }
                 backgroundWorker.CancelAsync();
