@@ -306,8 +306,8 @@ namespace TheInventoryManager.Views.MasterPage
                 PopupNavigation.PushAsync(page, true);
                 page.isRefresh += (se, ev) =>
                 {
-                    // Only a sender equal to true counts as a finished import; any other value
-                    // leaves the settings unchanged and no page is opened.
+                    // Only a sender equal to true counts as a finished import; any other value,
+                    // such as a cancel, leaves the settings unchanged and opens the login page.
                     if (Convert.ToBoolean(se) == true)
                     {
                         settings synLocal = new settings()
@@ -353,6 +353,10 @@ namespace TheInventoryManager.Views.MasterPage
                         {
                             NavigateTo(new LoginPage());
                         }
+                    }
+                    else
+                    {
+                        NavigateTo(new LoginPage());
                     }
                 };
                 // The method returns right after this delay; the popup's result is handled only in
