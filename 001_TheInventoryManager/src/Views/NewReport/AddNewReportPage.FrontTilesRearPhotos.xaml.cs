@@ -413,8 +413,8 @@ namespace TheInventoryManager.Views.NewReport
             invROPPhotos = (List<invphoto>)reportService.GetAllPhotoByItemId(InventoryId, photoType, isFCPhoto ? 0 : -1);
 
             // When there are no photos, the old tiles are removed and the expand/collapse handler
-            // is called to flip the section state. Loading is hidden here because the HideLoading call at the end of the method
-            // is never reached on this path.
+            // is called to flip the section state. Loading is hidden here because the HideLoading
+            // call at the end of the method is never reached on this path.
             if (invROPPhotos.Count == 0)
             {
                 grdROPPhotos.Children.Clear();
