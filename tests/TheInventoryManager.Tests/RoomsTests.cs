@@ -281,12 +281,22 @@ namespace TheInventoryManager.Tests
             var report = OpenReport("Kitchen");
             int door = SaveItem("Kitchen", "Door"), window = SaveItem("Kitchen", "Window");
             new SectionItemService().InsertRoomItemPhoto(new invphoto { InventoryID = reportId, item_id = door, itemPhoto = new byte[] { 1 } });
+            new SectionItemService().InsertRoomItemPhoto(new invphoto { InventoryID = reportId, item_id = door, itemPhoto = new byte[] { 2 } });
             await HostApp.Tap(report, "grdReview");
             await HostApp.Tap(Tappable(Field<StackLayout>(Top<ReviewPage>(), "stViews"), "Door"));
             await HostApp.Tap(Top<AddItemPage>(), "btnPhotos");
             var list = Top<AddItemPhotoPage>().FindByName<DLToolkit.Forms.Controls.FlowListView>("flvItemPhotos");
             list.FlowPerformTap(list, list.FlowItemsSource[0]);
             var carousel = Top<Views.Popup.Add_Room_Items.AddItemPhotoPopupPage>().FindByName<CarouselView.FormsPlugin.Abstractions.CarouselViewControl>("MainCarouselView");
+            // After a swipe, storing on the phone stores the photo shown, not the one first opened.
+            carousel.Position = 1;
+            await HostApp.Tap(((View)carousel.ItemTemplate.CreateContent()).FindByName<Image>("btnStorePhone"));
+            string pictures = System.IO.Path.Combine(HostApp.DataDir, "files", "Pictures", "TimPhotos");
+            Assert.True(HostApp.WaitUntil(() => System.IO.Directory.Exists(pictures)));
+            Assert.Equal(new byte[] { 2 }, System.IO.File.ReadAllBytes(System.IO.Directory.GetFiles(pictures).Single()));
+
+            list.FlowPerformTap(list, list.FlowItemsSource[0]);
+            carousel = Top<Views.Popup.Add_Room_Items.AddItemPhotoPopupPage>().FindByName<CarouselView.FormsPlugin.Abstractions.CarouselViewControl>("MainCarouselView");
             await HostApp.Tap(((View)carousel.ItemTemplate.CreateContent()).FindByName<Image>("btnMovePhoto"));
             var move = Top<Views.Popup.MovePhotos.MoveItemPhotosPopup>();
             move.FindByName<ListView>("flvRooms").NotifyRowTapped(0, null);

@@ -33,8 +33,8 @@ namespace TheInventoryManager.Views.Popup.Add_Room_Items
 
         /// <summary>
         /// indexNo is 1-based: the photo shown first sits at carousel position indexNo - 1.
-        /// invPhotoId is not stored. photo is the one image used by save, e-mail and cloud storage,
-        /// whichever slide is showing.
+        /// invPhotoId is not stored. photo is the image used by save, e-mail and cloud storage; a
+        /// swipe makes it the shown slide's image.
         /// </summary>
         public AddItemPhotoPopupPage(int inventoryId, int? itemId, byte[] photo, string typeName, string RoomName, string itemName, int invPhotoId, int indexNo, bool isExported)
         {
@@ -273,12 +273,13 @@ namespace TheInventoryManager.Views.Popup.Add_Room_Items
         }
 
         /// <summary>
-        /// Keeps the title number in step with a swipe or a button move. The shown number is the
-        /// position plus 1.
+        /// Keeps the title number, and the photo that save, e-mail and cloud storage use, in step
+        /// with a swipe or a button move. The shown number is the position plus 1.
         /// </summary>
         private void MainCarouselView_PositionSelected(object sender, CarouselView.FormsPlugin.Abstractions.PositionSelectedEventArgs e)
         {
             int index = MainCarouselView.Position + 1;
+            this.photo = invphotos[MainCarouselView.Position].itemPhoto;
             lblImageTitle.Text = this.RoomName + " - " + this.typeName + " - " + this.itemName + " " + index.ToString();
         }
 
