@@ -274,9 +274,13 @@ namespace TheInventoryManager.Tests
         {
             OpenReport();
             TemplateQuestion("HHSRS", 8);
+            App.dbConnTemplate.Insert(new InspectionItem { ReportID = 8, ItemID = 1, FieldName = "Risk", FieldType = 1, FieldAnswer = "" }); // a second field of question 1
+            string question = new TemplateDbService().GetInspHeaderByCateName("HHSRS").Single(h => h.ItemID == 1).ItemName;
             var hhsrs = await Menu<HHSRSChecklistPage>("HHSRS Checklist");
             var list = hhsrs.FindByName<ListView>("flvHHSRSData");
             Assert.True(HostApp.WaitUntil(() => Count(list.ItemsSource) > 0));
+            int copy = list.ItemsSource.Cast<InspectionItemHeader>().Single(h => h.ItemName == question).ItemID.Value;
+            Assert.Equal(new[] { "Comments", "Risk" }, new SectionItemService().GetAllInspItemsByInvId(reportId, copy).Select(i => i.FieldName));
             var header = list.ItemsSource.Cast<InspectionItemHeader>().First();
             list.NotifyRowTapped(0, null);
             var edit = Top<Views.Popup.Fitness.EditFitnessHabitationPopupPage>();

@@ -400,9 +400,9 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
                         templateDbService.SaveInspItemHeader(inspectionItemHeader);
                     }
                     // This passes the starting ItemID saved before the loop, not the incremented
-                    // one. SaveInspItem then numbers its own rows from that same start, so row j
-                    // gets start + j + 1.
-                    SaveInspItem(inventoryId, lastItemIdValue);
+                    // one. SaveInspItem then gives an item of header j start + j + 1, the same ID
+                    // as the copy of header j.
+                    SaveInspItem(inventoryId, lastItemIdValue, inspDefInspectionHeader);
                 }
             }
             catch (Exception ex)
@@ -412,25 +412,28 @@ namespace TheInventoryManager.Views.NewReport.MenuOptions
             }
         }
 
-        public void SaveInspItem(int inventoryId, int lastItemId)
+        public void SaveInspItem(int inventoryId, int lastItemId, List<InspectionItemHeader> headers)
         {
             try
             {
-                // Template items are fetched with the fixed argument 8. Each fetched item gets the
-                // next ItemID in turn, so items line up with headers only by position.
+                // Template items are fetched with the fixed argument 8. Each item is copied under
+                // the copy of the template header it belongs to, whose ItemID is lastItemId + 1 +
+                // that header's position. Items of other headers are not copied.
                 var inspItems = templateDbService.GetAllInspItems(8);
                 if (inspItems.Count() > 0)
                 {
                     for (int j = 0; j < inspItems.Count(); j++)
                     {
-                        lastItemId ++;
+                        int header = headers.FindIndex(h => h.ItemID == inspItems[j].ItemID);
+                        if (header < 0)
+                            continue;
                         InspectionItem inspectionItem = new InspectionItem
                         {
                             ReportID = inventoryId,
                             FieldAnswer = inspItems[j].FieldAnswer,
                             FieldName = inspItems[j].FieldName,
                             FieldType = inspItems[j].FieldType,
-                            ItemID = lastItemId,
+                            ItemID = lastItemId + 1 + header,
                             GuidanceNotes = inspItems[j].GuidanceNotes,
                             FieldOptions = inspItems[j].FieldOptions
                         };
