@@ -591,7 +591,7 @@ namespace TheInventoryManager.Views.NewReport
 				int? lastItemHeaderCompanyId = reportService.GetLastItemHeaderItemId(inventroyId);
 				// itemId keeps the starting value from before the loop and is what gets passed to
 				// SaveInspItem. Say the last ItemID is 10 and there are 3 headers: the headers get
-				// 11, 12 and 13, and the items start again from 11.
+				// 11, 12 and 13, and the items of each header get that header's new ItemID.
 				int itemId = lastItemHeaderCompanyId.Value;
 
 				// An empty header list saves nothing and also skips the item copy.
@@ -619,8 +619,8 @@ namespace TheInventoryManager.Views.NewReport
 					}
 					int insInventoryId = 8;
 					// The items are read from template inventory id 8. This does not depend on
-					// categoryName.
-					SaveInspItem(insInventoryId, itemId);
+					// categoryName; only items of the headers copied here are copied.
+					SaveInspItem(insInventoryId, itemId, lstInspHeader);
 				}
 			}
 			catch (Exception ex)
@@ -630,11 +630,12 @@ namespace TheInventoryManager.Views.NewReport
 			}
 		}
 		/// <summary>
-		/// Copies each template item of inventoryId into this report, giving each one a ReportID
-		/// and sequential ItemIDs that start at lastItemId + 1. Because lastItemId is a value
-		/// parameter, the caller's counter is not changed.
+		/// Copies each template item of inventoryId into this report under the copy of its own
+		/// header in headers, whose ItemID is lastItemId + 1 + that header's position. Items of
+		/// other headers are not copied. Because lastItemId is a value parameter, the caller's
+		/// counter is not changed.
 		/// </summary>
-		public void SaveInspItem(int inventoryId, int lastItemId)
+		public void SaveInspItem(int inventoryId, int lastItemId, List<InspectionItemHeader> headers)
 		{
 			try
 			{
@@ -643,16 +644,16 @@ namespace TheInventoryManager.Views.NewReport
 				{
 					for (int j = 0; j < lstInspItems.Count(); j++)
 					{
-						// The first copied item gets lastItemId + 1, so lastItemId itself is never
-						// reused here.
-						lastItemId = lastItemId + 1;
+						int header = headers.FindIndex(h => h.ReportID == inventoryId && h.ItemID == lstInspItems[j].ItemID);
+						if (header < 0)
+							continue;
 						InspectionItem objItem = new InspectionItem()
 						{
 							ReportID = inventroyId,
 							FieldAnswer = lstInspItems[j].FieldAnswer,
 							FieldName = lstInspItems[j].FieldName,
 							FieldType = lstInspItems[j].FieldType,
-							ItemID = lastItemId,
+							ItemID = lastItemId + 1 + header,
 							GuidanceNotes = lstInspItems[j].GuidanceNotes,
 							FieldOptions = lstInspItems[j].FieldOptions,
 						};
