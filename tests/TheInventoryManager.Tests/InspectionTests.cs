@@ -128,18 +128,25 @@ namespace TheInventoryManager.Tests
         {
             var report = OpenInspection();
             var page = await OpenItem(report, 1);
-            await HostApp.Tap(Row(page, 1, "Gutters")); // each way to a photo first stores the answers, the check box as Save does
+            var choice = ((StackLayout)Row(page, 1, "Yes/No").Children[1]).Children.OfType<ExtRoundPicker>().First();
+            await HostApp.Tap(Row(page, 1, "Gutters")); // each way to a photo first stores the answers, the check box and the choice as Save does
+            choice.SelectedItem = "Yes";
             await HostApp.Tap(page, "btnCamera");
             Assert.True(HostApp.WaitUntil(() => Answers(1).Contains("Gutters=true")), string.Join(",", Answers(1)));
+            Assert.Contains("Yes/No=Yes", Answers(1));
             await Top<Views.Camera.EditItemTemplateCamera>().Navigation.PopAsync();
+            choice.SelectedItem = "No";
             MenuOptionsTests.GalleryPhoto();
             await HostApp.Tap(page, "btnCameraGallary");
             Assert.True(HostApp.WaitUntil(() => items.GetAllItemPhotoByItemId(reportId, 1).Count == 1));
             Assert.Contains("Gutters=true", Answers(1));
+            Assert.Contains("Yes/No=No", Answers(1));
 
+            choice.SelectedItem = "N/A";
             await HostApp.Tap(Descendants(page).OfType<Button>().First(b => b.Text == "Photos")); // the item has a check box
             var photos = Top<EditItemTemplatePhotoPage>();
             Assert.Contains("Gutters=true", Answers(1));
+            Assert.Contains("Yes/No=N/A", Answers(1));
             var list = photos.FindByName<DLToolkit.Forms.Controls.FlowListView>("flvItemPhotos");
             Assert.True(HostApp.WaitUntil(() => list.FlowItemsSource?.Count == 1));
             await HostApp.Tap(Descendants(((ViewCell)list.TemplatedItems[0]).View).OfType<StackLayout>().First(s => s.GestureRecognizers.Count > 0 && s.Children.FirstOrDefault() is Image));

@@ -75,8 +75,8 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
                                 {
                                     if (i == 1)
                                     {
-                                        var lblNumericText = (inResult.Children[i] as StackLayout).Children.LastOrDefault() as Label;
-                                        if (lblNumericText != null) inspectionItem.FieldAnswer = lblNumericText.Text;
+                                        var pickerAnswer = (inResult.Children[i] as StackLayout).Children.LastOrDefault() as ExtRoundPicker;
+                                        if (pickerAnswer != null) inspectionItem.FieldAnswer = Convert.ToString(pickerAnswer.SelectedItem);
                                     }
                                 }
                             }

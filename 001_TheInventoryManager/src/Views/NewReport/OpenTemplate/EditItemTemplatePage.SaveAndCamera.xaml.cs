@@ -196,15 +196,13 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
                                 {
                                     if (ctrlCount == 1)
                                     {
-                                        // For a select list, this path reads the text of the last
-                                        // Label. SaveInspItem instead reads the SelectedItem of an
-                                        // ExtRoundPicker, so both paths only work when the
-                                        // matching control type sits in that slot.
-                                        var item = (ctrls as StackLayout).Children.LastOrDefault() as Label;
+                                        // For a select list, this path reads the SelectedItem of
+                                        // the ExtRoundPicker, as SaveInspItem does.
+                                        var item = (ctrls as StackLayout).Children.LastOrDefault() as ExtRoundPicker;
 
                                         if (item != null)
                                         {
-                                            inspectionItem.FieldAnswer = item.Text;
+                                            inspectionItem.FieldAnswer = Convert.ToString(item.SelectedItem);
                                         }
                                     }
 
@@ -492,11 +490,11 @@ namespace TheInventoryManager.Views.NewReport.OpenTemplate
                                 {
                                     if (ctrlCount == 1)
                                     {
-                                        var item = (ctrls as StackLayout).Children.LastOrDefault() as Label;
+                                        var item = (ctrls as StackLayout).Children.LastOrDefault() as ExtRoundPicker;
 
                                         if (item != null)
                                         {
-                                            inspectionItem.FieldAnswer = item.Text;
+                                            inspectionItem.FieldAnswer = Convert.ToString(item.SelectedItem);
                                         }
                                     }
 
