@@ -182,12 +182,10 @@
 				// in this branch.
 				if (objSearchReportList.Count == 1)
 				{
-					arrSearchReportList = new List<SearchReportList>();
 					arrSearchReportList = objSearchReportList;
 				}
 				else
 				{
-					arrSearchReportList = new List<SearchReportList>();
 					arrSearchReportList = objSearchReportList;
 					if (txtSearch.Text != "" && !String.IsNullOrEmpty(txtSearch.Text) && !String.IsNullOrWhiteSpace(txtSearch.Text))
 					{
@@ -207,7 +205,6 @@
 							{
 								slNoRecords.IsVisible = false;
 								flvSearchReports.IsVisible = true;
-								arrSearchReportList = new List<SearchReportList>();
 								// If the property is missing, an empty string is used. An empty
 								// string only matches an empty search text.
 								arrSearchReportList = (List<SearchReportList>)objSearchReportList.Where(s => Convert.ToString(s.GetType().GetProperty(bindingContextProperty) != null ? s.GetType().GetProperty(bindingContextProperty).GetValue(s, null) : "").ToLower().Contains(SearchText.ToLower())).OrderByDescending(s => s.InspectionDate).ToList();
@@ -225,7 +222,6 @@
 							{
 								slNoRecords.IsVisible = false;
 								flvSearchReports.IsVisible = true;
-								arrSearchReportList = new List<SearchReportList>();
 								arrSearchReportList = (List<SearchReportList>)objSearchReportList.Where(s => Convert.ToString(s.GetType().GetProperty(bindingContextProperty) != null ? s.GetType().GetProperty(bindingContextProperty).GetValue(s, null) : "").ToLower().Contains(SearchText.ToLower())).ToList();
 								flvSearchReports.ItemsSource = arrSearchReportList;
 							}
@@ -247,7 +243,6 @@
 						{
 							slNoRecords.IsVisible = false;
 							flvSearchReports.IsVisible = true;
-							arrSearchReportList = new List<SearchReportList>();
 							arrSearchReportList = (List<SearchReportList>)objSearchReportList.OrderByDescending(s => s.InspectionDate).ToList();
 							flvSearchReports.ItemsSource = arrSearchReportList;
 						}
@@ -536,7 +531,6 @@
                     {
                         slNoRecords.IsVisible = false;
                         flvSearchReports.IsVisible = true;
-                        arrSearchReportList = new List<SearchReportList>();
                         arrSearchReportList = objSearchReportList.Where(s => Convert.ToString(s.GetType().GetProperty(bindingContextProperty).GetValue(s, null)).ToLower().Contains((AppSettings.SearchText).ToLower().TrimEnd().TrimStart())).OrderByDescending(s => s.InspectionDate).ToList();
                         flvSearchReports.ItemsSource = arrSearchReportList;
                     }
@@ -557,7 +551,6 @@
                     {
                         slNoRecords.IsVisible = false;
                         flvSearchReports.IsVisible = true;
-                        arrSearchReportList = new List<SearchReportList>();
                         arrSearchReportList = (List<SearchReportList>)objSearchReportList.OrderByDescending(s => s.InspectionDate).ToList();
                         flvSearchReports.ItemsSource = arrSearchReportList;
                     }
