@@ -403,25 +403,18 @@ namespace TheInventoryManager.Views.Popup.Sync
                 if (!Common.isInternetConnected(this))
                 {
                     Common.DisplayInfoMessage(ResourceMessage.checkIntenet);
-                    backgroundWorker.CancelAsync();
-                    this.UpdateSynchOption("False");
-                    PopupService.ClosePopup();
-                    this.isRefresh(false, EventArgs.Empty);
-                    return;
                 }
-                if (Common.AccountNumber <= 0)
+                else if (Common.AccountNumber <= 0)
                 {
                     Common.DisplayErrorMessage(ResourceMessage.CredeNotFound);
-                    backgroundWorker.CancelAsync();
-                    this.UpdateSynchOption("False");
-                    PopupService.ClosePopup();
-                    this.isRefresh(false, EventArgs.Empty);
-                    return;
                 }
-                backgroundWorker.CancelAsync();
-                // The worker is flagged before and after the server call, so a chunk loop that
-                // checks in between also stops.
-                await Common.supportAPI.CancelSubmitUserDatabaseProcess();
+                else
+                {
+                    backgroundWorker.CancelAsync();
+                    // The worker is flagged before and after the server call, so a chunk loop that
+                    // checks in between also stops.
+                    await Common.supportAPI.CancelSubmitUserDatabaseProcess();
+                }
                 backgroundWorker.CancelAsync();
                 this.UpdateSynchOption("False");
                 PopupService.ClosePopup();
