@@ -2,7 +2,6 @@
 
 namespace TheInventoryManager.Droid
 {
-	[System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.2.1.111")]
 	public partial class Resource
 	{
 		public partial class Style
