@@ -292,7 +292,7 @@ namespace TheInventoryManager.Tests
             carousel.Position = 1;
             await HostApp.Tap(((View)carousel.ItemTemplate.CreateContent()).FindByName<Image>("btnStorePhone"));
             string pictures = System.IO.Path.Combine(HostApp.DataDir, "files", "Pictures", "TimPhotos");
-            Assert.True(HostApp.WaitUntil(() => System.IO.Directory.Exists(pictures)));
+            Assert.True(HostApp.WaitUntil(() => System.IO.Directory.Exists(pictures) && System.IO.Directory.GetFiles(pictures).Any(f => new System.IO.FileInfo(f).Length > 0)));
             Assert.Equal(new byte[] { 2 }, System.IO.File.ReadAllBytes(System.IO.Directory.GetFiles(pictures).Single()));
 
             list.FlowPerformTap(list, list.FlowItemsSource[0]);
