@@ -311,9 +311,9 @@ namespace TheInventoryManager.Views.NewReport
             {
                 Room model = (sender as ContentView).BindingContext as Room;
                 flvRooms.SelectedItem = model;
-                // This looks up a room whose Id equals the tapped model's AutoId. IndexOf then
+                // This looks up the room whose AutoId equals the tapped model's AutoId. IndexOf then
                 // returns the same element, and the result is used as the current category.
-                selectedCategory = loadedReport.Rooms[loadedReport.Rooms.IndexOf(loadedReport.Rooms.Find(x => x.Id.Equals(model.AutoId)))];
+                selectedCategory = loadedReport.Rooms[loadedReport.Rooms.IndexOf(loadedReport.Rooms.Find(x => x.AutoId.Equals(model.AutoId)))];
                 CategorySelection(selectedCategory);
                 GC.Collect();
             });
