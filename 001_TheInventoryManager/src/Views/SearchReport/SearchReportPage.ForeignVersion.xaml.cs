@@ -763,9 +763,8 @@
         {
             try
             {
-				// Reading arrSearchBy with the option index throws when no option is chosen, which
-				// skips the switch through the catch.
-				string selectedSearchBy = arrSearchBy[drpOption.SelectedIndex];
+				// With no option chosen (index -1) no search option is read, so the switch still runs.
+				string selectedSearchBy = drpOption.SelectedIndex > -1 ? arrSearchBy[drpOption.SelectedIndex] : "";
 
 				if (drpDatabase.SelectedItem != null)
 				{
