@@ -178,11 +178,13 @@
 						obj.IsChecked = false;
 					}
 				}
-				// A single report is kept as is, with no filtering. ItemsSource is not reassigned
-				// in this branch.
+				// A single report is kept as is, with no filtering, and shown.
 				if (objSearchReportList.Count == 1)
 				{
 					arrSearchReportList = objSearchReportList;
+					slNoRecords.IsVisible = false;
+					flvSearchReports.IsVisible = true;
+					flvSearchReports.ItemsSource = arrSearchReportList;
 				}
 				else
 				{
