@@ -1238,9 +1238,9 @@
 		/// </summary>
 		void img_selectAll_Clicked(object sender, EventArgs e)
 		{
-			// Select-all hides the header row and image, turns on selection mode, then checks
-			// every shown row.
-			slChkSelectAll.IsVisible = false;
+			// Select-all keeps the row holding the check image and delete button shown, hides
+			// the header image, turns on selection mode, then checks every shown row.
+			slChkSelectAll.IsVisible = true;
 			imgHeader.IsVisible = false;
 			imgChkAll.IsVisible = true;
 
