@@ -97,9 +97,9 @@
 		protected async override void OnAppearing()
         {
             base.OnAppearing();
-			// Reset on every appearance. The real contents come from databaseAction or from a
-			// "reloadlist" message.
-			arrSearchReportList = new List<SearchReportList>();
+			// Kept when coming back, so it still matches the shown rows; empty until the first
+			// load. The real contents come from databaseAction or from a "reloadlist" message.
+			arrSearchReportList = arrSearchReportList ?? new List<SearchReportList>();
 			// reloadList is set after an undelete and cleared in LoadReportList, so the local
 			// reload happens only when something changed.
 			if (AppSettings.reloadList == true)
