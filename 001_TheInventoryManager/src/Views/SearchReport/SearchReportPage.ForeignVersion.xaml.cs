@@ -178,10 +178,11 @@
 						obj.IsChecked = false;
 					}
 				}
-				// A single report is kept as is, with no filtering, and shown.
+				// A single report is kept as is, with no filtering, and shown from a list of its
+				// own, so clearing the results later leaves the cached reports whole.
 				if (objSearchReportList.Count == 1)
 				{
-					arrSearchReportList = objSearchReportList;
+					arrSearchReportList = objSearchReportList.ToList();
 					slNoRecords.IsVisible = false;
 					flvSearchReports.IsVisible = true;
 					flvSearchReports.ItemsSource = arrSearchReportList;
