@@ -126,6 +126,29 @@ namespace TheInventoryManager.Tests
         }
 
         [Fact]
+        public async Task ServerReportIsConvertedToCheckOutWithEveryCheckInPhoto()
+        {
+            string store = ShellTests.NewDataDir();
+            ServerReport(store);
+            // A second photo that belongs to no item.
+            File.WriteAllText(Path.Combine(store, "photos", ServerId.ToString(), "2.json"), "{\"Id\":2,\"InventoryId\":" + ServerId + ",\"Photo\":\"BAUG\"}");
+            File.WriteAllText(Path.Combine(store, "users.json"), "[{\"UserName\":\"clerk@example.com\",\"Password\":\"s3cret\",\"AccountNumber\":1001}]");
+            await using var server = Server.Program.Build(new[] { "--urls", "http://127.0.0.1:0", "--Store", store, "--Logging:LogLevel:Default=Warning" });
+            await server.StartAsync();
+            ShellTests.StartLoggedIn();
+            Utility.HttpClientFactory.BaseAddress = server.Urls.First() + "/";
+            Act(Search("Online", "Oak"), "Convert to Check Out");
+            Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage is ConvertReportConfirmPopupPage));
+            HostApp.Tap(Ui.Find<View>(HostApp.CurrentPage, "btnContinue"));
+            Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage.GetType().Name == "InventoryReportPage", 20000));
+            var copy = new SearchReportService().GetAllSearchReports().Single();
+            Assert.Equal("Check Out", copy.JobType);
+            // Both check-in photos are carried over, the one with no item too.
+            var photos = App.dbConn.Query<invphoto>("select * from invphoto where InventoryID = ? and OriginCheckinId = ?", copy.InventoryID, ServerId);
+            Assert.Equal(new[] { new byte[] { 1, 2, 3 }, new byte[] { 4, 5, 6 } }, photos.Select(p => p.itemPhoto).OrderBy(b => b[0]));
+        }
+
+        [Fact]
         public void CheckInIsConvertedToCheckOutWithItsRoomsAndItems()
         {
             ShellTests.StartLoggedIn();

@@ -163,8 +163,8 @@ namespace TheInventoryManager.Views.Popup.NewTemplate
                             // The local lookup runs only when the item changes from the last saved
                             // one. This assumes photos of the same item come together in the list.
                             // For example, with items 5,5,7 the second photo of 5 reuses the first
-                            // decision. A null ItemId throws here and ends in the catch block.
-                            if (invPhotos[i].ItemId.Value != processedItemId)
+                            // decision. A photo with no item counts as item 0.
+                            if (invPhotos[i].ItemId.GetValueOrDefault() != processedItemId)
                             {
                                 List<Domain.Local.invphoto> origInvPhotos = reportService.GetInitialReporyPhotoByInvId(origCheckinId, invPhotos[i].InventoryId.GetValueOrDefault(), invPhotos[i].ItemId, null, null, null);
                                 // A non-empty result means the item already has photos from the
@@ -186,7 +186,7 @@ namespace TheInventoryManager.Views.Popup.NewTemplate
                                 isSuccess = convertReportService.SaveInvPhoto(invPhoto);
                                 // Set only after a save. An item that is skipped is looked up
                                 // again for each of its photos.
-                                processedItemId = invPhotos[i].ItemId.Value;
+                                processedItemId = invPhotos[i].ItemId.GetValueOrDefault();
                             }
                             // A skipped photo still counts toward progress. Only failed downloads
                             // do not.
