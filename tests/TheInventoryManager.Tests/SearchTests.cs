@@ -167,6 +167,21 @@ namespace TheInventoryManager.Tests
         }
 
         [Fact]
+        public void InspectionIsConvertedToNewInspectionFromTheSearchPageMenu()
+        {
+            ShellTests.StartLoggedIn();
+            var inspection = new address { InventoryID = LocalId, Addr1 = "4 Ash Lane", TownCity = "Hull", Postcode = "HU1 1AA", JobType = "Inspection", LocalCreatedDateTime = "2024-05-01 10:00:00" };
+            new ConvertReportService().SaveAddress(inspection);
+            var page = Ui.Open<SearchReportPage>("slSearchReport");
+            page.FillMenus(LocalId, "Inspection", "", LocalId.ToString(), false, "Local", inspection, null); // what a tap on its row does
+            Ui.Choose("Convert to New Inspection");
+            Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage is ConvertReportConfirmPopupPage));
+            HostApp.Tap(Ui.Find<View>(HostApp.CurrentPage, "btnContinue"));
+            Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage.GetType().Name == "InventoryReportPage", 20000));
+            Assert.Equal("Inspection", new SearchReportService().GetAllSearchReports().Single(a => a.InventoryID != LocalId).JobType);
+        }
+
+        [Fact]
         public void EmptySearchIsRefused()
         {
             ShellTests.StartLoggedIn();

@@ -153,6 +153,7 @@
                             // The whole search page is rebuilt to refresh the list instead of
                             // removing the rows in place.
                             NavigateTo(new SearchReportSearchPage(AccountNumber, serverType));
+                        case "Convert to New Inspection":
                         case "Convert to Inspection":
                             // The Tran fields hand the source report to the page about to be
                             // opened, and are reset after the popup closes so a later navigation

@@ -375,6 +375,20 @@ namespace TheInventoryManager.Views.SearchReport
                             // here.
                             GetInventoryDownload(InventoryId, AccountNumber);
                             break;
+                        case "Convert to New Inspection":
+                            var convertPopup = databaseType == "Online" ? new Views.Popup.NewTemplate.ConvertReportConfirmPopupPage(addressData, "Inspection", AccountNumber, "New Inspection") : new Views.Popup.NewTemplate.ConvertReportConfirmPopupPage(address, "Inspection", "New Inspection");
+                            convertPopup.isRefresh += (s1, e1) =>
+                            {
+                                // The popup closes itself and passes the new report's id, which
+                                // is 0 when nothing was created.
+                                var newInventoryId = (e1 as EventPara)?.newInventoryId ?? 0;
+                                if (newInventoryId > 0)
+                                {
+                                    NavigateTo(new Views.NewReport.InventoryReportPage(newInventoryId, "Template", AccountNumber, layout, false));
+                                }
+                            };
+                            await PopupNavigation.PushAsync(convertPopup, true);
+                            break;
 
                         default:
                             break;
