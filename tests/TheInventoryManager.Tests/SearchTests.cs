@@ -27,8 +27,8 @@ namespace TheInventoryManager.Tests
             service.SaveInvPhoto(new invphoto { InventoryID = LocalId, itemPhoto = new byte[] { 1, 2, 3 } });
         }
 
-        /// <summary>A report the server holds for the clerk's account, with one photo.</summary>
-        static void ServerReport(string store)
+        /// <summary>stubs/Server holding a report for the clerk's account, with one photo, and the app started logged in against it.</summary>
+        static async Task<Microsoft.AspNetCore.Builder.WebApplication> StartWithServerReport(string store)
         {
             Directory.CreateDirectory(Path.Combine(store, "reports"));
             Directory.CreateDirectory(Path.Combine(store, "photos", ServerId.ToString()));
@@ -36,6 +36,12 @@ namespace TheInventoryManager.Tests
                 + "\"LocalCreatedDateTime\":\"2024-04-01T09:00:00\",\"Latest\":\"2024-04-01T09:00:00\"},\"InvRooms\":[{\"InventoryId\":" + ServerId + ",\"RoomName\":\"Kitchen\",\"RoomOrder\":1}],"
                 + "\"InvDatas\":[{\"InventoryId\":" + ServerId + ",\"ItemId\":1,\"RoomName\":\"Kitchen\",\"SectionName\":\"Fixtures\",\"TypeName\":\"room\",\"ItemName\":\"Sink\"}],\"SOCdatas\":[],\"Actions\":[]}");
             File.WriteAllText(Path.Combine(store, "photos", ServerId.ToString(), "1.json"), "{\"Id\":1,\"InventoryId\":" + ServerId + ",\"ItemId\":1,\"Photo\":\"AQID\"}");
+            File.WriteAllText(Path.Combine(store, "users.json"), "[{\"UserName\":\"clerk@example.com\",\"Password\":\"s3cret\",\"AccountNumber\":1001}]");
+            var server = Server.Program.Build(new[] { "--urls", "http://127.0.0.1:0", "--Store", store, "--Logging:LogLevel:Default=Warning" });
+            await server.StartAsync();
+            ShellTests.StartLoggedIn();
+            Utility.HttpClientFactory.BaseAddress = server.Urls.First() + "/";
+            return server;
         }
 
         /// <summary>Searches from the menu's search page and returns the results page once it lists something.</summary>
@@ -110,12 +116,7 @@ namespace TheInventoryManager.Tests
         public async Task ServerReportIsFoundOnlineAndDownloadedWithPhotos()
         {
             string store = ShellTests.NewDataDir();
-            ServerReport(store);
-            File.WriteAllText(Path.Combine(store, "users.json"), "[{\"UserName\":\"clerk@example.com\",\"Password\":\"s3cret\",\"AccountNumber\":1001}]");
-            await using var server = Server.Program.Build(new[] { "--urls", "http://127.0.0.1:0", "--Store", store, "--Logging:LogLevel:Default=Warning" });
-            await server.StartAsync();
-            ShellTests.StartLoggedIn();
-            Utility.HttpClientFactory.BaseAddress = server.Urls.First() + "/";
+            await using var server = await StartWithServerReport(store);
             Act(Search("Online", "Oak"), "Download");
             var service = new ConvertReportService();
             Assert.True(HostApp.WaitUntil(() => service.GetAllInvPhotoByInvId(ServerId).Count == 1, 20000));
@@ -129,14 +130,9 @@ namespace TheInventoryManager.Tests
         public async Task ServerReportIsConvertedToCheckOutWithEveryCheckInPhoto()
         {
             string store = ShellTests.NewDataDir();
-            ServerReport(store);
+            await using var server = await StartWithServerReport(store);
             // A second photo that belongs to no item.
             File.WriteAllText(Path.Combine(store, "photos", ServerId.ToString(), "2.json"), "{\"Id\":2,\"InventoryId\":" + ServerId + ",\"Photo\":\"BAUG\"}");
-            File.WriteAllText(Path.Combine(store, "users.json"), "[{\"UserName\":\"clerk@example.com\",\"Password\":\"s3cret\",\"AccountNumber\":1001}]");
-            await using var server = Server.Program.Build(new[] { "--urls", "http://127.0.0.1:0", "--Store", store, "--Logging:LogLevel:Default=Warning" });
-            await server.StartAsync();
-            ShellTests.StartLoggedIn();
-            Utility.HttpClientFactory.BaseAddress = server.Urls.First() + "/";
             Act(Search("Online", "Oak"), "Convert to Check Out");
             Assert.True(HostApp.WaitUntil(() => HostApp.CurrentPage is ConvertReportConfirmPopupPage));
             HostApp.Tap(Ui.Find<View>(HostApp.CurrentPage, "btnContinue"));
